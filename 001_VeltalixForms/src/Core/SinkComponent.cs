@@ -1,0 +1,12 @@
+using System;
+
+namespace Veltalix.Forms.Core
+{
+    public interface SinkComponent
+    {
+        /// <summary>
+        /// A plain EventHandler, so subscribers get only the sender and empty args.
+        /// </summary>
+        event EventHandler ForceCloseRaised;
+    }
+}

@@ -1,0 +1,11 @@
+namespace Veltalix.Forms
+{
+    /// <summary>
+    /// Tells whether the source string is a URL or raw HTML.
+    /// </summary>
+    public enum VeltalixWebViewSourceType
+    {
+        Url,
+        Html
+    }
+}

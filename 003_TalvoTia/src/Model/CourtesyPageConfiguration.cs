@@ -1,0 +1,16 @@
+namespace TalvoTia.Model
+{
+    /// <summary>
+    /// Immutable flags passed to the courtesy page.
+    /// </summary>
+    public readonly struct CourtesyPageConfiguration
+    {
+        public bool CanGoBackToSignin { get; }
+        public bool IsNoAccountContext { get; }
+        public CourtesyPageConfiguration(bool canGoBackToSignin, bool isNoAccountContext)
+        {
+            CanGoBackToSignin = canGoBackToSignin;
+            IsNoAccountContext = isNoAccountContext;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace TalvoTia.Model
+{
+    /// <summary>
+    /// Selects which step a retry should repeat.
+    /// </summary>
+    public enum RetryMode
+    {
+        RetryGetData,
+        RetrySignin
+    }
+}

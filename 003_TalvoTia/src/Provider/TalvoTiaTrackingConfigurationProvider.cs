@@ -1,0 +1,36 @@
+using Veltalix.Model;
+using Veltalix.Provider.Core;
+using System.Collections.Generic;
+using TalvoTia.Globals;
+
+namespace TalvoTia.Provider
+{
+    /// <summary>
+    /// Production funnels: one funnel with a single home-tapped step, using the same constant for
+    /// both parameters of the event definition.
+    /// </summary>
+    public class TalvoTiaTrackingConfigurationProvider : TrackingConfigurationProvider
+    {
+        #region TrackingConfigurationProvider
+
+        public IEnumerable<UxFunnel> GetFunnels()
+        {
+            var hometapped = new UxEventDefinition(
+                TalvoTiaConstants.EventNameHomeTapped,
+                TalvoTiaConstants.EventNameHomeTapped);
+
+            var funnel = new UxFunnel(
+                TalvoTiaConstants.FunnelNameHomeTapped,
+                new UxEventDefinition[]
+                {
+                    hometapped
+                });
+
+            return new UxFunnel[]
+            {
+                funnel
+            };
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using System.Linq;
+using Bogus.DataSets;
+using Veltalix.Core.Utils;
+using Veltalix.Forms.Service.Core;
+using Veltalix.Forms.Service.Store;
+using Veltalix.Forms.Service.Store.Custom;
+using Veltalix.Forms.Store;
+using Veltalix.Forms.Store.Custom;
+using MR.Gestures;
+using TalvoTia.Provider.Core;
+using TalvoTia.Controller.Core;
+using TalvoTia.Controller;
+using VuexSharp;
+using Xamarin.Forms;
+using TalvoTia.Model;
+using TalvoTia.Vue;
+
+namespace TalvoTia.Store
+{
+    /// <summary>
+    /// Replaces the account list and keeps the current account only when its id was in the previous
+    /// list.
+    /// </summary>
+    public class SetAccounts : Mutation<TcContextState, IEnumerable<Account>>
+    {
+        public TcContextState Apply(TcContextState state, IEnumerable<Account> accounts)
+        {
+            Account? currentAccount = null;
+
+            if (state.CurrentAccount.HasValue)
+            {
+                // The lookup runs on the old list, so the kept value is the old entry, even when
+                // the new list differs. If the id is not found, the current account becomes null.
+                currentAccount = state.Accounts.Where(a => a.Id == state.CurrentAccount.Value.Id).Cast<Account?>().FirstOrDefault();
+            }
+
+            state = state.WithAccounts(accounts, currentAccount);
+
+            return state;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using Bogus.DataSets;
+using Veltalix.Core.Utils;
+using Veltalix.Forms.Service.Core;
+using Veltalix.Forms.Service.Store;
+using Veltalix.Forms.Service.Store.Custom;
+using Veltalix.Forms.Store;
+using Veltalix.Forms.Store.Custom;
+using MR.Gestures;
+using TalvoTia.Provider.Core;
+using TalvoTia.Controller.Core;
+using TalvoTia.Controller;
+using VuexSharp;
+using Xamarin.Forms;
+using TalvoTia.Model;
+
+namespace TalvoTia.Store
+{
+    /// <summary>
+    /// Stores the flag that says which screens must refresh on return from the online service
+    /// browser.
+    /// </summary>
+    public class SetComesFromOnlineServiceBrowserUri : Mutation<TcContextState, OnlineServiceNavigationFlag?>
+    {
+        public TcContextState Apply(TcContextState state, OnlineServiceNavigationFlag? comesFromOnlineServiceBrowserUri)
+        {
+            var newComesFromOnlineServiceBrowserUri = comesFromOnlineServiceBrowserUri;
+
+            if (comesFromOnlineServiceBrowserUri.HasValue)
+            {
+                // A flag that asks for no refresh is stored as null, so readers only need to check
+                // HasValue.
+                if (!comesFromOnlineServiceBrowserUri.Value.MustUpdateHome && !comesFromOnlineServiceBrowserUri.Value.MustUpdateTransaction)
+                {
+                    newComesFromOnlineServiceBrowserUri = null;
+                }
+            }
+
+            return state.WithComesFromOnlineServiceBrowserUri(newComesFromOnlineServiceBrowserUri);
+        }
+    }
+}

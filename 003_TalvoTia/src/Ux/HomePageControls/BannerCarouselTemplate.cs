@@ -1,0 +1,16 @@
+using Veltalix.Forms.Extensions;
+using Veltalix.Forms.Resources;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TalvoTia.Ux.HomePageControls
+{
+    public partial class BannerCarouselTemplate : ContentView
+    {
+        public BannerCarouselTemplate()
+        {
+            // Loads the XAML; every binding, TapCommand included, reads the bound item.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Veltalix.Forms.Extensions;
+using Veltalix.Forms.Resources;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TalvoTia.Ux.HomePageControls
+{
+    public partial class GiftCardCoverFlowTemplate : ContentView
+    {
+        public GiftCardCoverFlowTemplate()
+        {
+            // Loads the XAML; a tap passes the bound item itself to TapCommand.
+            InitializeComponent();
+        }
+    }
+}
