@@ -22,5 +22,10 @@ namespace Veltalix.Forms
         View Backdrop { get; }
 
         void PrepareContainer(PanelContainerPresenter container);
+
+        /// <summary>
+        /// Places the backdrop, the panel and its collapsed view in the layout, above the tab bar.
+        /// </summary>
+        void Mount(AbsoluteLayout layout, TabBarPresenter tabBar, View safeAreaPatch, bool mustResumePanelStep = false);
     }
 }

@@ -13,7 +13,9 @@ namespace Veltalix.Forms
         public enum KeypadType
         {
             Money,
-            Pin
+            Pin,
+            Amount = Money,
+            ssl = Pin
         }
         
         /// <summary>
@@ -60,25 +62,25 @@ namespace Veltalix.Forms
         public bool HasDigits => InputIntegerDigits > 0 || InputDecimalSeparator != null;
 
         public KeypadManager(
-            KeypadType type,
-            KeypadPresenter keypadPresenter,
-            KeypadDisplayPresenter keypadDisplayPresenter,
-            KeypadCtaPresenter keypadCtaPresenter,
-            Func<Task> handleCtaPressed,
-            BoolReturnDelegate canExecuteCta,
-            Action<string> notifierDidTapOnKey,
-            decimal maxAmount
+            KeypadType keypadType,
+            KeypadPresenter keypad,
+            KeypadDisplayPresenter display,
+            KeypadCtaPresenter cta,
+            Func<Task> ctaFunction,
+            BoolReturnDelegate ctaFunctionCondition,
+            Action<string> errorPresentationHandler = null,
+            decimal residualAmount = decimal.MaxValue
             )
         {
 
-            KeypadPresenter = keypadPresenter;
-            KeypadDisplayPresenter = keypadDisplayPresenter;
-            KeypadCtaPresenter = keypadCtaPresenter;
-            MaxAmount = maxAmount;
-            HandleCtaPressed = handleCtaPressed;
-            CanExecuteCta = canExecuteCta;
-            DidTapOnKey = notifierDidTapOnKey;
-            Type = type;
+            KeypadPresenter = keypad;
+            KeypadDisplayPresenter = display;
+            KeypadCtaPresenter = cta;
+            MaxAmount = residualAmount;
+            HandleCtaPressed = ctaFunction;
+            CanExecuteCta = ctaFunctionCondition;
+            DidTapOnKey = errorPresentationHandler;
+            Type = keypadType;
             // Keys are matched against this exact string, so the presenter must send "," for the
             // separator key.
             DecimalSeparator = ",";

@@ -1,4 +1,3 @@
-using Veltalix.Core.Localization;
 using Veltalix.Forms.Core;
 using Veltalix.Forms.Model.Core;
 using Xamarin.Essentials;

@@ -9,7 +9,6 @@ using Xamarin.Forms.GoogleMaps;
 
 using Veltalix.Provider.Core;
 using Veltalix.Model.Core;
-using Veltalix.Service.Core;
 using Veltalix.Forms.Provider.Core;
 using Veltalix.Forms.Service.Core;
 using Veltalix.Forms.ViewModel;

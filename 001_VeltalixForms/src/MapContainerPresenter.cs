@@ -1,4 +1,3 @@
-using Veltalix.Core.Localization;
 using VueSharp;
 using Veltalix.Forms.Model.Core;
 using Veltalix.Forms.ViewModel;
@@ -11,6 +10,7 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
+using Map = Xamarin.Forms.GoogleMaps.Map;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
 namespace Veltalix.Forms
@@ -43,15 +43,15 @@ namespace Veltalix.Forms
         public string AutocompleteText { get; }
         public bool? MustShowAutocomplete { get; }
 
-        public AutocompleteUpdate(AutocompleteUpdateType updateType,
-                                  bool? mustShowAutocomplete,
-                                  AutocompleteSearchType? searchType,
-                                  string autocompleteText,
-                                  AutocompleteResult? autocompleteResult)
+        public AutocompleteUpdate(AutocompleteUpdateType type,
+                                  bool? isVisible = null,
+                                  AutocompleteSearchType? autocompleteSearchType = null,
+                                  string autocompleteText = null,
+                                  AutocompleteResult? autocompleteResult = null)
         {
-            MustShowAutocomplete = mustShowAutocomplete;
-            UpdateType = updateType;
-            SearchType = searchType;
+            MustShowAutocomplete = isVisible;
+            UpdateType = type;
+            SearchType = autocompleteSearchType;
             AutocompleteText = autocompleteText;
             AutocompleteResult = autocompleteResult;
         }
@@ -354,19 +354,19 @@ namespace Veltalix.Forms
         /// <param name="actOnAutocompleteRetailerTapped">Code which will be executed when the user selects a retailer in the autocomplete.</param>
         public void Configure(Bounds initialBounds,
                               Action actOnCameraIdled,
-                              Action<Position> actOnMapTapped,
-                              Action<GeolocalizableEntity> actOnPinTapped,
-                              Action<GeolocalizableEntity> actOnRetailerInListTapped,
-                              Action actOnLocateTapped,
-                              Func<Task> actOnSearchinThisArea,
-                              Func<Task> actOnFilterTapped,
-                              Action actOnBackTapped,
-                              Action actOnDeleteTapped,
-                              Action<string> actOnTextChanged,
-                              Action<string> actOnSearchTypeTapped,
-                              Action actOnAutocompleteTapped,
-                              Action<string> actOnAutocompletePlaceTapped,
-                              Action<GeolocalizableEntity> actOnAutocompleteRetailerTapped)
+                              Action<Position> onMapTapped,
+                              Action<GeolocalizableEntity> onPinTapped,
+                              Action<GeolocalizableEntity> onRetailerInListTapped,
+                              Action onLocateTapped,
+                              Func<Task> onSearchInThisAreaTapped,
+                              Func<Task> onFiltersTapped,
+                              Action onBackTapped,
+                              Action onDeleteTapped,
+                              Action<string> onTextChanged,
+                              Action<string> onSearchTypeTapped,
+                              Action onAutocompleteTapped,
+                              Action<string> onPlaceTapped,
+                              Action<GeolocalizableEntity> onAutocompleteRetailerTapped)
         {
             // EnsureMap must run before the handlers are attached, because it creates OwnMap on
             // the first call.
@@ -375,19 +375,19 @@ namespace Veltalix.Forms
             EnsureMap(initialBounds);
 
             ActOnCameraIdled = actOnCameraIdled;
-            ActOnMapTapped = actOnMapTapped;
-            ActOnPinTapped = actOnPinTapped;
-            ActOnSearchinThisArea = actOnSearchinThisArea;
-            ActOnRetailerInListTapped = actOnRetailerInListTapped;
-            ActOnLocateTapped = actOnLocateTapped;
-            ActOnFilterTapped = actOnFilterTapped;
-            ActOnBackTapped = actOnBackTapped;
-            ActOnDeleteTapped = actOnDeleteTapped;
-            ActOnTextChanged = actOnTextChanged;
-            ActOnSearchTypeTapped = actOnSearchTypeTapped;
-            ActOnAutocompleteTapped = actOnAutocompleteTapped;
-            ActOnAutocompletePlaceTapped = actOnAutocompletePlaceTapped;
-            ActOnAutocompleteRetailerTapped = actOnAutocompleteRetailerTapped;
+            ActOnMapTapped = onMapTapped;
+            ActOnPinTapped = onPinTapped;
+            ActOnSearchinThisArea = onSearchInThisAreaTapped;
+            ActOnRetailerInListTapped = onRetailerInListTapped;
+            ActOnLocateTapped = onLocateTapped;
+            ActOnFilterTapped = onFiltersTapped;
+            ActOnBackTapped = onBackTapped;
+            ActOnDeleteTapped = onDeleteTapped;
+            ActOnTextChanged = onTextChanged;
+            ActOnSearchTypeTapped = onSearchTypeTapped;
+            ActOnAutocompleteTapped = onAutocompleteTapped;
+            ActOnAutocompletePlaceTapped = onPlaceTapped;
+            ActOnAutocompleteRetailerTapped = onAutocompleteRetailerTapped;
 
             // Calling Configure twice attaches each handler again, so every map event would then
             // fire its action twice.
@@ -402,15 +402,15 @@ namespace Veltalix.Forms
         /// </summary>
         /// <param name="initialBounds">The bounds to which the map will be fitted to when first presented.</param>
         /// <param name="activityState">The fetching state to initialize with.</param>
-        /// <param name="mustShowSearchInThisArea">Indicates whether or not the search button should be shown or not.</param>
-        public void Initialize(Bounds initialBounds, ActivityState activityState, bool mustShowSearchInThisArea, AutocompleteUpdate autocompleteUpdate)
+        /// <param name="isSearchInThisAreaVisible">Indicates whether or not the search button should be shown or not.</param>
+        public void Initialize(Bounds initialBounds, ActivityState activityState, bool isSearchInThisAreaVisible, AutocompleteUpdate autocompleteUpdate)
         {
             // On an existing map this only moves the camera to the new bounds; the updates that
             // follow assume the map exists.
             EnsureMap(initialBounds);
 
             Update(activityState, null);
-            Update(mustShowSearchInThisArea);
+            Update(isSearchInThisAreaVisible);
             Update(autocompleteUpdate);
         }
 

@@ -1,4 +1,3 @@
-using Veltalix.Model.Navigation;
 using Veltalix.Forms.Model.Core;
 using Xamarin.Forms;
 using VueSharp;

@@ -13,7 +13,6 @@ using System.Runtime.CompilerServices;
 
 namespace Veltalix.Forms
 {
-    [XamlFilePath("Controls/MrHorizontalFiltersSelector.xaml")]
     public partial class MrHorizontalFiltersSelector : ContentView
     {
         #region details selection

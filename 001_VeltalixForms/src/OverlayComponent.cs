@@ -1,4 +1,3 @@
-using Veltalix.Model.Navigation;
 using VueSharp;
 using Xamarin.Forms;
 

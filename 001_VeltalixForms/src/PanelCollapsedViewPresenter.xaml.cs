@@ -1,4 +1,3 @@
-using Veltalix.Core.Localization;
 using Veltalix.Forms.Core;
 using System;
 using Xamarin.Forms;

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Veltalix.Forms.Core;
 using Veltalix.Forms.Model;
 using Veltalix.Model.Core;
-using Veltalix.Model.Navigation;
 using NGettext;
 using VueSharp;
 using Xamarin.Essentials;
@@ -215,6 +214,16 @@ namespace Veltalix.Forms
             PanelContainer = container;
             PanelContainer?.Configure(HandlePanned, IsDraggableHitRegion);
             PanelContainer?.Initialize(PanelConfiguration.Draggable);
+        }
+
+        public void Mount(AbsoluteLayout layout, TabBarPresenter tabBar, View safeAreaPatch, bool mustResumePanelStep = false)
+        {
+            PanelMounting.Mount(this, layout, tabBar, safeAreaPatch);
+
+            if (mustResumePanelStep)
+            {
+                _ = ResumePanelStep();
+            }
         }
 
         /// <summary>

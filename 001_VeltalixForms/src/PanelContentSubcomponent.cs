@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Veltalix.Forms.Core;
 using Veltalix.Forms.Model;
 using Veltalix.Model.Core;
-using Veltalix.Model.Navigation;
 using NGettext;
 using VueSharp;
 using Xamarin.Essentials;
@@ -223,6 +222,16 @@ namespace Veltalix.Forms
         /// <summary>
         /// Unlike the component version, this method dispatches to the main thread itself.
         /// </summary>
+        public void Mount(AbsoluteLayout layout, TabBarPresenter tabBar, View safeAreaPatch, bool mustResumePanelStep = false)
+        {
+            PanelMounting.Mount(this, layout, tabBar, safeAreaPatch);
+
+            if (mustResumePanelStep)
+            {
+                _ = ResumePanelStep();
+            }
+        }
+
         protected virtual async Task MovePanelInternal(int y, uint animationDuration)
         {
             await MainThread.InvokeOnMainThreadAsync(async () =>

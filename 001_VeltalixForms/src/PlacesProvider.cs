@@ -11,7 +11,7 @@ namespace Veltalix.Forms
         /// <summary>
         /// Latitude and longitude are nullable, so a search can run without a position.
         /// </summary>
-        Task<IEnumerable<Place>> GetPlaces(string query, double? latitude, double? longitude, TimeSpan timeout);
+        Task<IEnumerable<Place>> GetPlaces(string searchQuery, double? centerLatitude, double? centerLongitude, TimeSpan requestTimeout);
 
         /// <summary>
         /// The result is nullable, so a lookup may return no place.

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Veltalix.Forms.Core;
-using Veltalix.Model.Navigation;
 using VueSharp;
 using Xamarin.Forms;
 namespace Veltalix.Forms

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Veltalix.Forms.Core;
 using Veltalix.Forms.Model.Core;
-using Veltalix.Model.Navigation;
 using VueSharp;
 using Xamarin.Forms;
 

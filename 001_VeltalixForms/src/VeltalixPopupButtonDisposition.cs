@@ -6,6 +6,8 @@ namespace Veltalix.Forms
     public enum VeltalixPopupButtonDisposition
     {
         Normal,
-        Reverse
+        Reverse,
+        LeftPrimaryRightSecondary = Normal,
+        LeftSecondaryRigthPrimary = Reverse
     }
 }

@@ -54,23 +54,23 @@ namespace Veltalix.Forms
         /// <summary>
         /// Every style is optional and defaults to null. Both dispositions default to Normal.
         /// </summary>
-        public VeltalixPopupConfiguration(bool hasIcon, string iconSource, string title, bool hasRelevantsInfo, string relevantIcon, string relevantText, string htmlText, bool hasPrimaryButton, string primaryButtonText, bool hasSecondaryButton, string secondaryButtonText, bool hasLinkButton, string linkButtonText,
-                                         StackOrientation buttonsOrientation, bool isBackdropStatic, VeltalixPopupButtonDisposition buttonDisposition = VeltalixPopupButtonDisposition.Normal, VeltalixPopupButtonDisposition ctaDisposition = VeltalixPopupButtonDisposition.Normal,
+        public VeltalixPopupConfiguration(bool hasIcon, string iconKey, string title, bool hasRelevantsInfo = false, string relevantIcon = null, string relevantText = null, string message = null, bool hasCancel = false, string cancelTitle = null, bool hasDismiss = false, string dismissTitle = null, bool hasLinkButton = false, string linkButtonText = null,
+                                         StackOrientation buttonsOrientation = StackOrientation.Horizontal, bool isBackdropStatic = false, VeltalixPopupButtonDisposition buttonDisposition = VeltalixPopupButtonDisposition.Normal, VeltalixPopupButtonDisposition ctaDisposition = VeltalixPopupButtonDisposition.Normal,
                                          Style buttonsGridStyle = null, Style backdropStyle = null, Style popupStyle = null, Style iconStyle = null, Style titleStyle = null, Style htmlTextLabelStyle = null, Style relevantsContainerStyle = null, Style relevantIconStyle = null, Style relevantTextStyle = null, 
                                          Style primaryButtonStyle = null, Style secondaryButtonStyle = null, Style linkButtonStyle = null)
         {
             IsBackdropStatic = isBackdropStatic;
             Title = title;
             HasIcon = hasIcon;
-            IconSource = iconSource;
+            IconSource = iconKey;
             HasRelevantsInfo = hasRelevantsInfo;
             RelevantIcon = relevantIcon;
             RelevantText = relevantText;
-            HtmlText = htmlText;
-            HasPrimaryButton = hasPrimaryButton;
-            PrimaryButtonText = primaryButtonText;
-            HasSecondaryButton = hasSecondaryButton;
-            SecondaryButtonText = secondaryButtonText;
+            HtmlText = message;
+            HasPrimaryButton = hasCancel;
+            PrimaryButtonText = cancelTitle;
+            HasSecondaryButton = hasDismiss;
+            SecondaryButtonText = dismissTitle;
             HasLinkButton = hasLinkButton;
             LinkButtonText = linkButtonText;
             ButtonsOrientation = buttonsOrientation;

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using ButtonDisposition = Veltalix.Forms.VeltalixPopupButtonDisposition;
 
 namespace Veltalix.Forms
 {

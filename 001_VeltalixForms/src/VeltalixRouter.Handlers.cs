@@ -2,17 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Veltalix.Core;
-using Veltalix.Core.Sanitized;
 using Veltalix.Extension;
 using Veltalix.Forms.Core;
-using Veltalix.Forms.Exception;
 using Veltalix.Forms.Extensions;
 using Veltalix.Forms.Model;
 using Veltalix.Forms.Model.Core;
 using Veltalix.Model.Core;
 using Flurl;
-using Plugin.StoreReview;
 using VueSharp;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -500,7 +496,7 @@ namespace Veltalix.Forms
 
                 containerLayout = this.RootComponent.RootLayout;
 
-                sourceContent = this.RootComponent;
+                sourceContent = this.RootComponent as INavigationStackComponent;
 
 
             }

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Veltalix.Core;
-using Veltalix.Core.Encoding;
-using Veltalix.Core.Logging;
 using Veltalix.Extension;
 using Veltalix.Forms.Core;
-using Veltalix.Forms.Exception;
 using Veltalix.Forms.Extensions;
 using Veltalix.Forms.Model;
 using Veltalix.Forms.Model.Core;
@@ -16,7 +12,6 @@ using Veltalix.Forms.Service.Core;
 using Veltalix.Model;
 using Veltalix.Model.Core;
 using Veltalix.Provider.Core;
-using Veltalix.Service;
 using NGettext;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -126,7 +121,7 @@ namespace Veltalix.Forms
             // reflection and closed over TState and TResult. If it is renamed, First() throws; if
             // a second non-public instance overload with that name is added, the one picked is
             // whichever the reflection order puts first.
-            var result = await (Task<TResult>)this.GetType().GetMethods(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Where(m => m.Name == "PresentComponentInternal").First().MakeGenericMethod(typeof(TState),typeof(TResult)).Invoke(this, new[] { component });
+            var result = await (Task<TResult>)this.GetType().GetMethods(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Where(m => m.Name == "PresentComponentInternal").First().MakeGenericMethod(typeof(TState),typeof(TResult)).Invoke(this, new object[] { component });
 
             // This runs only after the component's Present task has finished, which means the
             // result-handling teardown always comes after the caller's result is available.
@@ -181,7 +176,7 @@ namespace Veltalix.Forms
 
             // This uses the same by-name reflective lookup as PresentComponent, so the same rename
             // and overload rules apply.
-            var result = await(Task<TResult>)this.GetType().GetMethods(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Where(m => m.Name == "PresentComponentInternal").First().MakeGenericMethod(typeof(TState), typeof(TResult)).Invoke(this, new[] { component });
+            var result = await(Task<TResult>)this.GetType().GetMethods(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Where(m => m.Name == "PresentComponentInternal").First().MakeGenericMethod(typeof(TState), typeof(TResult)).Invoke(this, new object[] { component });
 
             this.HandleComponentResult(component);
 

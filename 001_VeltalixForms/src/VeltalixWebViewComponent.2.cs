@@ -9,7 +9,7 @@ namespace Veltalix.Forms
         /// <summary>
         /// Returns a bool alongside the result as one awaited tuple.
         /// </summary>
-        Task<(bool, TResult)> HandleResult(VeltalixWebViewResponse response);
+        Task<(bool ok, TResult result)> HandleResult(VeltalixWebViewResponse response);
 
         void SetResult(TResult result);
         

@@ -1,7 +1,6 @@
 namespace Veltalix.Forms {
     using System;
     using System.Threading.Tasks;
-    using Veltalix.Core.Extensions;
     using Veltalix.Forms.Extensions;
     using Veltalix.Forms.Model;
     using Veltalix.Forms.Provider;
@@ -77,7 +76,7 @@ namespace Veltalix.Forms {
         /// Completes with null, so callers awaiting the result must accept a null result.
         /// </summary>
         public override void Unpresent() {
-            this.SetResult(null);
+            this.SetResult(default);
         }
 
         protected abstract Task<string> RefreshToken();
@@ -216,7 +215,7 @@ namespace Veltalix.Forms {
             // handled.
             this.CurrentNavigatingStatus = response.Status;
 
-            TResult result = null;
+            TResult result = default;
             bool canSetResult = false;
 
             switch (response.Status) {

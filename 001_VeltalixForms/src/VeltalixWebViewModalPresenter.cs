@@ -1,4 +1,3 @@
-using Veltalix.Core;
 using System;
 using System.Threading.Tasks;
 using VueSharp;

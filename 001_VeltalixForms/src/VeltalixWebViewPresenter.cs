@@ -14,7 +14,7 @@ namespace Veltalix.Forms
         /// actOnNavigating is awaited and returns a bool per destination string. actOnNavigated
         /// receives the navigation result and a string.
         /// </summary>
-        void Configure(Func<string, System.Threading.Tasks.Task<bool>> actOnNavigating, Action<WebNavigationResult, string> actOnNavigated);
+        void Configure(Func<string, System.Threading.Tasks.Task<bool>> handleNavigating, Action<WebNavigationResult, string> handleNavigated);
 
         void Reload();
     }

@@ -6,6 +6,9 @@ namespace Veltalix.Forms
     public enum VeltalixWebViewSourceType
     {
         Url,
-        Html
+        Html,
+        Generic = Url,
+        FixedUrl = Url,
+        RawContent = Html
     }
 }

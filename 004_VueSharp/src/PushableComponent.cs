@@ -16,9 +16,9 @@ namespace VueSharp
 
     public enum PushMode
     {
-        Tab,
+        Tabbed,
 
-        Root
+        FullScreen
     }
 
 }

@@ -3,8 +3,6 @@ using System;
 using Xamarin.Forms;
 using System.Collections;
 using System.Timers;
-using Veltalix.Forms.Toolkit;
-using Veltalix.Forms.Constants;
 using Xamarin.Essentials;
 using System.Collections.Generic;
 using Veltalix.Forms.Model;

@@ -1,5 +1,4 @@
 using System;
-using Veltalix.Forms.Map;
 using Veltalix.Forms.Model.Core;
 
 namespace Veltalix.Forms.Extensions

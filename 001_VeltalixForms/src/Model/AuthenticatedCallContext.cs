@@ -18,12 +18,12 @@ namespace Veltalix.Forms.Model
         /// </summary>
         public string AccessToken => this.AccessTokenGetter();
 
-        public AuthenticatedCallContext(string apiRoot, string clientId, string clientSecret, Func<string> accessTokenGetter)
+        public AuthenticatedCallContext(string apiRoot, string clientId, string clientSecret, Func<string> getAccessToken)
         {
             this.ApiRoot = apiRoot;
             this.ClientId = clientId;
             this.ClientSecret = clientSecret;
-            this.AccessTokenGetter = accessTokenGetter;
+            this.AccessTokenGetter = getAccessToken;
         }
     }
 }

@@ -4,7 +4,7 @@ using PropertyChanged;
 namespace Veltalix.Forms.ViewModel
 {
     [AddINotifyPropertyChangedInterface]
-    public class TabBarItem
+    public record TabBarItem
     {
         public string Id { get; set; }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Veltalix.Forms.Constant;
 using Veltalix.Forms.Dto;
 using Veltalix.Forms.Model;
 

@@ -26,7 +26,7 @@ namespace TalvoTia.Extension
         /// Syncs the stored location preference with the OS permission, then always syncs tracking
         /// preferences.
         /// </summary>
-        public static async Task BindPermissions(TalvoTiaStore store)
+        public static async Task BindPermissions(this TalvoTiaStore store)
         {
             //First, initialize empty if needed.
             TalvoTiaCustomerPreferences? preferences = store.State.ProfileState.CustomerPreferences;
@@ -35,7 +35,7 @@ namespace TalvoTia.Extension
                 // default() gives a struct with all fields unset, including DidDenyLocation as
                 // null. It is committed so the store state is not null before the checks below.
                 preferences = default(TalvoTiaCustomerPreferences);
-                store.Commit(nameof(TalvoTiaStore.SetCurrentCustomerPreferences), preferences);
+                store.Commit(nameof(SetCurrentCustomerPreferences), preferences);
             }
 
             bool didBind = false;
@@ -81,10 +81,10 @@ namespace TalvoTia.Extension
 
             // Stores the preferences only when the location status produced a change to record.
             if (didBind)
-                await store.Dispatch(nameof(TalvoTiaStore.StoreCustomerPreferences), preferences);
+                await store.Dispatch(nameof(StoreCustomerPreferences), preferences);
             
 
-            await store.Dispatch(nameof(TalvoTiaStore.SyncTrackingPreferences));
+            await store.Dispatch(nameof(SyncTrackingPreferences));
         }
     }
 }

@@ -36,7 +36,7 @@ namespace TalvoTia.Extension
         /// Shows the warning for a compromised device. Tapping outside cannot close it, and the
         /// returned criteria carry the user's "don't show again" choice.
         /// </summary>
-        public static async System.Threading.Tasks.Task<PopupShowAgainCriteria> OpenTamperPopup(Router router, ICatalog catalog)
+        public static async System.Threading.Tasks.Task<PopupShowAgainCriteria> OpenTamperPopup(this Router router, ICatalog catalog)
         {
             var c = new PopupConfiguration()
             {
@@ -57,7 +57,7 @@ namespace TalvoTia.Extension
                         // The button has no command, so tapping it only dismisses the popup.
                         Title = catalog.GetString("Ok ho capito").ToUpper(),
                         Command = null,
-                        Type = PopupButtonType.Primary,
+                        Type = PopupButtonType.Button,
                         Style = "PrimaryCtaRounded"
                     }
                 },

@@ -56,8 +56,8 @@ namespace TalvoTia.Model
             DateTime expirationDate,
             decimal initialAmount,
             decimal residualAmount,
-            bool hasCampaign,
-            string campaignName)
+            bool hasCampaign = false,
+            string campaignName = null)
         {
             Id = id;
             Name = name;

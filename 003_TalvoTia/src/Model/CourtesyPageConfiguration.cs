@@ -7,7 +7,7 @@ namespace TalvoTia.Model
     {
         public bool CanGoBackToSignin { get; }
         public bool IsNoAccountContext { get; }
-        public CourtesyPageConfiguration(bool canGoBackToSignin, bool isNoAccountContext)
+        public CourtesyPageConfiguration(bool canGoBackToSignin, bool isNoAccountContext = false)
         {
             CanGoBackToSignin = canGoBackToSignin;
             IsNoAccountContext = isNoAccountContext;

@@ -5,6 +5,7 @@ using Veltalix.Forms.Model;
 using Veltalix.Forms.Provider.Core;
 using Veltalix.Forms.Service;
 using Veltalix.Forms.Service.Core;
+using Flurl;
 using Flurl.Http;
 using TalvoTia.Dto;
 using TalvoTia.Provider.Core;

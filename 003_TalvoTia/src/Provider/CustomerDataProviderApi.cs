@@ -8,6 +8,7 @@ using Veltalix.Forms.Service.Core;
 using Veltalix.Forms.Xform;
 using Veltalix.Model;
 using Veltalix.Provider.Core;
+using Flurl;
 using Flurl.Http;
 using JetBrains.Annotations;
 using Newtonsoft.Json;

@@ -4,6 +4,7 @@ using Veltalix.Forms.Model;
 using Veltalix.Forms.Service;
 using Veltalix.Forms.Service.Core;
 using Veltalix.Provider.Core;
+using Flurl;
 using Flurl.Http;
 using TalvoTia.Dto;
 using TalvoTia.Provider.Core;

@@ -5,7 +5,7 @@ using TalvoTia.Provider.Core;
 namespace TalvoTia.Provider
 {
     /// <summary>
-    /// Test double whose changes always succeed. It defines no RequestPin.
+    /// Test double whose changes and PIN requests always succeed.
     /// </summary>
     public class IdentityProviderFake : IdentityProvider
     {
@@ -15,6 +15,11 @@ namespace TalvoTia.Provider
         }
 
         public Task<CallResult<bool>> ChangeUsername(string customerId, string newUsername)
+        {
+            return Task.FromResult(new CallResult<bool>(CallStatus.Succeeded, true));
+        }
+
+        public Task<CallResult<bool>> RequestPin(string customerId, string customerFirstName)
         {
             return Task.FromResult(new CallResult<bool>(CallStatus.Succeeded, true));
         }

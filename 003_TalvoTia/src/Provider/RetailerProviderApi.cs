@@ -10,6 +10,7 @@ using Veltalix.Forms.Service;
 using Veltalix.Forms.Service.Core;
 using Veltalix.Forms.Xform;
 using Veltalix.Provider.Core;
+using Flurl;
 using Flurl.Http;
 using JetBrains.Annotations;
 using TalvoTia.Dto;

@@ -1,4 +1,3 @@
-using Veltalix.Helper;
 using Veltalix.Model;
 using Veltalix.Provider.Core;
 using NGettext;

@@ -41,16 +41,16 @@ namespace TalvoTia.Provider
                 var locale = await LocaleProvider.GetLocaleName();
 
                 VeltalixConnectConfiguration = new VeltalixConnectConfiguration(
-                    rootUrl: "https://sso.sandbox.example/connect",
-                    responseType: "code",
-                    clientId: "YOUR_CLIENT_ID",
-                    scope: "openid erit-user-profile-api erit-product-management-api erit-store-locator-api offline_access",
-                    redirectUrl: "http://nowhere.example/oauth/callback",
-                    postLogoutRedirectUri: "https://sso.sandbox.example/logout",
-                    state: state,
-                    nonce: nonce,
-                    countryGroupCode: "tenant:it-ben it-ben-comp",
-                    uiLocales: locale
+                    RootUrl: "https://sso.sandbox.example/connect",
+                    ResponseType: "code",
+                    ClientId: "YOUR_CLIENT_ID",
+                    Scope: "openid erit-user-profile-api erit-product-management-api erit-store-locator-api offline_access",
+                    RedirectUri: "http://nowhere.example/oauth/callback",
+                    PostLogoutRedirectUri: "https://sso.sandbox.example/logout",
+                    State: state,
+                    Nonce: nonce,
+                    BrandFilter: "tenant:it-ben it-ben-comp",
+                    BrandingLanguage: locale
                 );
             }
 

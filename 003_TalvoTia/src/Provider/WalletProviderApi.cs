@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Flurl;
+using Flurl.Http;
 using Veltalix.Forms.Extensions;
 using Veltalix.Forms.Model;
 using Veltalix.Forms.Provider.Core;

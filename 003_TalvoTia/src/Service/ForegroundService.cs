@@ -48,7 +48,7 @@ namespace TalvoTia.Service
                     // UI exist before data is updated.
                     if (TalvoTiaRouter.IsRootComponentMounted() == true)
                     {
-                        await Store.Dispatch(nameof(TalvoTiaStore.UpdateLocalCustomer));
+                        await Store.Dispatch(nameof(UpdateLocalCustomer));
                         await Extension.TalvoTiaPermissionsExtensions.BindPermissions(Store);
                         // The cache is invalidated first so the next location read is fresh; the
                         // read never prompts for permission.
@@ -64,14 +64,14 @@ namespace TalvoTia.Service
 
                 // The flag is cleared on every resume that reaches this point, whether or not the
                 // user is logged in.
-                Store.Commit(nameof(TalvoTiaStore.SetComesFromSystemSettings), false);
+                Store.Commit(nameof(SetComesFromSystemSettings), false);
             }
             catch (TokenExpiredException)
             {
                 // An expired token signs the user out and restarts sign-in without showing the
                 // bootstrapper.
-                await this.Store.Dispatch(nameof(TalvoTiaStore.Signout), false);
-                this.SigninFlow.HandleSigninFlow(willShowBootstrapper: false);
+                await this.Store.Dispatch(nameof(Signout), false);
+                this.SigninFlow.HandleSigninFlow(false);
             }
             catch (Exception ee)
             {

@@ -13,7 +13,6 @@ using Veltalix.Forms.Service;
 using Veltalix.Forms.Service.Core;
 using Veltalix.Model;
 using Veltalix.Model.Core;
-using Veltalix.Service.Core;
 using Newtonsoft.Json;
 using TalvoTia.Model;
 using TalvoTia.Provider;
@@ -292,7 +291,7 @@ namespace TalvoTia.Service
                         new Veltalix.Forms.PopupButtonConfiguration
                         {
                             Title = catalog.GetString("Ok").ToUpper(),
-                            Type = Veltalix.Forms.PopupButtonType.Primary,
+                            Type = Veltalix.Forms.PopupButtonType.Button,
                             Style = "PrimaryCtaRounded"
                         }
                     }
@@ -339,14 +338,14 @@ namespace TalvoTia.Service
                     {
                         Title = catalog.GetString("Reimposta Pin").ToUpper(),
                         Command = new Xamarin.Forms.Command(() => HandleResetPin()),
-                        Type = Veltalix.Forms.PopupButtonType.Primary,
+                        Type = Veltalix.Forms.PopupButtonType.Button,
                         Style = "PrimaryCtaRounded"
                     },
                     new Veltalix.Forms.PopupButtonConfiguration
                     {
                         Title = catalog.GetString("Annulla"),
                         Command = new Xamarin.Forms.Command(() => HandleCancelResetPin()),
-                        Type = Veltalix.Forms.PopupButtonType.Secondary,
+                        Type = Veltalix.Forms.PopupButtonType.Button,
                         Style = "TalvoTiaLinkButtonStyle"
                     }
                 }

@@ -99,7 +99,7 @@ namespace TalvoTia.Service
         /// forceFullSignin is never reset, so when it is true every pass skips the stored customer
         /// and asks for a full login.
         /// </summary>
-        public async void HandleSigninFlow(bool forceFullSignin)
+        public async void HandleSigninFlow(bool forceFullSignin = false)
         {
             //ReloadPasswords Hydrate
             PaymentHistoric.Hydrate();
@@ -305,10 +305,10 @@ namespace TalvoTia.Service
                             result = await TryPinSignin(customer, customerCredentials);
 
                             //Manage
-                            if (result == AutoSigninResult.Okay)
+                            if (result == AutoSigninResult.Authenticated)
                             {
                                 Store.Commit("SetLoginStatus", "logged in");
-                                // A PIN result that is neither Okay nor ShouldChangeUser leaves
+                                // A PIN result that is neither Authenticated nor ShouldChangeUser leaves
                                 // canProceed false, so the loop binds again and restarts with the
                                 // biometrics attempt.
                                 canProceed = true;
@@ -519,21 +519,21 @@ namespace TalvoTia.Service
             if (customer.ShouldPerformOnboarding)
             {
                 var result = await this.EnterOnboarding();
-                // Example: Close gives true. Error, UnhandledAction and MissingParameters throw
+                // Example: Confirm gives true. Error, Cancel and TokenExpired throw
                 // below. Any other status gives false, and CheckOnboarding presents onboarding
                 // again.
-                didCheck = result.Status == VeltalixWebViewResponseStatus.Close;
+                didCheck = result.Status == VeltalixWebViewResponseStatus.Confirm;
 
                 switch (result.Status)
                 {
-                    case VeltalixWebViewResponseStatus.Close:
+                    case VeltalixWebViewResponseStatus.Confirm:
                         // nothing, everything's done, onboarding closed...
                         break;
                     case VeltalixWebViewResponseStatus.Error:
                         throw new WebViewException();
-                    case VeltalixWebViewResponseStatus.UnhandledAction:
+                    case VeltalixWebViewResponseStatus.Cancel:
                         throw new OnboardingException();
-                    case VeltalixWebViewResponseStatus.MissingParameters:
+                    case VeltalixWebViewResponseStatus.TokenExpired:
                         throw new UnknownCustomerCredentialsException();
                 }
             }
@@ -777,10 +777,10 @@ namespace TalvoTia.Service
             Surveyor.SetCustomParameter("userLoggedin", true);
 
             var tabItems = new System.Collections.Generic.List<TabBarItemQualification>();
-            tabItems.Add(new TabBarItemQualification("Home", true));
-            tabItems.Add(new TabBarItemQualification("Store"));
-            tabItems.Add(new TabBarItemQualification("Profile"));
-            tabItems.Add(new TabBarItemQualification("Transactions"));
+            tabItems.Add(new TabBarItemQualification("Home", true, false, false));
+            tabItems.Add(new TabBarItemQualification("Store", false, false, false));
+            tabItems.Add(new TabBarItemQualification("Profile", false, false, false));
+            tabItems.Add(new TabBarItemQualification("Transactions", false, false, false));
 
             var tabBarQualification = new TabBarQualification(tabItems);
 
@@ -813,12 +813,12 @@ namespace TalvoTia.Service
             {
                 var catalog = await CatalogProvider.GetLocalCatalog();
                 // The popup is awaited inside the argument, so the user answers before anything is
-                // stored. Now stores true, Later stores false, and any other answer stores null.
+                // stored. DontShowAgain stores true, ShowAgain stores false, and any other answer stores null.
                 // Missing app preferences start from their default.
                 await Store.Dispatch("StoreAppPreferences", Store.TcContextModule.State.Preferences.GetValueOrDefault().WithDidShowTamperingPopup(await Router.OpenTamperPopup(catalog) switch
                 {
-                    PopupShowAgainCriteria.Now => (bool?)true,
-                    PopupShowAgainCriteria.Later => false,
+                    PopupShowAgainCriteria.DontShowAgain => (bool?)true,
+                    PopupShowAgainCriteria.ShowAgain => false,
                     _ => null,
                 }));
             }

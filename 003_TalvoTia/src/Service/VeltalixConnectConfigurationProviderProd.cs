@@ -34,7 +34,7 @@ namespace TalvoTia.Service
                 var lang = await this.LocaleProvider.GetLocaleName();
 
                 VeltalixConnectConfiguration = new VeltalixConnectConfiguration(
-                    RootUrl: "https://sso.example/connect",
+                    RootUrl: (Environment.GetEnvironmentVariable("TALVOTIA_SERVER") ?? "https://sso.example") + "/connect",
                     ResponseType: "code",
                     ClientId: "<client-id>",
                     Scope: "openid erit-user-profile-api erit-product-management-api erit-store-locator-api offline_access",

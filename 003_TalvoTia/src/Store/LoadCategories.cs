@@ -1,23 +1,14 @@
 using System.Threading.Tasks;
 using Bogus.DataSets;
-using Veltalix.Core.Utils;
 using Veltalix.Forms;
 using Veltalix.Forms.Extensions;
 using Veltalix.Forms.Model;
 using Veltalix.Forms.Service.Core;
-using Veltalix.Forms.Service.Store;
-using Veltalix.Forms.Service.Store.Custom;
-using Veltalix.Forms.Store;
-using Veltalix.Forms.Store.Custom;
 using MR.Gestures;
 using TalvoTia.Provider.Core;
-using TalvoTia.Controller.Core;
-using TalvoTia.Controller;
 using VuexSharp;
 using Xamarin.Forms;
 using TalvoTia.Model;
-using TalvoTia.Base;
-using TalvoTia.Controller.Dialog;
 using TalvoTia.Store;
 using System.Diagnostics.CodeAnalysis;
 
@@ -50,7 +41,7 @@ namespace TalvoTia.Store
             {
                 var productId = account.Value.ProductId;
 
-                var response = await CategoryProvider.GetCategories(productId);
+                var response = await CategoryProvider.GetCategories(productId, null, null, null, null);
 
                 // Token expiry is raised separately so it can be handled apart from other load
                 // failures.

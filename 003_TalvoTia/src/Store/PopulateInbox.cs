@@ -7,7 +7,7 @@ using Veltalix.Extension;
 
 namespace TalvoTia.Store
 {
-	public class PopulateInbox : Action<InboxState, TalvoTiaState>
+	public class PopulateInbox : VuexSharp.Action<InboxState, TalvoTiaState>
 	{
 		InboxProvider InboxProvider { get; }
 

@@ -7,7 +7,7 @@ using Veltalix.Extension;
 
 namespace TalvoTia.Store
 {
-	public class StoreNotificationAsRead : Action<InboxState, TalvoTiaState>
+	public class StoreNotificationAsRead : VuexSharp.Action<InboxState, TalvoTiaState>
 	{
 		InboxProvider InboxProvider { get; }
 

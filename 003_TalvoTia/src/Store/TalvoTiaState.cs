@@ -1,6 +1,3 @@
-using Veltalix.Forms.Service.Store;
-using Veltalix.Forms.Service.Store.Custom;
-using Veltalix.Forms.Store;
 using MR.Gestures;
 using VuexSharp;
 

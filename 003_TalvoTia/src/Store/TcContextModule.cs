@@ -1,4 +1,3 @@
-using TalvoTia.Controller;
 using TalvoTia.Model;
 using VuexSharp;
 

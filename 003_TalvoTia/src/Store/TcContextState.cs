@@ -1,7 +1,5 @@
 using Bogus.DataSets;
 using Veltalix.Forms.Model;
-using Veltalix.Forms.Service.Store;
-using Veltalix.Forms.Service.Store.Custom;
 using System.Collections.Generic;
 using System.Collections.Immutable;
 using TalvoTia.Model;

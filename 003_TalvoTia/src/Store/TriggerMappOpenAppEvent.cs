@@ -8,7 +8,7 @@ using Veltalix.Extension;
 
 namespace TalvoTia.Store
 {
-	public class TriggerMappOpenAppEvent: Action<InboxState, TalvoTiaState>
+	public class TriggerMappOpenAppEvent: VuexSharp.Action<InboxState, TalvoTiaState>
 	{
 		InboxProvider InboxProvider { get; }
 

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
-using TalvoTia.Base;
 using TalvoTia.Model;
 using TalvoTia.Store;
 using TalvoTia.Vue;

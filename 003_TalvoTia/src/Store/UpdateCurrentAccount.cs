@@ -1,27 +1,18 @@
 using System;
 using System.Threading.Tasks;
-using Veltalix.Core.Utils;
 using Veltalix.Forms.Extensions;
 using Veltalix.Forms.Model;
 using Veltalix.Forms.Service.Core;
-using Veltalix.Forms.Service.Store;
-using Veltalix.Forms.Service.Store.Custom;
-using Veltalix.Forms.Store;
-using Veltalix.Forms.Store.Custom;
 using Veltalix.Model.Core;
 using Veltalix.Provider;
 using MR.Gestures;
 using Newtonsoft.Json;
 using TalvoTia.Provider;
 using TalvoTia.Provider.Core;
-using TalvoTia.Controller.Core;
-using TalvoTia.Controller;
 using VuexSharp;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using TalvoTia.Model;
-using TalvoTia.Base;
-using TalvoTia.Controller.Dialog;
 using TalvoTia.Vue;
 using System.Diagnostics.CodeAnalysis;
 

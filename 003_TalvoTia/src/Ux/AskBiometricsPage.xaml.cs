@@ -153,14 +153,14 @@ namespace TalvoTia.Ux
             string biometryName;
             // The name comes from the stored DeviceAuthenticationType, while the switch below uses
             // the argument. The stored value must be set before calling this, or .Value throws.
-            if(DeviceAuthenticationType.Value == BiometricAuthenticationType.FaceAndTouch)
+            if(DeviceAuthenticationType.Value == (BiometricAuthenticationType.Fingerprint | BiometricAuthenticationType.Face))
             {
                 // With OrString "oppure" this gives "Face ID oppure Fingerprint". Before
                 // localization OrString is null, which concatenates as empty and gives "Face ID
                 // Fingerprint".
                 biometryName = "Face ID " + OrString + " Fingerprint";
             }
-            else if(DeviceAuthenticationType.Value == BiometricAuthenticationType.FaceId)
+            else if(DeviceAuthenticationType.Value == BiometricAuthenticationType.Face)
             {
                 biometryName = "Face ID";
             }
@@ -176,7 +176,7 @@ namespace TalvoTia.Ux
 
             switch(deviceAuthenticationType)
             {
-                case BiometricAuthenticationType.FaceAndTouch:
+                case BiometricAuthenticationType.Fingerprint | BiometricAuthenticationType.Face:
                     SensorIcon.IsVisible = true;
                     SensorIcon.Source = ImageSource.FromFile("biometricChoiceBigIconB");
                     SensorDescription.Text = FaceIdAndFingerPrintSensorDescription;
@@ -184,13 +184,13 @@ namespace TalvoTia.Ux
                     // culture.
                     EnableButton.ButtonText = (EnableButtonSuffix + " " + biometryName).ToUpper();
                     break;
-                case BiometricAuthenticationType.FaceId:
+                case BiometricAuthenticationType.Face:
                     SensorIcon.IsVisible = true;
                     SensorIcon.Source = ImageSource.FromFile("biometricFaceIdBigIconB");
                     SensorDescription.Text = FaceIdSensorDescription;
                     EnableButton.ButtonText = (EnableButtonSuffix + " " + biometryName).ToUpper();
                     break;
-                case BiometricAuthenticationType.TouchId:
+                case BiometricAuthenticationType.Fingerprint:
                     SensorIcon.IsVisible = true;
                     SensorIcon.Source = ImageSource.FromFile("biometricFingerprintBigIconB");
                     SensorDescription.Text = TouchIdSensorDescription;

@@ -127,11 +127,11 @@ namespace TalvoTia.Ux
 			// Values not listed here leave the image source and visibility as they were.
 			switch (authenticationType)
 			{
-				case BiometricAuthenticationType.FingerPrint:
+				case BiometricAuthenticationType.Fingerprint:
 					BiometricsSignin.Source = ImageSource.FromFile("icon_login_fingerprint");
 					BiometricsSignin.IsVisible = true;
 					break;
-				case BiometricAuthenticationType.FaceId:
+				case BiometricAuthenticationType.Face:
 					BiometricsSignin.Source = ImageSource.FromFile("icon_login_faceid");
 					BiometricsSignin.IsVisible = true;
 					break;
@@ -139,7 +139,7 @@ namespace TalvoTia.Ux
 				case BiometricAuthenticationType.None:
 					BiometricsSignin.IsVisible = false;
 					break;
-				case BiometricAuthenticationType.FaceIdAndFingerPrint:
+				case BiometricAuthenticationType.Fingerprint | BiometricAuthenticationType.Face:
 					BiometricsSignin.Source = ImageSource.FromFile("icon_login_multiple_biometrics");
 					BiometricsSignin.IsVisible = true;
 					break;

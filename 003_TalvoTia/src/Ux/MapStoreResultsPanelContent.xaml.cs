@@ -6,13 +6,10 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Veltalix.Core.ViewModel;
 using Veltalix.Extension;
 using Veltalix.Forms;
-using Veltalix.Forms.Extension;
 using Veltalix.Forms.Model;
 using Veltalix.Forms.Model.Core;
-using Veltalix.Forms.Ui;
 using Veltalix.Forms.ViewModel;
 using Veltalix.Model.Core;
 using NGettext;
@@ -25,7 +22,6 @@ using Xamarin.Forms.StateSquid;
 using Xamarin.Forms.Xaml;
 using ListView = MR.Gestures.ListView;
 using ScrollToPosition = Xamarin.Forms.ScrollToPosition;
-using Veltalix.Forms.Ui.Behavior;
 
 
 namespace TalvoTia.Ux
@@ -350,7 +346,7 @@ namespace TalvoTia.Ux
         }
 
         /// <summary>
-        /// Completed always shows Success, whatever the list holds. Other activity states change
+        /// Idle always shows Success, whatever the list holds. Other activity states change
         /// nothing.
         /// </summary>
         public void Update(ActivityState activityState)
@@ -359,16 +355,16 @@ namespace TalvoTia.Ux
             {
                 switch (activityState)
                 {
-                    case ActivityState.Completed:
+                    case ActivityState.Idle:
                         OwnContext.IsLoading = false;
                         OwnContext.DisposeCommand?.Execute(null);
                         OwnContext.CurrentState = State.Success;
                         break;
-                    case ActivityState.Loading:
+                    case ActivityState.Searching:
                         OwnContext.IsLoading    = true;
                         OwnContext.CurrentState = State.Loading;
                         break;
-                    case ActivityState.Failed:
+                    case ActivityState.Error:
                         OwnContext.IsLoading    = false;
                         OwnContext.CurrentState = State.Error;
                         break;

@@ -1,29 +1,16 @@
 using System.Collections.Immutable;
 using System.ComponentModel;
-using Veltalix.Core.Platform;
-using Veltalix.Core.Security;
 using Veltalix.Forms;
-using Veltalix.Forms.Behaviors;
-using Veltalix.Forms.Converters;
-using Veltalix.Forms.Localization;
 using Veltalix.Forms.Model.Core;
 using Veltalix.Forms.ViewModel;
 using Veltalix.Model;
 using Veltalix.Model.Core;
-using Tc.Widget.Core.Services;
-using TalvoTia.Api;
-using TalvoTia.Security;
-using TalvoTia.State.Actions;
-using TalvoTia.State.Events;
-using TalvoTia.State.Mutations;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Veltalix.Forms.Localization.Catalog;
 
 namespace TalvoTia.Ux
 {
-    [XamlFilePath ("Ux/Presenters/Pushables/NewPasswordPresenter.xaml")]
     public partial class NewPasswordPresenter : PushablePresenter, LocalizableElement, OverlayHost
     {
         /// <summary>

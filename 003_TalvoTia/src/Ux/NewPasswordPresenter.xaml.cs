@@ -11,7 +11,6 @@ using Veltalix.Forms.Model.Core;
 
 namespace TalvoTia.Ux
 {
-    [XamlFilePath("Ux/Presenters/Pushables/NewPasswordPresenter.xaml")]
     public partial class NewPasswordPresenter : PushablePresenter, LocalizableElement, OverlayHost
     {
         /// <summary>

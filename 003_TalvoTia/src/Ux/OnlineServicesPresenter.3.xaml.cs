@@ -3,14 +3,13 @@ using Veltalix.Forms.Extensions;
 using Veltalix.Forms.Model.Core;
 using Veltalix.Forms.ViewModel;
 using Veltalix.Model.Core;
-using TalvoTia.Extensions;
 using TalvoTia.Ux.Extensions;
 using VueSharp;
 using VuexSharp;
-using VuexSharp.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 using Xamarin.Forms.StateSquid;
+using State = Xamarin.Forms.StateSquid.State;
 using Xamarin.Forms.Xaml;
 
 namespace TalvoTia.Ux
@@ -73,12 +72,6 @@ namespace TalvoTia.Ux
             spacing.SetBinding(VisualElement.HeightRequestProperty, "Height");
             return new ViewCell { View = spacing };
         });
-
-        public OnlineServicesPresenter()
-        {
-            InitializeComponent();
-            this.Initialize();
-        }
 
         public void SetOverlay(View overlay)
         {

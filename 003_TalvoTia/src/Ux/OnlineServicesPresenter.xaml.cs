@@ -7,7 +7,7 @@ using Veltalix.Forms.Model;
 using Veltalix.Forms.Model.Core;
 using Veltalix.Forms.ViewModel;
 using Veltalix.Model.Core;
-using MR.Gestures;
+using DownUpEventArgs = MR.Gestures.DownUpEventArgs;
 using NGettext;
 using TalvoTia.ViewModel;
 using VueSharp;
@@ -293,6 +293,27 @@ namespace TalvoTia.Ux
         {
             OwnContext.InfiniteScrollingState = value;
         }
+
+        /// <summary>
+        /// Keeps a spacing row first in a non-empty list, as high as the header laid over the
+        /// list, so the first service starts below the header. Before layout it does nothing.
+        /// </summary>
+        private void CheckAndMakeSpacingRow()
+        {
+            if (AnimatableContainer.Height <= 0 || OwnContext.OnlineServices.Count == 0)
+            {
+                return;
+            }
+
+            if (OwnContext.OnlineServices[0] is DisplaySpacingRow spacingRow)
+            {
+                spacingRow.Height = AnimatableContainer.Height;
+            }
+            else
+            {
+                OwnContext.OnlineServices.Insert(0, new DisplaySpacingRow { Height = AnimatableContainer.Height });
+            }
+        }
         
         protected override void OnSizeAllocated(double width, double height)
         {
@@ -354,7 +375,7 @@ namespace TalvoTia.Ux
         /// </summary>
         private void HandleContextSegmentChanged(Segment segment)
         {
-            if (segment == Segment.LEFT)
+            if (segment == Segment.Left)
             {
                 ActOnCloseContext?.Invoke();
             }
@@ -397,18 +418,18 @@ namespace TalvoTia.Ux
             if (_latestScrollY != null)
             {
                 direction = latestScrollY > _latestScrollY
-                        ? ScrollDirection.DOWN
+                        ? ScrollDirection.Down
                         : latestScrollY < _latestScrollY
-                                ? ScrollDirection.UP
-                                : ScrollDirection.NONE;
+                                ? ScrollDirection.Up
+                                : ScrollDirection.None;
             }
             else
             {
                 direction = latestScrollY > 0
-                        ? ScrollDirection.DOWN
+                        ? ScrollDirection.Down
                         : latestScrollY < 0
-                                ? ScrollDirection.UP
-                                : ScrollDirection.NONE;
+                                ? ScrollDirection.Up
+                                : ScrollDirection.None;
             }
             
             
@@ -422,8 +443,8 @@ namespace TalvoTia.Ux
                 // back is not pushed up again.
                 if (latestScrollY <= AnimatableContainer.Height)
                 {
-                    if (direction == ScrollDirection.DOWN
-                        || (direction == ScrollDirection.UP
+                    if (direction == ScrollDirection.Down
+                        || (direction == ScrollDirection.Up
                             && AnimatableContainer.TranslationY < -latestScrollY))
                     {
                         AnimatableContainer.TranslationY = -latestScrollY;
@@ -437,7 +458,7 @@ namespace TalvoTia.Ux
                     // and fades the nav bar in.
                     switch (direction)
                     {
-                        case ScrollDirection.UP:
+                        case ScrollDirection.Up:
                             if (AnimatableContainer.TranslationY < 0)
                             {
                                 OnlineServicesNavBar.IsVisible = false;
@@ -446,7 +467,7 @@ namespace TalvoTia.Ux
                             }
 
                             break;
-                        case ScrollDirection.DOWN:
+                        case ScrollDirection.Down:
                             // The TranslationY check keeps the hide animation from restarting on
                             // every scroll event once the header is already fully off screen.
                             if (latestScrollY > AnimatableContainer.Height

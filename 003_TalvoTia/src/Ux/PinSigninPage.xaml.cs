@@ -121,20 +121,20 @@ namespace TalvoTia.Ux
             {
                 // Devices offering both fingerprint and face recognition get the face icon, the
                 // same as face-only devices.
-                case BiometricAuthenticationType.BiometricAuthenticationTypeFingerprintAndFaceId:
+                case BiometricAuthenticationType.Fingerprint | BiometricAuthenticationType.Face:
                     BiometricsSignin.Source = ImageSource.FromFile("icon_login_faceid");
                     BiometricsSignin.IsVisible = true;
                     break;
                 // Only visibility changes here; the image keeps whichever source it was last
                 // given.
-                case BiometricAuthenticationType.BiometricAuthenticationTypeNone:
+                case BiometricAuthenticationType.None:
                     BiometricsSignin.IsVisible = false;
                     break;
-                case BiometricAuthenticationType.BiometricAuthenticationTypeFaceId:
+                case BiometricAuthenticationType.Face:
                     BiometricsSignin.Source = ImageSource.FromFile("icon_login_faceid");
                     BiometricsSignin.IsVisible = true;
                     break;
-                case BiometricAuthenticationType.BiometricAuthenticationTypeFingerprint:
+                case BiometricAuthenticationType.Fingerprint:
                     BiometricsSignin.Source = ImageSource.FromFile("icon_login_fingerprint");
                     BiometricsSignin.IsVisible = true;
                     break;

@@ -161,12 +161,12 @@ namespace TalvoTia.Ux
             {
                 BiometrySection.IsVisible = false;
             }
-            else if (deviceAuthenticationType == BiometricAuthenticationType.Multiple)
+            else if (deviceAuthenticationType == (BiometricAuthenticationType.Fingerprint | BiometricAuthenticationType.Face))
             {
                 type = "Fingerprint" + AndString + "Face ID";
                 icon = "icon_face";
             }
-            else if (deviceAuthenticationType == BiometricAuthenticationType.FaceID)
+            else if (deviceAuthenticationType == BiometricAuthenticationType.Face)
             {
                 type = "Face ID";
                 icon = "icon_face";

@@ -230,20 +230,20 @@ namespace TalvoTia.Ux {
 
             ActOnActivityStateUpdating?.Invoke(activityState);
             switch (activityState) {
-                case ActivityState.UpdatedList:
-                case ActivityState.StatusReset:
+                case ActivityState.Idle:
+                case ActivityState.Error:
                     WasSearchInThisAreaVisible = false;
                     SearchInThisArea.IsLoading = false;
                     SearchInThisArea.IsVisible = false;
                     break;
-                case ActivityState.StatusLoading:
+                case ActivityState.Searching:
                     WasSearchInThisAreaVisible = true;
                     SearchInThisArea.IsLoading = true;
                     SearchInThisArea.IsVisible = true;
                     break;
                 // Autocomplete loading shows the same spinner on the button as a status load.
-                case ActivityState.AutocompleteLoading:
-                    Update(ActivityState.StatusLoading, searchType);
+                case ActivityState.AreaSearchInitiated:
+                    Update(ActivityState.Searching, searchType);
                     break;
                 // Other states leave the button as it is.
                 default:
@@ -273,7 +273,7 @@ namespace TalvoTia.Ux {
                 case TipToShow.Navigation:
                     NavigationTip.Present();
                     break;
-                case TipToShow.Permission:
+                case TipToShow.Permissions:
                     PermissionTip.Present();
                     break;
                 default:

@@ -121,7 +121,7 @@ namespace TalvoTia.Ux
                         CloseAction();
                     });
                     View view;
-                    if (buttonConfiguration.Type == PopupButtonType.Link)
+                    if (buttonConfiguration.Type == PopupButtonType.TappableLabel)
                     {
                         // The Style key must exist in the application resources. The indexer
                         // throws on a missing or null key.
@@ -200,11 +200,11 @@ namespace TalvoTia.Ux
 
         public void OnCheckboxStateChange(bool selected)
         {
-            // Checked maps to NeverShow and unchecked to AlwaysShow. The inner assignment only
+            // Checked maps to DontShowAgain and unchecked to ShowAgain. The inner assignment only
             // repeats the outer one, so both branches leave the same value in the property.
             ShowAgainCriteria = selected
-                ? PopupShowAgainCriteria.NeverShow
-                : (ShowAgainCriteria = PopupShowAgainCriteria.AlwaysShow);
+                ? PopupShowAgainCriteria.DontShowAgain
+                : (ShowAgainCriteria = PopupShowAgainCriteria.ShowAgain);
             // This runs on every checkbox change, even when the value is unchanged and no property
             // change was raised. It does nothing until Initialize has supplied a callback.
             OnShowAgainChoiceChange?.Invoke(ShowAgainCriteria);

@@ -72,7 +72,7 @@ namespace TalvoTia.Ux
 		public void Initialize(VeltalixWebViewSourceType sourceType, String source)
 		{
 			EnsurePresenter();
-			WebViewPresenter.Initialize(sourceType, source, WebViewLoaderVisibility.VisibleWithSpinner);
+			WebViewPresenter.Initialize(sourceType, source, WebViewLoaderVisibility.Always);
 		}
 
 		public void Reload()

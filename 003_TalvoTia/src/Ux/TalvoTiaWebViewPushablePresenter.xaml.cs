@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Autofac;
 using Veltalix.Forms;
 using Veltalix.Forms.Model.Core;
-using Veltalix.Core.Translations;
 using VueSharp;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
@@ -59,7 +58,7 @@ namespace TalvoTia.Ux
         public void Initialize(Veltalix.Forms.VeltalixWebViewSourceType sourceType, string source)
         {
 			this.EnsurePresenter();
-            WebViewPresenter.Initialize(sourceType, source, Veltalix.Forms.WebViewLoaderVisibility.VisibleWhenTasksExist);
+            WebViewPresenter.Initialize(sourceType, source, Veltalix.Forms.WebViewLoaderVisibility.OnlyRootPage);
         }
 
         public void Reload()

@@ -16,7 +16,6 @@ using TalvoTia.ViewModel;
 
 namespace TalvoTia.Ux
 {
-    [XamlFilePath("Ux/Presenters/Tabs/TransactionsPresenter.xaml")]
     public partial class TransactionsPresenter : AbsoluteLayout, Presenter, LocalizableElement
     {
         public class Context : ShimmerContext, INotifyPropertyChanged

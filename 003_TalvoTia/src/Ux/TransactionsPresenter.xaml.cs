@@ -30,6 +30,7 @@ namespace TalvoTia.Ux {
     Func<Task> _OnScrollToListBottom;
     bool _IsUserInteractedList;
     Action _ActOnRetry;
+    Context _OwnContext;
 
     public Func<Task> OnScrollToListBottom {
       get => _OnScrollToListBottom;

@@ -2,20 +2,15 @@ using System;
 using System.Linq;
 using Veltalix.Forms;
 using Veltalix.Forms.Controls;
-using Veltalix.Forms.Models.Retailers;
 using Veltalix.Forms.ViewModel;
-using FFImageLoading.Forms.Effects;
-using TalvoTia.Ux.Cells;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.StateSquid;
 using Xamarin.Forms.Xaml;
-using static TalvoTia.Ux.Cells.MultiUsageArchet;
 using TalvoTia.ViewModel;
 using MR.Gestures;
-using TalvoTia.Core;
 using System.Collections;
 
 namespace TalvoTia.Ux

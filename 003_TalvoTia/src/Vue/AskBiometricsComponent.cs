@@ -50,11 +50,11 @@ public class AskBiometricsComponent : MainPageComponent<bool, BiometricsPreferen
         {
             switch (BiometricAuthenticationType)
             {
-                case BiometricAuthenticationType.Both:
+                case BiometricAuthenticationType.Fingerprint | BiometricAuthenticationType.Face:
                     tagData = new TaggingVariable<string>(taggingVariableDefinition, "login_abilita face id or touch id");
                     break;
 
-                case BiometricAuthenticationType.FaceId:
+                case BiometricAuthenticationType.Face:
                     tagData = new TaggingVariable<string>(taggingVariableDefinition, "login_abilita face id");
                     break;
 

@@ -88,11 +88,11 @@ namespace TalvoTia.Vue
             {
                 switch (BiometricAuthenticationType)
                 {
-                    case BiometricAuthenticationType.Both:
+                    case BiometricAuthenticationType.Fingerprint | BiometricAuthenticationType.Face:
                         tagData = new TaggingVariable<string>(taggingVariableDefinition, "login_face id or touch id");
                         break;
 
-                    case BiometricAuthenticationType.FaceId:
+                    case BiometricAuthenticationType.Face:
                         tagData = new TaggingVariable<string>(taggingVariableDefinition, "login_face id");
                         break;
 

@@ -139,7 +139,7 @@ namespace TalvoTia.Vue
         async void HandleBackToLogin()
         {
             await Router.PopComponent<ChangeEmailComponent>(true);
-            await Store.Dispatch(nameof(Store.Signout), true);
+            await Store.Dispatch(nameof(Signout), true);
             SigninFlow.HandleSigninFlow(false);
         }
 
@@ -175,7 +175,7 @@ namespace TalvoTia.Vue
                                 // ToUpper uses the current culture on the localized label.
                                 Title = catalog.GetString("Accedi").ToUpper(),
                                 Command = new Command(HandleBackToLogin),
-                                Type = PopupButtonType.Filled,
+                                Type = PopupButtonType.Button,
                                 Style = "PrimaryCtaRounded"
                             }
                         }
@@ -290,7 +290,7 @@ namespace TalvoTia.Vue
                 var retrieved = await PinRetriever.RetrievePin(customerPin);
                 if (retrieved)
                 {
-                    await Store.Dispatch(nameof(Store.Signout), false);
+                    await Store.Dispatch(nameof(Signout), false);
                     SigninFlow.HandleSigninFlow(false);
                 }
             }

@@ -162,7 +162,7 @@ namespace TalvoTia.Vue
                 var retrieved = await PinRetriever.RetrievePin(customerPin);
                 if (retrieved)
                 {
-                    await Store.Dispatch(nameof(Store.Signout), false);
+                    await Store.Dispatch(nameof(Signout), false);
                     SigninFlow.HandleSigninFlow(false);
                 }
             }

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Veltalix.Forms;
 using VueSharp;
 using TalvoTia.Store;
 using TalvoTia.Ux;

@@ -12,12 +12,11 @@ using Veltalix.Forms.Provider.Core;
 using Veltalix.Forms.Service;
 using Veltalix.Forms.Service.Core;
 using Veltalix.Forms.ViewModel;
+using Veltalix.Model;
 using Veltalix.Model.Core;
 using VueSharp;
 using TalvoTia.Model;
 using TalvoTia.Provider.Core;
-using TalvoTia.Services;
-using TalvoTia.Services.Core;
 using TalvoTia.Store;
 using TalvoTia.Vue.HomeSubcomponents;
 using TalvoTia.Ux;
@@ -25,13 +24,9 @@ using TalvoTia.Ux.HomePageControls;
 using TalvoTia.ViewModel;
 using Veltalix.Forms.Extensions;
 using Veltalix.Provider.Core;
-using Veltalix.Service.Core;
 using NGettext;
-using TalvoTia.Store.Core;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using VueSharp.Ux;
-using TalvoTia.Resources;
 
 namespace TalvoTia.Vue
 {
@@ -255,7 +250,7 @@ namespace TalvoTia.Vue
             // not reset this flag.
             if (!OpenAppTriggered)
             {
-                await Store.Dispatch(nameof(TalvoTiaStore.TriggerMappOpenAppEvent));
+                await Store.Dispatch(nameof(TriggerMappOpenAppEvent));
                 OpenAppTriggered = true;
             }
         }
@@ -490,8 +485,8 @@ namespace TalvoTia.Vue
                 var config = new InfoBoxConfiguration
                 (
                     title: infoBoxElement.Title,
-                    body: infoBoxElement.Text,
-                    closable: infoBoxElement.Closable,
+                    text: infoBoxElement.Text,
+                    isClosable: infoBoxElement.Closable,
                     margin: new Thickness(StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, 0, StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, StaticUi.HOME_ELEMENT_VERTICAL_MARGIN)
                 );
 
@@ -515,13 +510,13 @@ namespace TalvoTia.Vue
                 var config = new BannerCarouselConfiguration
                 (
                     new DataTemplate(typeof(BannerCarouselTemplate)),
-                    scrollItemsToShowCount: 290,
-                    scrollItemWidth: 35,
-                    scrollItemHeight: 80,
-                    scrollPosterMargin: new Thickness(StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, 0, 0, StaticUi.HOME_ELEMENT_VERTICAL_MARGIN),
-                    scrollContainerMargin: new Thickness(StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, 0, 0, StaticUi.HOME_ELEMENT_VERTICAL_MARGIN),
-                    scrollItemMargin: new Thickness(0, 0, StaticUi.HOME_BANNER_CAROUSEL_ITEM_HORIZONTAL_MARGIN, 0),
-                    scrollItemSpacing: 80
+                    shimmerPrimaryItemWidth: 290,
+                    shimmerSecondaryItemWidth: 35,
+                    shimmerAreaHeight: 80,
+                    shimmerAreaMargin: new Thickness(StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, 0, 0, StaticUi.HOME_ELEMENT_VERTICAL_MARGIN),
+                    carouselMargin: new Thickness(StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, 0, 0, StaticUi.HOME_ELEMENT_VERTICAL_MARGIN),
+                    itemMargin: new Thickness(0, 0, StaticUi.HOME_BANNER_CAROUSEL_ITEM_HORIZONTAL_MARGIN, 0),
+                    height: 80
                 );
 
                 subcomponent.Configure(this, HandleBannerItemTapped, BannersProvider, Tagger);
@@ -601,20 +596,20 @@ namespace TalvoTia.Vue
 
                     var config = new StoreCarouselConfiguration
                     (
-                        barTitle: storeCarouselElement.Title,
-                        barActionTitle: storeCarouselElement.ActionTitle,
+                        title: storeCarouselElement.Title,
+                        actionTitle: storeCarouselElement.ActionTitle,
                         filterType: storeCarouselElement.FilterType,
-                        filterIDs: storeCarouselElement.GivenFilter,
-                        templateToUse: new DataTemplate(typeof(StoreCarouselTemplate)),
-                        scrollItemHeight: 200,
-                        scrollPosterMargin: new Thickness(StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, 0, 0, StaticUi.HOME_ELEMENT_VERTICAL_MARGIN),
-                        scrollItemMargin: new Thickness(0, 0, StaticUi.HOME_STORE_CAROUSEL_ITEM_HORIZONTAL_MARGIN, 0),
+                        givenFilter: storeCarouselElement.GivenFilter,
+                        itemTemplate: new DataTemplate(typeof(StoreCarouselTemplate)),
+                        height: 200,
+                        carouselMargin: new Thickness(StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, 0, 0, StaticUi.HOME_ELEMENT_VERTICAL_MARGIN),
+                        itemMargin: new Thickness(0, 0, StaticUi.HOME_STORE_CAROUSEL_ITEM_HORIZONTAL_MARGIN, 0),
                         headlineMargin: new Thickness(StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, 0, StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, StaticUi.HOME_HEADING_VERTICAL_MARGIN),
                         errorMargin: new Thickness(StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, 0, StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, StaticUi.HOME_ERROR_VERTICAL_MARGIN),
-                        scrollItemWidth: 230,
-                        scrollItemSpacing: 95,
-                        scrollItemCoveringExtendedLength: 200,
-                        scrollContainerMargin: new Thickness(StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, 0, 0, StaticUi.HOME_ELEMENT_VERTICAL_MARGIN),
+                        shimmerPrimaryItemWidth: 230,
+                        shimmerSecondaryItemWidth: 95,
+                        shimmerAreaHeight: 200,
+                        shimmerAreaMargin: new Thickness(StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, 0, 0, StaticUi.HOME_ELEMENT_VERTICAL_MARGIN),
                         numberOfElements: storeCarouselElement.NumberOfElements,
                         isOnlineStores: storeCarouselElement.IsOnlineStores);
 
@@ -886,13 +881,13 @@ namespace TalvoTia.Vue
             if(!string.IsNullOrEmpty(itemTapped.ActionUri))
             {
                 // A web-view token is attached only when the item asks for one and the credentials
-                // are TalvoTiaCustomerCredentials. Otherwise the token is null.
-                var token = (itemTapped.HasToken && Store.ProfileModule.State.CurrentCustomerCredentials is TalvoTiaCustomerCredentials credentials) ? credentials.WebViewToken : null;
+                // are CustomerCredentials. Otherwise the token is null.
+                var token = (itemTapped.HasToken && Store.ProfileModule.State.CurrentCustomerCredentials is CustomerCredentials credentials) ? credentials.WebViewToken : null;
 
                 var uri = itemTapped.ActionUri;
                 if(itemTapped.HasToken)
                 {
-                    uri = uri.ComposeWebViewRootUri(true, token);
+                    uri = uri.ComposeWebViewRootUri(true, token, TealiumWebViewBridge?.BridgeParameter);
                 }
                 await Browser.OpenAsync(uri);
             }
@@ -904,32 +899,32 @@ namespace TalvoTia.Vue
             {
                 // The token is resolved once here and used by both the Browser and the WebView
                 // actions.
-                var token = itemTapped.MustUseTokenWithAction && Store.ProfileModule.State.CurrentCustomerCredentials is TalvoTiaCustomerCredentials credentials ? credentials.WebViewToken : null;
+                var token = itemTapped.MustUseTokenWithAction && Store.ProfileModule.State.CurrentCustomerCredentials is CustomerCredentials credentials ? credentials.WebViewToken : null;
 
                 switch(itemTapped.ActionType)
                 {
-                    case BannerActionType.Deeplink:
+                    case BannerActionType.DeepLink:
                         await Launcher.TryOpenAsync(itemTapped.ActionContent);
                         break;
-                    case BannerActionType.Browser:
+                    case BannerActionType.OpenExternalBrowserLink:
                         var uriToOpen = itemTapped.ActionContent;
                         if (itemTapped.MustUseTokenWithAction)
                         {
-                            uriToOpen = uriToOpen.ComposeWebViewRootUri(true, token);
+                            uriToOpen = uriToOpen.ComposeWebViewRootUri(true, token, TealiumWebViewBridge?.BridgeParameter);
                         }
 
                         await Browser.OpenAsync(uriToOpen);
                         break;
-                    case BannerActionType.WebView:
+                    case BannerActionType.OpenInternalWebViewLink:
                         var pageUri = itemTapped.ActionContent;
                         var webViewBridgeParameter = TealiumWebViewBridge?.BridgeParameter;
 
                         var webViewState = new TalvoTiaWebViewState(itemTapped.MustUseTokenWithAction, token, pageUri, webViewBridgeParameter: webViewBridgeParameter);
                         await Router.PresentComponent<TalvoTiaWebViewModalComponent, TalvoTiaWebViewState, TalvoTiaWebViewResult>(webViewState);
                         break;
-                    case BannerActionType.TextHtml:
+                    case BannerActionType.OpenInternalWebViewLocalHtml:
 
-                        // TextHtml content is base64 and decoded as ASCII. Invalid base64 makes
+                        // Local HTML content is base64 and decoded as ASCII. Invalid base64 makes
                         // FromBase64String throw FormatException.
                         var data = Convert.FromBase64String(itemTapped.ActionContent);
                         var htmlText = System.Text.Encoding.ASCII.GetString(data);

@@ -8,16 +8,15 @@ using Veltalix.Forms.Model;
 using Veltalix.Forms.Model.Core;
 using Veltalix.Forms.Service;
 using Veltalix.Forms.Service.Core;
+using Veltalix.Model;
 using Veltalix.Model.Core;
 using Veltalix.Provider.Core;
-using Veltalix.Tagging.Service;
 using NGettext;
 using TalvoTia.Model;
 using TalvoTia.Provider.Core;
 using TalvoTia.Service;
 using TalvoTia.Store;
 using TalvoTia.Ux;
-using Vue;
 using VueSharp;
 using Xamarin.Forms;
 
@@ -149,7 +148,7 @@ namespace TalvoTia.Vue
                             {
                                 Title = catalog.GetString("Accedi").ToUpper(),
                                 Command = new Command(HandleBackToLogin),
-                                Type = PopupButtonType.Primary,
+                                Type = PopupButtonType.Button,
                                 Style = "PrimaryCtaRounded",
                             }
                         },

@@ -8,7 +8,6 @@ using Veltalix.Forms.Model.Core;
 using Veltalix.Provider.Core;
 using NGettext;
 using TalvoTia.Model;
-using TalvoTia.Provider.Rest;
 using TalvoTia.Store;
 using TalvoTia.Ux;
 using VueSharp;

@@ -56,7 +56,7 @@ namespace TalvoTia.Vue
             // Only the notifications request uses the small text; position and any other value get
             // the big text.
             bool showBigText = PermissionType switch {
-                PermissionType.Notifications => false, PermissionType.Position => true, _ => true, };
+                PermissionType.Notification => false, PermissionType.Position => true, _ => true, };
             PermissionPage.Initialize(customer, state, showBigText);
 
             return Task.CompletedTask;
@@ -77,7 +77,7 @@ namespace TalvoTia.Vue
 
             switch (permission)
             {
-                case PermissionType.Notifications:
+                case PermissionType.Notification:
                     // A false result from TryEngage is recorded as the user denying push.
                     var isPushEnabled = await Pusher.TryEngage();
                     //if the user already denied location we preserve that info
@@ -166,7 +166,7 @@ namespace TalvoTia.Vue
             if (taggingVariableDefinition is TaggingPageName)
                 switch (PermissionType)
                 {
-                    case PermissionType.Notifications:
+                    case PermissionType.Notification:
                         tagData = new TaggingVariable<string>(taggingVariableDefinition, "attivazione notifiche");
                         break;
                     case PermissionType.Position:

@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using Veltalix.Forms;
+using Veltalix.Forms.Model.Core;
 using Veltalix.Forms.Extensions;
 using Veltalix.Forms.Model;
 using Veltalix.Forms.Service;

@@ -9,7 +9,6 @@ using Veltalix.Forms.ViewModel;
 using Veltalix.Forms.Xform;
 using Veltalix.Model.Core;
 using Veltalix.Provider.Core;
-using Veltalix.Service.Core;
 using TalvoTia.Model;
 using Xamarin.Essentials;
 using VueSharp;

@@ -142,7 +142,7 @@ namespace TalvoTia.Vue
 
       if (customer != null && account != null)
       {
-        var existingVoucherCallResult = await this.VoucherProvider.GetExistingVoucher(consumerId: customer.Id, accountId: account.Value.Id);
+        var existingVoucherCallResult = await this.VoucherProvider.GetExistingVoucher(customerId: customer.Id, accountId: account.Value.Id);
 
         // A failed lookup is treated the same as no voucher, and the flow falls through to posting
         // a new one.
@@ -172,36 +172,36 @@ namespace TalvoTia.Vue
               Title = catalog.GetString("Visualizza").ToUpper(),
               Command = new Xamarin.Forms.Command(execute: () =>
               { this.ShowVoucher(customer: customer, voucher: existingVoucher); }),
-              Type = PopupButtonType.Primary,
+              Type = PopupButtonType.Button,
               Style = "PrimaryCtaRounded",
             },
             new PopupButtonConfiguration
             {
               Title = catalog.GetString("Elimina"),
               Command = new Xamarin.Forms.Command(execute: () => { this.DeleteVoucher(customer: customer, account: account.Value); }),
-              Type = PopupButtonType.Secondary,
+              Type = PopupButtonType.Button,
               Style = "TalvoTiaLinkButtonStyle",
             }
             }
 
           };
           
-          await this.Router.PresentComponent<TalvoTiaPopupComponent, PopupConfiguration, PopupShowAgainCriteria>(state: popupConfig);
+          await this.Router.PresentComponent<TalvoTiaPopupComponent, PopupConfiguration, PopupShowAgainCriteria>(input: popupConfig);
           
         }
         else
         {
           // The amount is read from the keypad at request time. CanExecuteCta has already limited
           // it to the range from zero (exclusive) up to the residual amount.
-          var voucherCallResult = await this.VoucherProvider.PostVoucher(consumerId: customer.Id,
+          var voucherCallResult = await this.VoucherProvider.PostVoucher(customerId: customer.Id,
                                                                               accountId: account.Value.Id,
-                                                                              offerAmount: this.KeypadManager.Amount);
+                                                                              amount: this.KeypadManager.Amount);
 
           switch (voucherCallResult.CallStatus)
           {
             case CallStatus.Success:
 
-              this.PaymentHistoric.HandleVoucherCreated(id: voucherCallResult.Data.Id);
+              this.PaymentHistoric.HandleVoucherCreated(voucherId: voucherCallResult.Data.Id);
               this.ShowVoucher(customer: customer, voucher: voucherCallResult.Data);
               break;
 
@@ -229,21 +229,21 @@ namespace TalvoTia.Vue
                   Title = catalog.GetString("Elimina").ToUpper(),
                   Command = new Xamarin.Forms.Command(execute: () =>
                   { this.DeleteVoucher(customer: customer, account: account.Value); }),
-                  Type = PopupButtonType.Primary,
+                  Type = PopupButtonType.Button,
                   Style = "PrimaryCtaRounded",
                 },
                 new PopupButtonConfiguration
                 {
                   Title = catalog.GetString("Non eliminare"),
                   Command = new Xamarin.Forms.Command(execute: () => { this.HandleBack(); }),
-                  Type = PopupButtonType.Secondary,
+                  Type = PopupButtonType.Button,
                   Style = "TalvoTiaLinkButtonStyle",
                 }
                 }
 
               };
 
-              await this.Router.PresentComponent<TalvoTiaPopupComponent, PopupConfiguration, PopupShowAgainCriteria>(state: popupConfig);
+              await this.Router.PresentComponent<TalvoTiaPopupComponent, PopupConfiguration, PopupShowAgainCriteria>(input: popupConfig);
               break;
 
             // Every other status, including failures, shows the generic creation error.
@@ -277,7 +277,7 @@ namespace TalvoTia.Vue
     /// </summary>
     private async void DeleteVoucher(Veltalix.Model.Core.Customer customer, TalvoTia.Model.Account account)
     {
-      var existingVoucherCallResult = await this.VoucherProvider.GetExistingVoucher(consumerId: customer.Id, accountId: account.Id);
+      var existingVoucherCallResult = await this.VoucherProvider.GetExistingVoucher(customerId: customer.Id, accountId: account.Id);
 
       if (existingVoucherCallResult.CallStatus == CallStatus.Success)
       {
@@ -285,7 +285,7 @@ namespace TalvoTia.Vue
         {
           var existingVoucher = existingVoucherCallResult.Data.Value;
 
-          var deleteVoucherCallResult = await this.VoucherProvider.DeleteVoucher(consumerId: customer.Id, accountId: account.Id, voucherId: existingVoucher.Id);
+          var deleteVoucherCallResult = await this.VoucherProvider.DeleteVoucher(customerId: customer.Id, accountId: account.Id, voucherId: existingVoucher.Id);
 
           // Deletion counts only when the call succeeds and its result flag is true. Anything else
           // shows the deletion error.
@@ -293,14 +293,14 @@ namespace TalvoTia.Vue
           {
             // The payment history is updated before re-creation, so a later creation failure still
             // leaves the deletion recorded.
-            this.PaymentHistoric.HandleVoucerDeleted(id: existingVoucher.Id);
+            this.PaymentHistoric.HandleVoucerDeleted(voucherId: existingVoucher.Id);
 
-            var voucherCallResult = await this.VoucherProvider.PostVoucher(consumerId: customer.Id, accountId: account.Id, offerAmount: this.KeypadManager.Amount);
+            var voucherCallResult = await this.VoucherProvider.PostVoucher(customerId: customer.Id, accountId: account.Id, amount: this.KeypadManager.Amount);
 
             
             if (voucherCallResult.CallStatus == CallStatus.Success )
             {
-              this.PaymentHistoric.HandleVoucherCreated(id: voucherCallResult.Data.Id);
+              this.PaymentHistoric.HandleVoucherCreated(voucherId: voucherCallResult.Data.Id);
               this.ShowVoucher(customer: customer, voucher: voucherCallResult.Data);
             }
               
@@ -326,7 +326,7 @@ namespace TalvoTia.Vue
       // The owner label is first and last name joined by a single space.
       string accountUsername = customer.FirstName + " " + customer.LastName;
 
-      var displayVoucher = voucher.ToDisplayVoucher(owner: accountUsername);
+      var displayVoucher = voucher.ToDisplayVoucher(ownerFullName: accountUsername);
 
       var result = await this.Router.PresentComponent<TalvoTiaVoucherBarcodePanelComponent, DisplayVoucher, VoucherGenerationResult>(displayVoucher);
 
@@ -356,13 +356,13 @@ namespace TalvoTia.Vue
         {
           Title = catalog.GetString("Chiudi").ToUpper(),
           Command = new Xamarin.Forms.Command(execute: () => { this.HandleBack(); }),
-          Type = PopupButtonType.Primary,
+          Type = PopupButtonType.Button,
           Style = "PrimaryCtaRounded",
         }
         }
       };
 
-      await this.Router.PresentComponent<TalvoTiaPopupComponent, PopupConfiguration, PopupShowAgainCriteria>(state: popupConfig);
+      await this.Router.PresentComponent<TalvoTiaPopupComponent, PopupConfiguration, PopupShowAgainCriteria>(input: popupConfig);
     }
 
     private async System.Threading.Tasks.Task ShowCannotCreateVoucher()
@@ -382,13 +382,13 @@ namespace TalvoTia.Vue
         {
           Title = catalog.GetString("Chiudi").ToUpper(),
           Command = new Xamarin.Forms.Command(execute: () => { this.HandleBack(); }),
-          Type = PopupButtonType.Primary,
+          Type = PopupButtonType.Button,
           Style = "PrimaryCtaRounded",
         }
         }
       };
 
-      await this.Router.PresentComponent<TalvoTiaPopupComponent, PopupConfiguration, PopupShowAgainCriteria>(state: popupConfig);
+      await this.Router.PresentComponent<TalvoTiaPopupComponent, PopupConfiguration, PopupShowAgainCriteria>(input: popupConfig);
     }
 
     #region Tagger

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Veltalix.Forms;
 using Veltalix.Forms.Model;
 using Veltalix.Forms.Model.Core;
-using Veltalix.Forms.Ux;
 using Veltalix.Provider.Core;
 using TalvoTia.Extension;
 using TalvoTia.Model;
@@ -16,7 +15,6 @@ using TalvoTia.Xform;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using VueSharp;
-using ImageConstants = TalvoTia.TalvoTiaResourceConstants.Image;
 
 namespace TalvoTia.Vue
 {

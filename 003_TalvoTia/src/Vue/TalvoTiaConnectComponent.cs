@@ -1,13 +1,12 @@
 using System;
 using System.Threading.Tasks;
 using Veltalix.Forms;
-using Veltalix.Forms.Extension;
 using Veltalix.Forms.Model;
 using Veltalix.Forms.Model.Core;
 using Veltalix.Forms.Provider;
+using Veltalix.Forms.Provider.Core;
 using Veltalix.Forms.Service;
 using Veltalix.Forms.Service.Core;
-using Veltalix.Forms.Vue;
 using Veltalix.Provider.Core;
 using TalvoTia.Extension;
 using TalvoTia.Model;
@@ -82,9 +81,9 @@ namespace TalvoTia.Vue
                             existingPreferences = Store.TcContextModule.State.Preferences.Value;
                         }
 
-                        // NoShowAgain stores true, ShowAgain stores false, and any other choice
+                        // DontShowAgain stores true, ShowAgain stores false, and any other choice
                         // stores null.
-                        await Store.Dispatch("StoreAppPreferences", existingPreferences.WithDidShowTamperingPopup(result.Value == PopupShowAgainCriteria.NoShowAgain ? true : result.Value == PopupShowAgainCriteria.ShowAgain ? false : (bool?)null));
+                        await Store.Dispatch("StoreAppPreferences", existingPreferences.WithDidShowTamperingPopup(result.Value == PopupShowAgainCriteria.DontShowAgain ? true : result.Value == PopupShowAgainCriteria.ShowAgain ? false : (bool?)null));
                     }
                 }
             });

@@ -9,7 +9,6 @@ using Veltalix.Forms.ViewModel;
 using TalvoTia.Model;
 using TalvoTia.Store;
 using TalvoTia.Ux;
-using TalvoTia.Vue.States;
 using TalvoTia.Xform;
 using Xamarin.Essentials;
 using Xamarin.Forms;

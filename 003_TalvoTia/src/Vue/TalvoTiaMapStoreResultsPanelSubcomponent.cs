@@ -9,7 +9,6 @@ using Veltalix.Forms.Model.Core;
 using Veltalix.Forms.Service.Core;
 using Veltalix.Forms.ViewModel;
 using Veltalix.Provider.Core;
-using TalvoTia.Service.Core;
 using TalvoTia.Store;
 using TalvoTia.Ux;
 using TalvoTia.Ux.PanelsControls;

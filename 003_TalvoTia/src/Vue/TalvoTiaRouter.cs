@@ -143,6 +143,17 @@ namespace TalvoTia.Vue {
             await subcomponent.Present();
         }
         
+        /// <summary>
+        /// The UI detach is queued on the main thread; the view leaves at once, animated or not.
+        /// </summary>
+        public Task DismissSubcomponent<TSC, TC>(bool animated) where TSC : RoutableSubcomponent where TC : Component {
+            TSC subcomponent = this.ComponentFactory.CreateSubcomponent<TSC>();
+            TC parentComponent = this.ComponentFactory.CreateComponent<TC>();
+
+            MainThread.BeginInvokeOnMainThread(() => this.DismissSubcomponentInternal(subcomponent, parentComponent));
+            return Task.CompletedTask;
+        }
+
         public bool IsRootComponentMounted() {
             return this.MountedComponent is RootComponent;
         }

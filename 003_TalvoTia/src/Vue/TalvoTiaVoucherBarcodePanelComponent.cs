@@ -160,20 +160,20 @@ namespace TalvoTia.Vue
                         {
                             Title = catalog.GetString("Annulla").ToUpper(),
                             Command = new Xamarin.Forms.Command(() => { }),
-                            Type = PopupButtonType.Default,
+                            Type = PopupButtonType.Button,
                             Style = "SecondaryCtaRounded"
                         },
                         new PopupButtonConfiguration
                         {
                             Title = catalog.GetString("Elimina").ToUpper(),
                             Command = new Xamarin.Forms.Command(() => { DeleteVoucher(currentUtilizer, currentAccount.Value, existingVoucherCallResult.Data.Value, mustBackToHome); }),
-                            Type = PopupButtonType.Default,
+                            Type = PopupButtonType.Button,
                             Style = "PrimaryCtaRounded"
                         }
                     }
                 };
 
-                await Router.PresentComponent<TalvoTiaPopupComponent, PopupConfiguration, PopupShowAgainCriteria>(deleteVoucherPopup, null);
+                await Router.PresentComponent<TalvoTiaPopupComponent, PopupConfiguration, PopupShowAgainCriteria>(deleteVoucherPopup);
             }
             else
             {
@@ -244,13 +244,13 @@ namespace TalvoTia.Vue
                     {
                         Title = catalog.GetString("Chiudi").ToUpper(),
                         Command = new Xamarin.Forms.Command(() => { Dismiss(mustBackToHome, true); }),
-                        Type = PopupButtonType.Default,
+                        Type = PopupButtonType.Button,
                         Style = "PrimaryCtaRounded"
                     }
                 }
             };
 
-            await Router.PresentComponent<TalvoTiaPopupComponent, PopupConfiguration, PopupShowAgainCriteria>(cannotDeletePopup, null);
+            await Router.PresentComponent<TalvoTiaPopupComponent, PopupConfiguration, PopupShowAgainCriteria>(cannotDeletePopup);
         }
 
         public TagData GetTagData(TaggingVariableDefinition taggingVariableDefinition)

@@ -40,21 +40,22 @@ namespace TalvoTia.Vue
                 ? (Style)Xamarin.Forms.Application.Current.Resources["PopupMaterialSecondaryCta"]
                 : null;
 
-            // The button styles go to the native slots, and the non-native button and link styles
-            // are cleared.
+            // The button styles go to the primary and secondary buttons, and the link style is
+            // cleared.
             CurrentConfiguration = CurrentConfiguration
                 .WithStyles(
-                    background: null,
-                    popupBackdropStyle: popupBackdropStyle,
+                    buttonsGridStyle: null,
+                    backdropStyle: popupBackdropStyle,
                     popupStyle: popupStyle,
                     iconStyle: iconStyle,
                     titleStyle: titleStyle,
-                    textStyle: textStyle,
-                    linkStyle: null,
-                    primaryButtonStyle: null,
-                    secondaryButtonStyle: null,
-                    nativePrimaryButtonStyle: primaryButtonStyle,
-                    nativeSecondaryButtonStyle: secondaryButtonStyle);
+                    htmlTextLabelStyle: textStyle,
+                    relevantsContainerStyle: null,
+                    relevantIconStyle: null,
+                    relevantTextStyle: null,
+                    primaryButtonStyle: primaryButtonStyle,
+                    secondaryButtonStyle: secondaryButtonStyle,
+                    linkButtonStyle: null);
 
             // The presenter only sees the new styles after this call; changing
             // CurrentConfiguration alone does not restyle it.
@@ -71,19 +72,19 @@ namespace TalvoTia.Vue
         {
             // TrySetResult ignores taps after the first, so double taps cannot complete the popup
             // twice.
-            CompletionSource?.TrySetResult(VeltalixWebViewErrorPopupResult.Dismiss);
+            CompletionSource?.TrySetResult(VeltalixWebViewErrorPopupResult.Continue);
             return Task.CompletedTask;
         }
 
         protected override Task HandlePrimaryButtonClicked()
         {
-            CompletionSource?.TrySetResult(VeltalixWebViewErrorPopupResult.PrimaryButtonClicked);
+            CompletionSource?.TrySetResult(VeltalixWebViewErrorPopupResult.Retry);
             return Task.CompletedTask;
         }
 
         protected override Task HandleSecondaryButtonClicked()
         {
-            CompletionSource?.TrySetResult(VeltalixWebViewErrorPopupResult.Dismiss);
+            CompletionSource?.TrySetResult(VeltalixWebViewErrorPopupResult.Continue);
             return Task.CompletedTask;
         }
     }

@@ -2,7 +2,6 @@ namespace TalvoTia.Vue
 {
     using System;
     using System.Threading.Tasks;
-    using Veltalix.Core.Model;
     using Veltalix.Forms;
     using Veltalix.Forms.Core;
     using Veltalix.Forms.Model;

@@ -2,7 +2,6 @@ namespace TalvoTia.Vue
 {
     using System;
     using System.Threading.Tasks;
-    using Veltalix.Core.Model;
     using Veltalix.Forms;
     using Veltalix.Forms.Core;
     using Veltalix.Forms.Model;
@@ -171,12 +170,12 @@ namespace TalvoTia.Vue
 
             if (destinationUrl.ToLower().Contains(destinationSuccessSubUrl))
             {
-                var response = new VeltalixWebViewResponse(VeltalixWebViewResponseStatus.Success, destinationUrl);
+                var response = new VeltalixWebViewResponse(VeltalixWebViewResponseStatus.Confirm, destinationUrl);
 
                 var result = await this.HandleResult(response);
                 // The result is set only when HandleResult reports it handled, but the navigation
                 // is claimed either way.
-                if (result.handled)
+                if (result.ok)
                 {
                     this.SetResult(result.result);
                 }
@@ -186,10 +185,10 @@ namespace TalvoTia.Vue
 
             if (destinationUrl.ToLower().Contains(destinationIdleSubUrl))
             {
-                var response = new VeltalixWebViewResponse(VeltalixWebViewResponseStatus.Idle, destinationUrl);
+                var response = new VeltalixWebViewResponse(VeltalixWebViewResponseStatus.Cancel, destinationUrl);
 
                 var result = await this.HandleResult(response);
-                if (result.handled)
+                if (result.ok)
                 {
                     this.SetResult(result.result);
                 }

@@ -23,21 +23,21 @@ namespace TalvoTia.Vue
         public string HeaderTitle { get; }
 
         public TalvoTiaWebViewState(
-            bool isAuthenticationRequired, 
-            string webViewAccessToken, 
-            string webViewSource, 
-            VeltalixWebViewSourceType webViewSourceType, 
-            bool shouldShowErrorPopup, 
-            string tealiumWebViewBridge, 
-            string headerTitle)
+            bool isAuthenticationRequired = false, 
+            string webViewAccessToken = null, 
+            string source = null, 
+            VeltalixWebViewSourceType webViewSourceType = VeltalixWebViewSourceType.Generic, 
+            bool shouldShowErrorPopup = true, 
+            string webViewBridgeParameter = null, 
+            string headerTitle = null)
         {
             this.IsAuthenticationRequired = isAuthenticationRequired;
             // The access token parameter is exposed as Token.
             this.Token = webViewAccessToken;
             this.WebViewSourceType = webViewSourceType;
-            this.WebViewSource = webViewSource;
+            this.WebViewSource = source;
             this.ShouldShowErrorPopup = shouldShowErrorPopup;
-            this.TealiumWebViewBridge = tealiumWebViewBridge;
+            this.TealiumWebViewBridge = webViewBridgeParameter;
             this.HeaderTitle = headerTitle;
         }
     }

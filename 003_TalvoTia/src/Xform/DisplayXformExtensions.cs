@@ -22,16 +22,16 @@ namespace TalvoTia.Xform
                 switch (banner.Action.Type.ToLower())
                 {
                     case "external_link":
-                        type = BannerActionType.ExternalLink;
+                        type = BannerActionType.OpenExternalBrowserLink;
                         break;
                     case "webview":
-                        type = BannerActionType.WebView;
+                        type = BannerActionType.OpenInternalWebViewLink;
                         break;
                     case "internal_webview":
-                        type = BannerActionType.InternalWebView;
+                        type = BannerActionType.OpenInternalWebViewLocalHtml;
                         break;
                     case "deep_link":
-                        type = BannerActionType.Navigation;
+                        type = BannerActionType.DeepLink;
                         break;
                     default:
                         break;

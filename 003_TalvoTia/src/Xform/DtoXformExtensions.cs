@@ -203,10 +203,10 @@ namespace TalvoTia.Xform
                 firstName: dto.first_name,
                 lastName: dto.last_name,
                 webViewToken: dto.portal_information?.web_view_token,
-                userProfileId: dto.portal_information.user_profile_id,
-                mandatoryInformationEvaluationFlag: dto.portal_information.mandatory_information_evaluation_flg,
-                personalDataPercentageOfCompletion: dto.portal_information.personal_data_percentage_completion,
-                requiresTermsOfUseAcceptance: !dto.has_term_and_use_accepted
+                profileId: dto.portal_information.user_profile_id,
+                wasMandatoryInformationEvaluated: dto.portal_information.mandatory_information_evaluation_flg,
+                personalDataPercentageCompletion: dto.portal_information.personal_data_percentage_completion,
+                mustViewWizard: !dto.has_term_and_use_accepted
             );
 
         public static Veltalix.Forms.Model.Category ToCategory(this DtoCategory dto)

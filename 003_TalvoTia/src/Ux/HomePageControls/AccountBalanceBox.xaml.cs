@@ -11,7 +11,6 @@ using NGettext;
 
 namespace TalvoTia.Ux.HomePageControls
 {
-    [XamlFilePath("Ux/Presenters/Tabs/Home/Home Controls/AccountBalanceBox.xaml")]
     public partial class AccountBalanceBox : ContentView, LocalizableElement
     {
         public enum Type

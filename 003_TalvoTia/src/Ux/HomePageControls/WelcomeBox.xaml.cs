@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TalvoTia.Ux.HomePageControls
 {
-    [XamlFilePath("Ux/Presenters/Tabs/Home/Home Controls/WelcomeBox.xaml")]
     public partial class WelcomeBox : ContentView, LocalizableElement
     {
         private PushablePresenter.PushDelegate OnNotificationsButtonTapped;

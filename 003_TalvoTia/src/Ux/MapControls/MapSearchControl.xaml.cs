@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TalvoTia.Ux.MapControls
 {
-    [XamlFilePath("Ux/Presenters/Tabs/Stores/Map Controls/MapSearchControl.xaml")]
     public partial class MapSearchControl : PancakeView
     {
         /// <summary>

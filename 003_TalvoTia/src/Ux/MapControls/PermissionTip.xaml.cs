@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TalvoTia.Ux.MapControls
 {
-	[XamlFilePath("Ux/Presenters/Tabs/Stores/Map Controls/PermissionTip.xaml")]
 	public partial class PermissionTip : Xamarin.Forms.PancakeView.PancakeView, LocalizableElement
 	{
 		private Action ActOnOpenSettings

@@ -12,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TalvoTia.Ux.Pages
 {
-    [XamlFilePath("Ux/Pages/PermissionPage.xaml")]
     public partial class PermissionPage : ContentPage, AutoConnectPresenter, Presenter, LocalizableElement
     {
         private PermissionType permission;

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TalvoTia.Ux.PanelsControls
 {
-	[XamlFilePath ("Ux/Panels/Controls/AccountSelectedPanelControl.xaml")]
 	public partial class AccountSelectedPanelControl : StackLayout, Veltalix.Model.Core.LocalizableElement
 	{
 

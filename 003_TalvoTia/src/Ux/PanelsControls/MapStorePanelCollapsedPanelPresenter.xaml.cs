@@ -4,18 +4,10 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PancakeView;
 
-using TalvoTia.Alerting;
-using TalvoTia.Constants;
-using TalvoTia.Data;
-using TalvoTia.Navigate;
 using TalvoTia.Service;
-using TalvoTia.Util;
-using Veltalix.WalletPOS.Model;
 using VueSharp;
 using VuexSharp;
 using Veltalix.Model.Core;
-using TalvoTia.Localization;
-using TalvoTia.ExceptionManager;
 
 namespace TalvoTia.Ux.PanelsControls
 {

@@ -13,7 +13,6 @@ using Veltalix.Forms.Provider.Core;
 using Veltalix.Forms.Service.Core;
 using Veltalix.Forms.ViewModel;
 using Veltalix.Provider.Core;
-using Veltalix.Service.Core;
 using TalvoTia.Model;
 using TalvoTia.Store;
 using TalvoTia.Ux;
@@ -297,7 +296,7 @@ namespace Veltalix.Forms
             // The search around the retailer runs only when asked; otherwise the retailer is just
             // selected.
             if (searchNearby)
-                base.PresentRetailerAndSearchNearby(retailer as GeolocalizableEntity, AutocompleteSearchType.NearBy);
+                base.PresentRetailerAndSearchNearby(retailer as GeolocalizableEntity, AutocompleteSearchType.AddressSearch);
         }
 
         public void CloseOnlineServices()
@@ -405,7 +404,7 @@ namespace Veltalix.Forms
                     }
                     
                     base.PresentRetailerAndSearchNearby(CurrentState.Retailer as GeolocalizableEntity, 
-                                                        AutocompleteSearchType.NearBy);
+                                                        AutocompleteSearchType.AddressSearch);
 
                     LoadedAccount = Store.TcContextModule.State.CurrentAccount;
                     
@@ -545,11 +544,11 @@ namespace Veltalix.Forms
             }
 
             if (showNavigationTip)
-                MapPage.Update(TipToShow.NavigationTip);
+                MapPage.Update(TipToShow.Navigation);
             else if (showLocationDeniedTip)
-                MapPage.Update(TipToShow.LocationDeniedTip);
+                MapPage.Update(TipToShow.Permissions);
             else
-                MapPage.Update(TipToShow.NoTips);
+                MapPage.Update(TipToShow.None);
         }
 
         /// <summary>

@@ -1,12 +1,7 @@
 using Veltalix.Forms.Model.Core;
 using Veltalix.Forms.Service.Core;
-using Veltalix.Forms.Ux;
 using Xamarin.Forms;
 using TalvoTia.Model.Core;
-using TalvoTia.Service.Core;
-using Veltalix.Forms.VueState;
-using Veltalix.Forms.VueState.Core;
-using Veltalix.Forms.Ux.Behaviors;
 using Veltalix.Forms.Service;
 using TalvoTia.Provider.Core;
 using TalvoTia.Ux;

@@ -17,7 +17,6 @@ using TalvoTia.Model;
 using TalvoTia.Store;
 using TalvoTia.ViewModel;
 using TalvoTia.Xform;
-using Veltalix.Store;
 using Xamarin.Forms;
 using VueSharp;
 using Xamarin.Essentials;

@@ -23,7 +23,6 @@ using Veltalix.Model.Core;
 using Veltalix.Model;
 using Veltalix.Provider.Core;
 
-using Veltalix.Store;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using VueSharp;

@@ -1,8 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Veltalix.Forms.Model;
-using Veltalix.Forms.VueState;
-using Veltalix.Forms.VueState.Core;
 using VueSharp;
 using Xamarin.Forms;
 

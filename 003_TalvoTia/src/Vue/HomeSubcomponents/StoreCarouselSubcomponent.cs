@@ -14,7 +14,6 @@ using Veltalix.Forms.Provider.Core;
 using Veltalix.Forms.Xform;
 using Veltalix.Model.Core;
 using Veltalix.Provider.Core;
-using Veltalix.Service.Core;
 using NGettext;
 using TalvoTia.Model;
 using TalvoTia.Store;
@@ -425,10 +424,9 @@ namespace TalvoTia.Vue.HomeSubcomponents
                             numberOfElements,
                             1,
                             cancellationToken: default,
-                            filters: searchFilters,
-                            distanceCenterLocationLat: distanceCenterLocation.Latitude,
-                            distanceCenterLocationLon: distanceCenterLocation.Longitude,
-                            apiTimeout: null);
+                            retailerSearchFilters: searchFilters,
+                            distanceCenterPointLatitude: distanceCenterLocation.Latitude,
+                            distanceCenterPointLongitude: distanceCenterLocation.Longitude);
                     break;
             }
 

@@ -11,7 +11,6 @@ using Veltalix.Forms.Service.Core;
 using Veltalix.Forms.ViewModel;
 using Veltalix.Forms.Xform;
 using Veltalix.Provider.Core;
-using Veltalix.Service.Core;
 using NGettext;
 using TalvoTia.Model;
 using TalvoTia.Store;
@@ -101,10 +100,10 @@ namespace TalvoTia.Vue.StoreSubcomponents
             InitDebouncer();
 
             OnlineServicesPresenter.Configure(
-                onCloseContext: HandleCloseContext,
+                actOnCloseContext: HandleCloseContext,
                 actOnEntryTextChanged: HandleEntryTextChanged,
                 actOnOnlineServiceTapped: HandleOnlineServiceTapped,
-                actOnLoadMore: HandleLoadMoreServices,
+                actOnLoadMoreServices: HandleLoadMoreServices,
                 actOnRetry: HandleRetry);
         }
 
@@ -124,7 +123,7 @@ namespace TalvoTia.Vue.StoreSubcomponents
         protected override async Task PresentInternal()
         {
             ICatalog catalog = await CatalogProvider.GetLocalCatalog();
-            OnlineServicesPresenter.Update(Segment.MainContext);
+            OnlineServicesPresenter.Update(Segment.Right);
 
             // Only the first successful load fills the list; after that, showing the screen again
             // keeps the results already loaded.
@@ -156,7 +155,7 @@ namespace TalvoTia.Vue.StoreSubcomponents
             }
 
             // This runs on every presentation, after the first-load branch, whatever its outcome.
-            MainThread.BeginInvokeOnMainThread(() => OnlineServicesPresenter.Update(loading: true));
+            MainThread.BeginInvokeOnMainThread(() => OnlineServicesPresenter.Update(enableSearch: true));
         }
 
         /// <summary>
@@ -226,7 +225,7 @@ namespace TalvoTia.Vue.StoreSubcomponents
             // The filter is read from the store, so every caller has to commit the presenter's
             // filter before calling Load, as GetOnlineServices and HandleRetry do.
             OnlineServiceFilterConfiguration filterConfiguration = await GetLatestFilterConfigurationOrDefault();
-            TalvoTiaRetailerSearchFilters searchFilters = TalvoTiaRetailerSearchFilters.GetEmerchantAutocompleteFilters(Store, name: filterConfiguration.Name);
+            TalvoTiaRetailerSearchFilters searchFilters = TalvoTiaRetailerSearchFilters.GetEmerchantAutocompleteFilters(Store, null, filterConfiguration.Name);
 
             // Se non ci sono categorie non mi serve più di tanto che 
             // siano in searchFilters in quanto si tratta di ricerca nominativa 
@@ -264,7 +263,7 @@ namespace TalvoTia.Vue.StoreSubcomponents
             {
                 searchConfiguration = new RetailerSearchConfiguration<TalvoTiaRetailerSearchFilters>(
                 cancellationToken: default,
-                searchFilters: searchFilters,
+                retailerSearchFilters: searchFilters,
                 limit: mapConfiguration.MaxNumberOfRetailers,
                 offset: LoadPage);
             }

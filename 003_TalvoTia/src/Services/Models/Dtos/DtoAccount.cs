@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace TalvoTia.Services.Models.Dtos
+namespace TalvoTia.Dto
 {
     public class DtoWalletsMeta
     {

@@ -1,5 +1,4 @@
 using Veltalix.Forms.Extensions;
-using Veltalix.Forms.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,0 +1,10 @@
+namespace Veltalix.Ioc.Core
+{
+    /// <summary>
+    /// The app's dependency container.
+    /// </summary>
+    public interface Container
+    {
+        T Resolve<T>();
+    }
+}

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+using Veltalix.Model.Core;
+
+namespace Veltalix.Provider.Core
+{
+    public interface ConfigurationProvider
+    {
+        Task<Configuration> GetAppConfiguration();
+    }
+}

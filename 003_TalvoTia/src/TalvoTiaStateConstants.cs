@@ -1,0 +1,18 @@
+using Xamarin.Forms.StateSquid;
+
+namespace TalvoTia
+{
+    /// <summary>
+    /// The StateSquid states that the app's views show for each of their named conditions.
+    /// </summary>
+    public static class TalvoTiaStateConstants
+    {
+        public static class AccountSelectorPaneltState
+        {
+            /// <summary>
+            /// The account list, shown by the views' "Success" state view.
+            /// </summary>
+            public static State List => State.Success;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VuexSharp
+{
+    /// <summary>
+    /// The state held by one module.
+    /// </summary>
+    public interface State
+    {
+    }
+}

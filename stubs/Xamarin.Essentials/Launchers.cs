@@ -1,0 +1,66 @@
+// Stands in for Xamarin.Essentials' Browser, Launcher, Map and PhoneDialer: each prints what the phone would open.
+using System;
+using System.Threading.Tasks;
+
+namespace Xamarin.Essentials
+{
+    public static class Browser
+    {
+        public static Task OpenAsync(string uri) => OpenAsync(new Uri(uri));
+
+        public static Task OpenAsync(Uri uri)
+        {
+            Console.WriteLine($"[browser] {uri}");
+            return Task.CompletedTask;
+        }
+    }
+
+    public static class Launcher
+    {
+        public static Task OpenAsync(Uri uri)
+        {
+            Console.WriteLine($"[launcher] {uri}");
+            return Task.CompletedTask;
+        }
+
+        public static async Task<bool> TryOpenAsync(string uri)
+        {
+            if (!Uri.TryCreate(uri, UriKind.Absolute, out var parsed))
+            {
+                return false;
+            }
+            await OpenAsync(parsed);
+            return true;
+        }
+    }
+
+    public class MapLaunchOptions
+    {
+        public string Name { get; set; }
+    }
+
+    public static class Map
+    {
+        public static Task OpenAsync(Location location, MapLaunchOptions options)
+        {
+            Console.WriteLine($"[maps] {options?.Name} at {location.Latitude},{location.Longitude}");
+            return Task.CompletedTask;
+        }
+    }
+
+    public static class PhoneDialer
+    {
+        public static void Open(string number)
+        {
+            if (string.IsNullOrWhiteSpace(number))
+            {
+                throw new ArgumentNullException(nameof(number));
+            }
+            Console.WriteLine($"[phone] {number}");
+        }
+    }
+
+    public class FeatureNotSupportedException : NotSupportedException
+    {
+    }
+}
