@@ -140,6 +140,12 @@ namespace TalvoTia.Host
                 case Switch toggle:
                     Add(toggle.IsToggled ? "(on)" : "(off)");
                     return;
+                case Xamarin.Forms.GoogleMaps.Map map:
+                    foreach (var pin in map.Pins.Where(p => p.IsVisible).ToList())
+                    {
+                        lines.Add(new ScreenLine { Text = (pin == map.SelectedPin ? "(pin*) " : "(pin) ") + pin.Label, Name = pin.Label, Element = map, Row = map, Tap = () => map.SendPinClicked(pin) });
+                    }
+                    return;
                 case WebView web:
                     Browse(web, lines, row);
                     return;
@@ -149,12 +155,13 @@ namespace TalvoTia.Host
                     Walk(list.Footer as View, lines, row);
                     return;
             }
-            if (!(element is Layout) && Get(element, "ItemsSource") is IEnumerable items && Get(element, "ItemTemplate") is DataTemplate template)
+            var children = ((IElementController)element).LogicalChildren.ToList();
+            // Items that no view shows yet are the platform's to show, each from the template.
+            if (children.Count == 0 && !(element is Layout) && Get(element, "ItemsSource") is IEnumerable items && Get(element, "ItemTemplate") is DataTemplate template)
             {
                 TemplatedRows(element, items, template, lines);
                 return;
             }
-            var children = ((IElementController)element).LogicalChildren.ToList();
             // A control's own text, placeholder or title shows when no view inside it shows it.
             if (!(element is Page) && children.Count == 0)
             {

@@ -36,7 +36,12 @@ namespace Veltalix.Forms.Provider.Core
 
         public double? DistanceCenterPointLongitude { get; }
 
-        public RetailerSearchConfiguration(double? centerLatitude = null, double? centerLongitude = null, double? maxRadius = null, int? limit = null, int? offset = null, CancellationToken? cancellationToken = null, TSearchFilter retailerSearchFilters = default, double? distanceCenterPointLatitude = null, double? distanceCenterPointLongitude = null)
+        /// <summary>
+        /// Milliseconds a test provider waits before answering.
+        /// </summary>
+        public int? TestDelay { get; }
+
+        public RetailerSearchConfiguration(double? centerLatitude = null, double? centerLongitude = null, double? maxRadius = null, int? limit = null, int? offset = null, CancellationToken? cancellationToken = null, TSearchFilter retailerSearchFilters = default, double? distanceCenterPointLatitude = null, double? distanceCenterPointLongitude = null, int? testDelay = null)
         {
             CenterLatitude = centerLatitude;
             CenterLongitude = centerLongitude;
@@ -47,6 +52,7 @@ namespace Veltalix.Forms.Provider.Core
             RetailerSearchFilters = retailerSearchFilters;
             DistanceCenterPointLatitude = distanceCenterPointLatitude;
             DistanceCenterPointLongitude = distanceCenterPointLongitude;
+            TestDelay = testDelay;
         }
 
         public RetailerSearchConfiguration<TSearchFilter> WithRadius(double radius) =>
