@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using TalvoTia.Host;
+using Xunit;
+
+namespace TalvoTia.Tests
+{
+    /// <summary>
+    /// The app as a person meets it: a fresh backend stand-in (always on the same loopback port,
+    /// since the app reads TALVOTIA_SERVER once), a fresh device (its own preferences file) or the
+    /// one of the session before, and the app started through the host's own classes. Tests that
+    /// use it join the "Xamarin.Forms application" collection: Forms keeps its state in statics.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        static readonly int Port = FreePort();
+        static Backend.Server server;
+        static string device;
+
+        public Backend.Server Server => server;
+
+        public HostRunner Runner { get; }
+
+        public StringWriter Output { get; } = new StringWriter();
+
+        /// <param name="sameDevice">Keeps the device (preferences) and the backend of the session before.</param>
+        public AppSession(bool sameDevice = false)
+        {
+            if (!sameDevice || server == null)
+            {
+                server?.Dispose();
+                server = Backend.Server.Start("http://127.0.0.1:" + Port);
+                device = Path.Combine(Path.GetTempPath(), "talvotia-test-" + Guid.NewGuid() + ".json");
+            }
+            Environment.SetEnvironmentVariable("TALVOTIA_SERVER", server.Address.TrimEnd('/'));
+            Environment.SetEnvironmentVariable("TALVOTIA_PREFERENCES", device);
+            Runner = new HostRunner(Output);
+            PhoneApp.Start(Runner);
+        }
+
+        /// <summary>Waits until the screen shows the text, failing with the screen when it doesn't.</summary>
+        public void Sees(string text, int seconds = 20) =>
+            Assert.True(Runner.WaitFor(text, TimeSpan.FromSeconds(seconds)), "not on screen: " + text + "\n" + Runner.ScreenText + "\n" + Output);
+
+        public void Do(string command) => Runner.Execute(command);
+
+        public void Dispose() => Runner.Execute("quit");
+
+        static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
