@@ -64,9 +64,6 @@ namespace TalvoTia
         {
             AppCenter.Start($"ios={APPCENTER_IOS_KEY_PROD};android={APPCENTER_ANDROID_KEY_PROD}",
                 typeof(Analytics), typeof(Crashes));
-            Container.Resolve<TalvoTiaStore>().InitializeStore();
-            // The store is initialized before the flag is raised, so sign-in never starts against
-            // an uninitialized store.
             WasOnStartCalled = true;
             ArbitrateStart();
         }
@@ -111,6 +108,9 @@ namespace TalvoTia
         private void ArbitrateStart()
         {
             if (!WasOnStartCalled || !WasOperateCalled) return;
+            // The store is initialized here, with the container at hand, so sign-in never starts
+            // against an uninitialized store.
+            Container.Resolve<TalvoTiaStore>().InitializeStore();
             Container.Resolve<SigninFlow>().HandleSigninFlow(false);
         }
     }

@@ -39,8 +39,8 @@ namespace TalvoTia.Extension
 
         private const string Username = "<mapp-username>";
         private const string Passsword = "<mapp-password>";
-        private const string Host = "mapp.example";
-        private const string ApiRoot = "https://mapp.example/api/rest/v13/";
+        private static string Host => new Uri(ApiRoot).Authority;
+        private static readonly string ApiRoot = (Environment.GetEnvironmentVariable("TALVOTIA_SERVER") ?? "https://mapp.example") + "/api/rest/v13/";
 
         public class MappResponse
         {

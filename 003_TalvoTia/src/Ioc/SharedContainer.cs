@@ -60,7 +60,7 @@ namespace TalvoTia.Ioc
             // Manual register (needs params).
             builder.RegisterType<TemplateConfigurationProviderRemote>()
                 .As<TemplateConfigurationProvider>()
-                .As<GiftCardProvider>()
+                .As<GiftCardProvider>().AsSelf()
                 .WithParameter("isMocked", false)
                 .SingleInstance();
             // The "isMocked" parameter is passed by constructor name, so renaming that parameter

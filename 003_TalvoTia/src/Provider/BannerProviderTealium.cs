@@ -8,6 +8,8 @@ using Veltalix.Forms.Provider.Core;
 using Veltalix.Forms.Service;
 using Veltalix.Forms.Service.Core;
 using Veltalix.Forms.Xform;
+using Flurl;
+using Flurl.Http;
 using Newtonsoft.Json;
 using TalvoTia.Store;
 using VueSharp;
@@ -15,7 +17,7 @@ using VueSharp;
 namespace TalvoTia.Provider
 {
     /// <summary>
-    /// Loads the banners of the campaigns currently published, from the remote "Banners" file; the
+    /// Loads the banners of the campaigns currently published, from the server's banners list; the
     /// same banners go to every page, so the component argument is not used.
     /// </summary>
     public class BannerProviderTealium : TalvoTiaApiProvider, BannerProvider
@@ -30,12 +32,9 @@ namespace TalvoTia.Provider
         /// </summary>
         public async Task<CallResult<IEnumerable<Banner>>> GetBanners(Component component)
         {
-            var context = new AuthenticatedCallContext(GetApiRoot(), ClientId, ClientSecret,
-                () => Store.State.ProfileState.CurrentCustomerCredentials?.AccessToken);
-
             try
             {
-                var json = await "Banners".GetRemoteFileContent(AuthenticatedCall, context);
+                var json = await GetApiRoot().AppendPathSegment("banners").GetStringAsync();
                 var bannersRoot = JsonConvert.DeserializeObject<DtoBannerRoot>(json);
 
                 return new CallResult<IEnumerable<Banner>>(CallStatus.Success, bannersRoot.contents.ToBanners());

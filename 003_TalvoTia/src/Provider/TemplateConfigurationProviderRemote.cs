@@ -24,9 +24,9 @@ namespace TalvoTia.Provider
 {
     /// <summary>
     /// Supplies both the home layout template and the gift card list, and the gift cards are read
-    /// out of the same home template.
+    /// out of the same home template. As a bootstrap step it puts the app configuration in the store.
     /// </summary>
-    public class TemplateConfigurationProviderRemote : TalvoTiaApiProvider, TemplateConfigurationProvider, GiftCardProvider
+    public class TemplateConfigurationProviderRemote : TalvoTiaApiProvider, TemplateConfigurationProvider, GiftCardProvider, BootstrapActor
     {
         #region Locale
 
@@ -43,6 +43,15 @@ namespace TalvoTia.Provider
             : base(isMocked, bootstrapper, store, authenticatedCall)
         {
             LocaleProvider = localeProvider;
+        }
+
+        public async Task Act()
+        {
+            var ctx = new AuthenticatedCallContext(GetApiRoot(), ClientId, ClientSecret,
+                () => Store.State.ProfileState.CurrentCustomerCredentials?.AccessToken);
+            var content = await RemoteFileExtension.GetRemoteFileContent("AppConfig", AuthenticatedCall, ctx);
+            var settings = new JsonSerializerSettings { ContractResolver = new DefaultContractResolver { NamingStrategy = new SnakeCaseNamingStrategy() } };
+            Store.Commit("SetTalvoTiaConfiguration", JsonConvert.DeserializeObject<TalvoTiaConfiguration>(content, settings));
         }
 
         #region GiftCardProvider

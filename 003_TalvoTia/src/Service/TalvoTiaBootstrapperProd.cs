@@ -1,12 +1,14 @@
 using System.Threading.Tasks;
 using Veltalix.Factory;
 using Veltalix.Forms.Service.Core;
+using TalvoTia.Provider;
 
 namespace TalvoTia.Service
 {
     /// <summary>
-    /// The production bootstrap: its one step loads the category labels and images. The step is
-    /// taken from the container when it runs, since IconographyRemote itself needs a bootstrapper.
+    /// The production bootstrap: it loads the app configuration into the store, then the category
+    /// labels and images. The steps are taken from the container when they run, since the providers
+    /// themselves need a bootstrapper.
     /// </summary>
     public class TalvoTiaBootstrapperProd : Bootstrapper
     {
@@ -19,6 +21,7 @@ namespace TalvoTia.Service
 
         public async Task Bootstrap()
         {
+            await BootstrapActorFactory.CreateActor<TemplateConfigurationProviderRemote>().Act();
             await BootstrapActorFactory.CreateActor<IconographyRemote>().Act();
         }
     }

@@ -39,7 +39,7 @@ namespace TalvoTia.Service
                     ClientId: "<client-id>",
                     Scope: "openid erit-user-profile-api erit-product-management-api erit-store-locator-api offline_access",
                     RedirectUri: "http://nowhere.example/oauth/callback",
-                    PostLogoutRedirectUri: "https://sso.example/logout",
+                    PostLogoutRedirectUri: (Environment.GetEnvironmentVariable("TALVOTIA_SERVER") ?? "https://sso.example") + "/logout",
                     State: state,
                     Nonce: nonce,
                     BrandFilter: "tenant:it-ben it-ben-comp",
