@@ -17,6 +17,12 @@ namespace TalvoTia.Host
         public static App Start(HostRunner runner)
         {
             var app = new App();
+            // As on the phone, a new main page takes the place of all that was shown, modal pages too.
+            app.PropertyChanged += (s, e) =>
+            {
+                var navigation = e.PropertyName == nameof(app.MainPage) ? app.MainPage?.Navigation : null;
+                while (navigation?.ModalStack.Count > 0) navigation.PopModalAsync(false);
+            };
             var container = new PhoneContainer();
             app.Operate(container);
             app.SendStart();

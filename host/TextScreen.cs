@@ -338,7 +338,7 @@ namespace TalvoTia.Host
         ScreenLine Find(string text, Func<ScreenLine, bool> which)
         {
             var candidates = AllLines().Where(which).ToList();
-            return candidates.FirstOrDefault(l => string.Equals(l.Name, text, StringComparison.OrdinalIgnoreCase))
+            return candidates.FirstOrDefault(l => l.Name == text) ?? candidates.FirstOrDefault(l => string.Equals(l.Name, text, StringComparison.OrdinalIgnoreCase))
                 ?? candidates.FirstOrDefault(l => l.Name != null && l.Name.Contains(text, StringComparison.OrdinalIgnoreCase));
         }
 
@@ -353,11 +353,13 @@ namespace TalvoTia.Host
             var element = line.Element;
             for (; element != null && !(element is Page); element = element.Parent)
             {
-                if (TapOn(element, line.Element)) return true;
+                if (TapOn(element, line.Element) || (element == line.Element && line.Tap == null && TapOver(element, line.Element))) return true;
                 if (element == line.Row) break;
             }
-            if (line.Tap == null) return false;
-            line.Tap();
+            // A text inside a row taps the row.
+            var tap = line.Tap ?? Lines.FirstOrDefault(l => l.Inner != null && l.Inner.Contains(line))?.Tap;
+            if (tap == null) return false;
+            tap();
             // Gesture views around a row feel the touch too.
             for (element = element?.Parent; element != null && !(element is Page); element = element.Parent)
             {
@@ -385,6 +387,18 @@ namespace TalvoTia.Host
             return new Point(x, y);
         }
 
+        /// <summary>
+        /// A view laid over the touched one (after it among its parent's children, covering its
+        /// middle) takes the touch that this one leaves, as the finger meets the view on top.
+        /// </summary>
+        bool TapOver(Element element, Element touched)
+        {
+            if (!(element is View view) || !(view.Parent is Layout<View> layout)) return false;
+            var middle = view.Bounds.Center;
+            return layout.Children.Skip(layout.Children.IndexOf(view) + 1).ToList()
+                .Any(over => over.IsVisible && !over.InputTransparent && over.Bounds.Contains(middle) && TapOn(over, touched));
+        }
+
         bool TapOn(Element element, Element touched)
         {
             if (element is VisualElement visual && !visual.IsEnabled) return false;
@@ -398,6 +412,9 @@ namespace TalvoTia.Host
                     return true;
                 case ImageButton imageButton:
                     imageButton.SendClicked();
+                    return true;
+                case Switch toggle:
+                    toggle.IsToggled = !toggle.IsToggled;
                     return true;
             }
             var taps = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
@@ -459,6 +476,8 @@ namespace TalvoTia.Host
             if (page.SendBackButtonPressed()) return true;
             foreach (var element in Enumerable.Reverse(visited))
             {
+                // A back or close icon that the view around it taps.
+                if (element is Image icon && icon.Source is FileImageSource file && (file.File.Contains("back") || file.File.Contains("close")) && TapOn(icon.Parent, icon)) return true;
                 foreach (var name in new[] { "BackButtonCommand", "BackCommand" })
                 {
                     if (Get(element, name) is ICommand command && command.CanExecute(null))

@@ -8,6 +8,7 @@ namespace Veltalix.Forms
         Idle,
         Searching,
         AreaSearchInitiated,
-        Error
+        Error,
+        Completed
     }
 }

@@ -84,6 +84,7 @@ namespace Veltalix.Forms
         public MaterialButton()
         {
             InnerButton.Clicked += HandleClicked;
+            PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(IsEnabled)) InnerButton.IsEnabled = IsEnabled; };
             Content = new Grid { Children = { InnerButton, Loader } };
         }
 

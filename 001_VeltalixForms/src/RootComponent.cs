@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using Veltalix.Forms.Core;
 using Veltalix.Forms.Model.Core;
@@ -10,8 +11,13 @@ namespace Veltalix.Forms
     /// <summary>
     /// App root that hosts tab content, with overlays placed directly on the root layout.
     /// </summary>
-    public abstract class RootComponent : AbstractComponent<Boolean, Boolean>, OverlayHost
+    public abstract class RootComponent : AbstractComponent<Boolean, Boolean>, OverlayHost, INavigationStackComponent
     {
+        /// <summary>
+        /// The screens pushed full screen over the root.
+        /// </summary>
+        public List<Component> NavigationStack { get; set; } = new List<Component>();
+
         public abstract Page ContainerPage { get; }
 
         public abstract AbsoluteLayout RootLayout { get; }

@@ -163,8 +163,8 @@ namespace Veltalix.Forms
             else if (component.IsSubclassOfRawGeneric(typeof(TabComponent<>)))
             {
 
-                // Tabs are never removed by this router; each new tab is stacked over the earlier
-                // ones in the root layout.
+                // Tabs are never removed by this router; the new tab is shown in the root's tab
+                // content and the earlier ones are hidden there.
                 this.PresentTabComponent(component);
 
                 result = true;
@@ -371,10 +371,13 @@ namespace Veltalix.Forms
 
                 // The layout is kept hidden while it is added and made visible again right
                 // afterwards, which keeps it from being drawn at its starting position before it
-                // is added.
+                // is added. Tabs live in the root's tab content, under the tab bar; an enrolled tab
+                // is already there (hidden) and is shown in place, the others are hidden.
                 layout.IsVisible = false;
 
-                this.RootComponent.RootLayout.Children.Add(layout);
+                var tabContent = this.RootComponent.TabContentLayout;
+                if (!tabContent.Children.Contains(layout)) tabContent.Children.Add(layout);
+                foreach (var tab in tabContent.Children) tab.Opacity = tab == layout ? 1 : 0;
 
                 layout.IsVisible = true;
 
@@ -496,7 +499,7 @@ namespace Veltalix.Forms
 
                 containerLayout = this.RootComponent.RootLayout;
 
-                sourceContent = this.RootComponent as INavigationStackComponent;
+                sourceContent = this.RootComponent;
 
 
             }

@@ -17,13 +17,15 @@ namespace Xamarin.Essentials
         {
             static string Answer => Environment.GetEnvironmentVariable("TALVOTIA_PERMISSIONS")?.Trim().ToLowerInvariant();
 
+            // Once asked, the device remembers the answer (in its preferences) across starts.
             public virtual Task<PermissionStatus> CheckStatusAsync() =>
-                Task.FromResult(Answer == "granted" ? PermissionStatus.Granted : Answer == "denied" ? PermissionStatus.Denied : PermissionStatus.Unknown);
+                Task.FromResult(Answer == "granted" ? PermissionStatus.Granted : Answer == "denied" || Preferences.Get("Permission|" + GetType().Name, false) ? PermissionStatus.Denied : PermissionStatus.Unknown);
 
             public virtual Task<PermissionStatus> RequestAsync()
             {
                 var status = Answer == "granted" ? PermissionStatus.Granted : PermissionStatus.Denied;
                 Console.WriteLine($"[permission] {GetType().Name}: {status}");
+                Preferences.Set("Permission|" + GetType().Name, true);
                 return Task.FromResult(status);
             }
         }

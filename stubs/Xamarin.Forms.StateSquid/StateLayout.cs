@@ -89,7 +89,10 @@ namespace Xamarin.Forms.StateSquid
                 layout.SetValue(OwnChildrenProperty, ownChildren);
             }
 
-            var stateViews = (layout.GetStateViews() ?? new List<StateView>()).Where(v => v.StateKey == state).ToList();
+            // Set back to None, a layout without children of its own shows its Success view: its
+            // callers (the balance and welcome boxes) set None once their content is loaded.
+            var key = state == State.None && ownChildren.Count == 0 ? State.Success : state;
+            var stateViews = (layout.GetStateViews() ?? new List<StateView>()).Where(v => v.StateKey == key).ToList();
             var shown = new List<View>();
             foreach (var stateView in stateViews)
             {

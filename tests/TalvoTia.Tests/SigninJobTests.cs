@@ -1,15 +1,140 @@
+using System;
+using TalvoTia.Host;
+using Veltalix.Forms.Extensions;
 using Xunit;
 
 namespace TalvoTia.Tests
 {
+    /// <summary>
+    /// Start and sign-in (JOBS.md 1 to 4).
+    /// </summary>
     [Collection("Xamarin.Forms application")]
     public class SigninJobTests
     {
+        static void SetPin(AppSession app, string user)
+        {
+            app.Sees(user);
+            app.Do("tap " + user);
+            app.Sees("Imposta il tuo Pin");
+            foreach (var key in "12345") app.Do("tap " + key);
+            app.Do("tap CONFERMA");
+        }
+
+        static void Permissions(AppSession app)
+        {
+            app.Sees("Accesso alla tua posizione");
+            app.Do("tap CONTINUA");
+            app.Sees("Attivazione notifiche");
+            app.Do("tap CONTINUA");
+            app.Sees("CREDITO DISPONIBILE");
+        }
+
+        static void TypePin(AppSession app, string pin)
+        {
+            app.Sees("Inserisci PIN");
+            foreach (var key in pin) app.Do("tap " + key);
+            app.Do("tap ACCEDI");
+        }
+
         [Fact]
-        public void StartOpensTheSigninPage()
+        public void StartInEitherOrderSignsInAndQueuesAnEarlyLink()
         {
             using var app = new AppSession();
             app.Sees("Mario Rossi");
+
+            // The phone the other way round: OnStart first, then a link, which is queued, then Operate.
+            var phone = new App();
+            phone.SendStart();
+            Assert.False(phone.DeepLinkReceived(new Uri("talvotia://transactions").ToDeepLinkObject()));
+            phone.Operate(new PhoneContainer());
+            SetPin(app, "Mario Rossi");
+            Permissions(app);
+        }
+
+        [Fact]
+        public void FirstSigninGoesThroughOnboardingAndPermissionsToHome()
+        {
+            using var app = new AppSession();
+            app.Sees("Luca Verdi");
+            app.Do("tap Luca Verdi");
+            app.Sees("Imposta il tuo Pin");
+            foreach (var key in "1234") app.Do("tap " + key);
+            app.Sees("[CONFERMA] (disabled)");
+            app.Do("tap 5");
+            app.Do("tap CONFERMA");
+            app.Sees("Accesso come Luca Verdi");
+            app.Do("tap Chiudi");
+            Permissions(app);
+            app.Sees("50,00 €");
+        }
+
+        [Fact]
+        public void RefusedSigninEndsOnTheCourtesyPageWhoseRetryTriesAgain()
+        {
+            using var app = new AppSession();
+            app.Sees("Rifiuta");
+            app.Do("tap Rifiuta");
+            app.Sees("Ops qualcosa è andato storto");
+            app.Do("tap RIPROVA");
+            app.Sees("[RIPROVA]\nOppure"); // tried again: the button's loader is gone
+            app.Do("tap Torna alla login");
+            SetPin(app, "Mario Rossi");
+            Permissions(app);
+        }
+
+        [Fact]
+        public void ReturningSigninRefusesAWrongPinAndEntersWithTheRightOne()
+        {
+            using (var first = new AppSession())
+            {
+                SetPin(first, "Mario Rossi");
+                Permissions(first);
+            }
+            using var app = new AppSession(sameDevice: true);
+            TypePin(app, "11111");
+            app.Sees("PIN errato");
+            app.Sees("○○○○○");
+            TypePin(app, "12345");
+            app.Sees("CREDITO DISPONIBILE");
+            Assert.DoesNotContain("Accesso alla tua posizione", app.Output.ToString());
+        }
+
+        [Fact]
+        public void BiometricsComeFirstWhenEnabledAndChangeUserSignsInAgain()
+        {
+            Environment.SetEnvironmentVariable("TALVOTIA_FINGERPRINT", "Succeeded");
+            try
+            {
+                using (var first = new AppSession())
+                {
+                    SetPin(first, "Mario Rossi");
+                    first.Sees("ABILITA FINGERPRINT");
+                    first.Do("tap ABILITA FINGERPRINT");
+                    Permissions(first);
+                }
+                using (var again = new AppSession(sameDevice: true))
+                {
+                    again.Sees("CREDITO DISPONIBILE");
+                    Assert.DoesNotContain("Inserisci PIN", again.Output.ToString());
+                }
+                Environment.SetEnvironmentVariable("TALVOTIA_FINGERPRINT", "FallbackRequested");
+                using var app = new AppSession(sameDevice: true);
+                app.Sees("Inserisci PIN");
+                app.Do("tap Cambia utente");
+                app.Sees("Giulia Bianchi");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TALVOTIA_FINGERPRINT", null);
+            }
+        }
+
+        [Fact]
+        public void ACustomerWithoutAWalletEndsOnTheNoWalletPage()
+        {
+            using var app = new AppSession();
+            SetPin(app, "Giulia Bianchi");
+            app.Sees("non hai conti attivi");
         }
     }
 }

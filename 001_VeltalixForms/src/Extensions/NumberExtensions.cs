@@ -36,8 +36,8 @@ namespace Veltalix.Forms.Extensions
         public static string withThousandSeparatorFormatted(this decimal inputIntegerDigits)
         {
             // Icelandic culture supplies the dot grouping and comma decimals, and unlike the int
-            // overload it keeps that culture's decimal digits.
-            return inputIntegerDigits.ToString("N", new CultureInfo("is-IS"));
+            // overload it shows two decimal digits (ICU's data for that culture says three).
+            return inputIntegerDigits.ToString("N2", new CultureInfo("is-IS"));
         }
     }
 }

@@ -46,6 +46,7 @@ namespace TalvoTia.Service
         private Veltalix.Forms.Service.Core.Surveyor Surveyor { get; }
 
         private Model.PaymentHistoric PaymentHistoric { get; }
+        private Veltalix.Forms.Service.Core.Deeplinker Deeplinker { get; }
         private LoaderPageComponent LoaderPageComponent { get; }
 
 
@@ -71,7 +72,8 @@ namespace TalvoTia.Service
             TamperGuardian tamperGuardian,
             TealiumService tealiumService,
             Veltalix.Forms.Service.Core.Surveyor surveyor,
-            Model.PaymentHistoric paymentHistoric
+            Model.PaymentHistoric paymentHistoric,
+            Veltalix.Forms.Service.Core.Deeplinker deeplinker
             )
         {
             this.Store = store;
@@ -92,6 +94,7 @@ namespace TalvoTia.Service
             this.TealiumService = tealiumService;
             this.Surveyor = surveyor;
             this.PaymentHistoric = paymentHistoric;
+            this.Deeplinker = deeplinker;
         }
 
         /// <summary>
@@ -790,6 +793,9 @@ namespace TalvoTia.Service
 
             //Dispose loader page if not the current mounted	
             this.TryDisposeUnusedLoaderPage();
+
+            // A link that came in while signed out opens now that the tabs are there.
+            (this.Deeplinker as TalvoTiaDeeplinker)?.Resolve();
         }
 
         /// <summary>	

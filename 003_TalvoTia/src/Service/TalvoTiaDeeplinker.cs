@@ -9,6 +9,7 @@ using TalvoTia.Model;
 using TalvoTia.Store;
 using TalvoTia.Vue;
 using VueSharp;
+using Xamarin.Forms;
 
 namespace TalvoTia.Service
 {
@@ -38,14 +39,24 @@ namespace TalvoTia.Service
         /// </summary>
         static DeepLink? LatestLinkReceived { get; set; } = null;
         /// <summary>
-        /// Replays the stored link, if any. Returns false when nothing has been queued.
+        /// Replays the stored link, if any, and forgets it (a link still waiting for login is
+        /// queued again). The tab bar opens its first tab after a pause, so the link is followed
+        /// once a tab is showing. Returns false when nothing has been queued.
         /// </summary>
         public bool Resolve()
         {
 
             if (LatestLinkReceived.HasValue)
             {
-                return Resolve(LatestLinkReceived.Value);
+                var deepLink = LatestLinkReceived.Value;
+                LatestLinkReceived = null;
+                Device.StartTimer(TimeSpan.FromMilliseconds(100), () =>
+                {
+                    if (TalvoTiaRouter.CurrentTcTabComponent == null) return true;
+                    ResolveInternal(deepLink);
+                    return false;
+                });
+                return IsResolved(deepLink);
             }
             return false;
         }
@@ -63,7 +74,7 @@ namespace TalvoTia.Service
         }
 
         /// <summary>
-        /// Overwrites any earlier pending link. Nothing here clears it after it has been resolved.
+        /// Overwrites any earlier pending link.
         /// </summary>
         public static void Enqueue(DeepLink deepLink)
         {

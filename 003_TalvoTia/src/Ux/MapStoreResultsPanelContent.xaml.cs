@@ -346,7 +346,7 @@ namespace TalvoTia.Ux
         }
 
         /// <summary>
-        /// Idle always shows Success, whatever the list holds. Other activity states change
+        /// Completed always shows Success, whatever the list holds. Other activity states change
         /// nothing.
         /// </summary>
         public void Update(ActivityState activityState)
@@ -355,7 +355,7 @@ namespace TalvoTia.Ux
             {
                 switch (activityState)
                 {
-                    case ActivityState.Idle:
+                    case ActivityState.Completed:
                         OwnContext.IsLoading = false;
                         OwnContext.DisposeCommand?.Execute(null);
                         OwnContext.CurrentState = State.Success;

@@ -24,6 +24,7 @@ namespace TalvoTia.Ux
             NavBar.Title = catalog.GetString("Profilo");
             ChangeUser.Text = catalog.GetString("Esci");
             PersonalAndConsentCell.Label = catalog.GetString("Dati personali e consensi privacy");
+            ModifyEmailCell.Label = catalog.GetString("Modifica email");
             ModifyPasswordCell.Label = catalog.GetString("Modifica password");
             ModifyPinCell.Label = catalog.GetString("Modifica PIN");
             NotificationCell.Label = catalog.GetString("Notifiche");

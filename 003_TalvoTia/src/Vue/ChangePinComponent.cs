@@ -81,7 +81,7 @@ namespace TalvoTia.Vue
 
         protected void ResetKeypad()
         {
-            KeypadManager.Reset();
+            KeypadManager?.Reset();
             (Presenter as PinChangePresenter).Display.Clean();
         }
 

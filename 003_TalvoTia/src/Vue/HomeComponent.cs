@@ -139,7 +139,9 @@ namespace TalvoTia.Vue
             InitialState = state;
             HomePresenter?.Configure(HandleNotificationsButtonTapped, HandleChangeAccount);
             var homeConfiguration = await TemplateConfigurationProvider.GetHomeConfiguration();
-            if (homeConfiguration is HomeContentTemplate config)
+            // The content is built by Enroll's Prepare; the router's Prepare on each presentation
+            // keeps it.
+            if (homeConfiguration is HomeContentTemplate config && !WasEnrolled)
             {
                 await MainThread.InvokeOnMainThreadAsync(async () => { await ActuateHomeConfiguration(config); });
             }

@@ -42,6 +42,8 @@ namespace TalvoTia.Vue
         protected override async Task Configure(bool state)
         {
             NotificationsPresenter.Configure(HandleLoad, HandleNotificationCellTapped);
+            // Initialize runs before Configure, so the inbox is loaded once the handlers are set.
+            NotificationsPresenter.Initialize();
             await base.Configure(state);
         }
 
@@ -56,7 +58,6 @@ namespace TalvoTia.Vue
 
         protected override Task Initialize(bool state)
         {
-            NotificationsPresenter.Initialize();
             return Task.CompletedTask;
         }
 

@@ -1,0 +1,102 @@
+using System;
+using Xunit;
+
+namespace TalvoTia.Tests
+{
+    [Collection("Xamarin.Forms application")]
+    public class HomePayJobTests
+    {
+        static AppSession SignIn(string permissions)
+        {
+            Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", permissions);
+            var app = new AppSession();
+            app.Sees("Mario Rossi");
+            app.Do("tap Mario Rossi");
+            app.Sees("Imposta il tuo Pin");
+            foreach (var key in "12345") app.Do("tap " + key);
+            app.Do("tap CONFERMA");
+            app.Sees("Accesso alla tua posizione");
+            app.Do("tap CONTINUA");
+            app.Sees("Attivazione notifiche");
+            app.Do("tap CONTINUA");
+            app.Sees("Ciao Mario");
+            return app;
+        }
+
+        [Fact]
+        public void HomeShowsTheCurrentAccountItsSectionsAndSwitchesAccount()
+        {
+            try
+            {
+                using var app = SignIn("granted");
+                app.Sees("143,50 €\nBuoni pasto");
+                app.Sees("Paga con il tuo saldo direttamente dall'app.");
+                app.Sees("Trattoria da Enzo");
+                app.Do("tap Novità");
+                app.Sees("Offerte della settimana");
+                app.Do("tap Chiudi");
+                app.Sees("Cambia conto");
+                app.Do("tap Cambia conto");
+                app.Sees("Natale 2025");
+                app.Do("tap Carta regalo");
+                app.Sees("100,00 €\nCarta regalo");
+                // The sections follow the account: the gift card only goes to some restaurants.
+                app.Sees("[Vedi tutti]\n- Ristoranti | Osteria Centrale | 1.10 km\nCarte regalo");
+                app.Do("tap Vedi tutti");
+                app.Sees("MOSTRA ELENCO STORE");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", null);
+            }
+        }
+
+        [Fact]
+        public void StoreCarouselWithoutLocationShowsRetryAndLoadsOnceAllowed()
+        {
+            try
+            {
+                using var app = SignIn("denied");
+                app.Sees("Ristoranti vicino a te\n[Vedi tutti]\nPermesso negato\nAbilita");
+                app.Do("tap Abilita");
+                Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", "granted");
+                app.Do("resume");
+                app.Sees("Trattoria da Enzo");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", null);
+            }
+        }
+
+        [Fact]
+        public void PayCreatesAVoucherWithinTheBalanceAndClosingDeletesIt()
+        {
+            using var app = SignIn(null);
+            app.Do("tap PAGA");
+            app.Sees("[GENERA] (disabled)");
+            app.Do("tap 1");
+            app.Sees("1\n€");
+            app.Do("tap 4");
+            app.Sees("14\n€");
+            // 144 is above the balance of 143,50: the digit is not taken.
+            app.Do("tap 4");
+            app.Sees("Puoi ancora spendere\n143,50€\n14\n€");
+            Assert.DoesNotContain("(disabled)", app.Runner.ScreenText);
+            app.Do("tap GENERA");
+            app.Sees("TITOLARE\nMario Rossi\n14.00 €");
+            app.Do("tap TORNA ALLA HOME");
+            app.Sees("Vuoi eliminare il Voucher?");
+            app.Do("tap ELIMINA");
+            Assert.True(app.Runner.WaitFor("Carte regalo\n[Scopri]\nRegala un'esperienza\nHome", TimeSpan.FromSeconds(10)), app.Runner.ScreenText);
+            // The server holds no voucher any more: a new one is made at once.
+            app.Do("tap PAGA");
+            app.Sees("Puoi ancora spendere\n143,50€");
+            app.Do("tap 5");
+            app.Sees("5\n€");
+            app.Do("tap GENERA");
+            app.Sees("TITOLARE\nMario Rossi\n5.00 €");
+            Assert.DoesNotContain("Voucher già esistente", app.Runner.ScreenText);
+        }
+    }
+}

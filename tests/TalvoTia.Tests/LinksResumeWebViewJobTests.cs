@@ -1,0 +1,129 @@
+using System;
+using System.Reflection;
+using TalvoTia.Vue;
+using Veltalix.Forms;
+using Xamarin.Forms;
+using Xunit;
+
+namespace TalvoTia.Tests
+{
+    /// <summary>
+    /// Deep links, resume, web views and the router as callers use it (JOBS.md 11 to 14).
+    /// </summary>
+    [Collection("Xamarin.Forms application")]
+    public class LinksResumeWebViewJobTests
+    {
+        static void SignIn(AppSession app)
+        {
+            app.Sees("Mario Rossi");
+            app.Do("tap Mario Rossi");
+            app.Sees("Imposta il tuo Pin");
+            foreach (var key in "12345") app.Do("tap " + key);
+            app.Do("tap CONFERMA");
+            app.Sees("Accesso alla tua posizione");
+            app.Do("tap CONTINUA");
+            app.Sees("Attivazione notifiche");
+            app.Do("tap CONTINUA");
+            app.Sees("CREDITO DISPONIBILE");
+        }
+
+        /// <summary>
+        /// What the phone project holds: the app's container, for a caller of the router.
+        /// </summary>
+        static T Resolve<T>() =>
+            ((Veltalix.Ioc.Core.Container)typeof(App).GetProperty("Container", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Application.Current)).Resolve<T>();
+
+        [Fact]
+        public void DeepLinksWaitForSigninThenOpenTheScreenTheyName()
+        {
+            using var app = new AppSession();
+            app.Sees("Mario Rossi");
+            app.Do("link talvotia://transactions");
+            SignIn(app);
+            app.Sees("18 Mar, 19:00");
+
+            app.Do("link talvotia://profile");
+            app.Sees("Modifica PIN");
+            app.Do("link talvotia://payment");
+            app.Sees("Puoi ancora spendere");
+            app.Do("link talvotia://notifications");
+            app.Sees("Nessuna notifica presente");
+            Assert.DoesNotContain("Puoi ancora spendere", app.Runner.ScreenText);
+        }
+
+        [Fact]
+        public void ResumeAfterTheSettingsReloadsTheNearbyStores()
+        {
+            Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", "denied");
+            try
+            {
+                using var app = new AppSession();
+                SignIn(app);
+                app.Sees("Permesso negato");
+                app.Do("tap Abilita");
+                Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", "granted");
+                app.Do("resume");
+                app.Sees("Osteria Centrale");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", null);
+            }
+        }
+
+        [Fact]
+        public void WebViewsOpenWithTheTokenAndAnExpiredOneIsRefreshed()
+        {
+            using var app = new AppSession();
+            SignIn(app);
+            app.Sees("Novità");
+            app.Do("tap Novità");
+            app.Sees("Accesso come Mario Rossi");
+            app.Do("tap Chiudi");
+            app.Sees("CREDITO DISPONIBILE");
+
+            app.Server.ExpireTokens();
+            app.Do("tap Profilo");
+            app.Sees("Dati personali e consensi privacy");
+            app.Do("tap Dati personali e consensi privacy");
+            app.Sees("Accesso come Mario Rossi");
+        }
+
+        [Fact]
+        public void AWebViewWhoseTokenCannotBeRenewedGoesBackToSignin()
+        {
+            using var app = new AppSession();
+            SignIn(app);
+            app.Sees("Novità");
+            app.Server.ForgetTokens();
+            app.Do("tap Novità");
+            app.Sees("Rifiuta");
+            Assert.DoesNotContain("Accesso come", app.Output.ToString());
+        }
+
+        [Fact]
+        public void TheRouterShowsNoticesPopupsAndTheTestScreens()
+        {
+            using var app = new AppSession();
+            SignIn(app);
+            var router = Resolve<VueSharp.Router>();
+
+            var notice = router.PresentComponent<TalvoTiaSnackbarComponent, SnackbarConfiguration, bool>(new SnackbarConfiguration("Avviso di prova"));
+            app.Sees("Avviso di prova");
+            app.Do("tap Avviso di prova");
+            Assert.True(app.Runner.WaitFor("CREDITO", TimeSpan.FromSeconds(5)) && notice.IsCompleted && !app.Runner.ScreenText.Contains("Avviso di prova"));
+
+            var popup = router.PresentComponent<TalvoTiaWebViewErrorPopupComponent, VeltalixPopupConfiguration, VeltalixWebViewErrorPopupResult>(
+                new VeltalixPopupConfiguration(true, "icon_popup_failure", "Qualcosa non ha funzionato", message: "Prova", hasCancel: true, cancelTitle: "RIPROVA", hasDismiss: true, dismissTitle: "ANNULLA"));
+            app.Sees("RIPROVA");
+            app.Do("tap RIPROVA");
+            app.Runner.WaitFor("CREDITO", TimeSpan.FromSeconds(5));
+            Assert.Equal(VeltalixWebViewErrorPopupResult.Retry, popup.Result);
+
+            _ = router.PresentComponent<UiKitComponent, bool, bool>(true);
+            app.Sees("Test push");
+            _ = router.PresentComponent<ApiTestComponent, bool, bool>(true);
+            app.Sees("(ApiTestPage)");
+        }
+    }
+}

@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xamarin.Forms.GoogleMaps;
+using Xunit;
+
+namespace TalvoTia.Tests
+{
+    /// <summary>
+    /// The Store tab (JOBS.md 7) from a device in central Rome that lets the app locate it.
+    /// </summary>
+    [Collection("Xamarin.Forms application")]
+    public class StoreJobTests : IDisposable
+    {
+        readonly TextWriter console = Console.Out;
+        readonly StringWriter phone = new StringWriter();
+
+        public StoreJobTests()
+        {
+            Console.SetOut(phone);
+            Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", "granted");
+            Environment.SetEnvironmentVariable("TALVOTIA_LOCATION", "41.8986,12.4769");
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", null);
+            Environment.SetEnvironmentVariable("TALVOTIA_LOCATION", null);
+            Console.SetOut(console);
+        }
+
+        static AppSession SignInToStore()
+        {
+            var app = new AppSession();
+            app.Sees("Mario Rossi");
+            app.Do("tap Mario Rossi");
+            app.Sees("Imposta il tuo Pin");
+            foreach (var key in "12345") app.Do("tap " + key);
+            app.Do("tap CONFERMA");
+            app.Sees("Accesso alla tua posizione");
+            app.Do("tap CONTINUA");
+            app.Sees("Attivazione notifiche");
+            app.Do("tap CONTINUA");
+            app.Sees("143,50 €");
+            app.Do("tap Store");
+            return app;
+        }
+
+        /// <summary>The names in the results panel, top to bottom.</summary>
+        static string[] Stores(AppSession app) =>
+            app.Runner.Screen.Lines.Where(l => l.Inner?.Count == 3 && l.Inner[2].Text.Contains(" | ")).Select(l => l.Inner[1].Text).ToArray();
+
+        static void Until(AppSession app, Func<bool> done)
+        {
+            for (var i = 0; i < 250 && !done(); i++) app.Runner.WaitFor("\0", TimeSpan.FromMilliseconds(40));
+            Assert.True(done(), app.Runner.ScreenText);
+        }
+
+        [Fact]
+        public void NearbyStoresShowAsPinsAndByDistanceNarrowByCategoryAndOpenTheirPanelWithDirectionsAndPay()
+        {
+            using var app = SignInToStore();
+            app.Sees("(pin) Mercato Fresco");
+            Assert.Equal(new[] { "Osteria Centrale", "Pizzeria al Forno", "Trattoria da Enzo", "Supermercato Centro", "Mercato Fresco" }, Stores(app));
+            app.Do("tap Supermercati");
+            Until(app, () => Stores(app).SequenceEqual(new[] { "Supermercato Centro", "Mercato Fresco" }));
+            Assert.DoesNotContain("(pin) Osteria Centrale", app.Runner.ScreenText);
+            app.Do("tap Supermercato Centro");
+            Until(app, () => app.Runner.Screen.Lines.Any(l => l.Text == "Via Nazionale 200, Roma"));
+            app.Do("tap Mercato Fresco Via");
+            Until(app, () => app.Runner.Screen.Lines.Any(l => l.Text == "Via Nomentana 45, Roma"));
+            app.Do("tap 2.29 km");
+            Assert.Contains("[maps] Mercato Fresco at 41.91,12.5", phone.ToString());
+            app.Do("tap PAGA");
+            app.Sees("Puoi ancora spendere");
+        }
+
+        [Fact]
+        public void ASearchedPlaceMovesTheMapAndOnlineServicesFilterByNameAndOpenInTheBrowser()
+        {
+            using var app = SignInToStore();
+            // The tab is drawn once its results panel is.
+            app.Sees("MOSTRA ELENCO STORE");
+            app.Do("tap Cerca");
+            app.Sees("Cerca un indirizzo");
+            app.Do("type indirizzo Navona");
+            app.Sees("Piazza Navona, Roma");
+            app.Do("tap Piazza Navona");
+            Until(app, () => Stores(app).FirstOrDefault() == "Pizzeria al Forno");
+            var map = app.Runner.Screen.Lines.Select(l => l.Element).OfType<Map>().First();
+            Assert.Equal(41.8992, map.CameraPosition.Target.Latitude, 4);
+            Assert.Equal(12.4731, map.CameraPosition.Target.Longitude, 4);
+
+            app.Do("tap Servizi online");
+            app.Sees("Spesa Online");
+            app.Sees("Cena a Casa");
+            app.Do("type servizi Spesa");
+            Until(app, () => !app.Runner.ScreenText.Contains("Cena a Casa"));
+            app.Do("tap Spesa Online");
+            Assert.Contains("[browser] " + app.Server.Address.TrimEnd('/') + "/web/store/O1", phone.ToString());
+        }
+
+        [Fact]
+        public void NoStoreInRangeShowsTheEmptyState()
+        {
+            Environment.SetEnvironmentVariable("TALVOTIA_LOCATION", "40.8518,14.2681");
+            using var app = SignInToStore();
+            app.Sees("Nessun risultato trovato");
+            Assert.DoesNotContain("(pin)", app.Runner.ScreenText);
+        }
+    }
+}
