@@ -100,6 +100,23 @@ namespace TalvoTia.Tests
         }
 
         [Fact]
+        public void ForgottenPinSignsOutToTheFullSignin()
+        {
+            using (var first = new AppSession())
+            {
+                SetPin(first, "Mario Rossi");
+                Permissions(first);
+            }
+            using var app = new AppSession(sameDevice: true);
+            app.Sees("Inserisci PIN");
+            app.Do("tap PIN dimenticato?");
+            app.Sees("REIMPOSTA PIN");
+            app.Do("tap REIMPOSTA PIN");
+            app.Sees("Rifiuta");
+            Assert.DoesNotContain("Ops qualcosa", app.Runner.ScreenText);
+        }
+
+        [Fact]
         public void BiometricsComeFirstWhenEnabledAndChangeUserSignsInAgain()
         {
             Environment.SetEnvironmentVariable("TALVOTIA_FINGERPRINT", "Succeeded");

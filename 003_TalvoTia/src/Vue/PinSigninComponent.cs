@@ -86,6 +86,14 @@ namespace TalvoTia.Vue
             return Task.CompletedTask;
         }
 
+        /// <summary>
+        /// Taken off screen by a sign-out (PIN recovery): the sign-in that waits here is over and
+        /// gets no result, since a new one starts.
+        /// </summary>
+        public override void Unpresent()
+        {
+        }
+
         public bool CanExecuteKeypadCta()
         {
             var pin = KeypadManager.Pin;
