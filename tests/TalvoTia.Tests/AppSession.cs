@@ -44,6 +44,21 @@ namespace TalvoTia.Tests
 
         public void Do(string command) => Runner.Execute(command);
 
+        /// <summary>Mario's first sign-in, from the sign-in page to the Home tab.</summary>
+        public void SignIn()
+        {
+            Sees("Mario Rossi");
+            Do("tap Mario Rossi");
+            Sees("Imposta il tuo Pin");
+            foreach (var key in "12345") Do("tap " + key);
+            Do("tap CONFERMA");
+            Sees("Accesso alla tua posizione");
+            Do("tap CONTINUA");
+            Sees("Attivazione notifiche");
+            Do("tap CONTINUA");
+            Sees("CREDITO DISPONIBILE");
+        }
+
         public void Dispose() => Runner.Execute("quit");
 
         static int FreePort()

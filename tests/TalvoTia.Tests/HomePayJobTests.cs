@@ -10,15 +10,7 @@ namespace TalvoTia.Tests
         {
             Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", permissions);
             var app = new AppSession();
-            app.Sees("Mario Rossi");
-            app.Do("tap Mario Rossi");
-            app.Sees("Imposta il tuo Pin");
-            foreach (var key in "12345") app.Do("tap " + key);
-            app.Do("tap CONFERMA");
-            app.Sees("Accesso alla tua posizione");
-            app.Do("tap CONTINUA");
-            app.Sees("Attivazione notifiche");
-            app.Do("tap CONTINUA");
+            app.SignIn();
             app.Sees("Ciao Mario");
             return app;
         }

@@ -27,6 +27,13 @@ namespace TalvoTia.Tests
             app.Sees("CREDITO DISPONIBILE");
         }
 
+        static bool Gone(AppSession app, string text)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(5);
+            while (app.Runner.ScreenText.Contains(text) && DateTime.UtcNow < deadline) app.Runner.WaitFor("\u0001", TimeSpan.FromMilliseconds(50));
+            return !app.Runner.ScreenText.Contains(text);
+        }
+
         /// <summary>
         /// What the phone project holds: the app's container, for a caller of the router.
         /// </summary>
@@ -111,13 +118,13 @@ namespace TalvoTia.Tests
             var notice = router.PresentComponent<TalvoTiaSnackbarComponent, SnackbarConfiguration, bool>(new SnackbarConfiguration("Avviso di prova"));
             app.Sees("Avviso di prova");
             app.Do("tap Avviso di prova");
-            Assert.True(app.Runner.WaitFor("CREDITO", TimeSpan.FromSeconds(5)) && notice.IsCompleted && !app.Runner.ScreenText.Contains("Avviso di prova"));
+            Assert.True(Gone(app, "Avviso di prova") && notice.IsCompleted);
 
             var popup = router.PresentComponent<TalvoTiaWebViewErrorPopupComponent, VeltalixPopupConfiguration, VeltalixWebViewErrorPopupResult>(
                 new VeltalixPopupConfiguration(true, "icon_popup_failure", "Qualcosa non ha funzionato", message: "Prova", hasCancel: true, cancelTitle: "RIPROVA", hasDismiss: true, dismissTitle: "ANNULLA"));
             app.Sees("RIPROVA");
             app.Do("tap RIPROVA");
-            app.Runner.WaitFor("CREDITO", TimeSpan.FromSeconds(5));
+            Assert.True(Gone(app, "RIPROVA") && popup.IsCompleted);
             Assert.Equal(VeltalixWebViewErrorPopupResult.Retry, popup.Result);
 
             _ = router.PresentComponent<UiKitComponent, bool, bool>(true);
