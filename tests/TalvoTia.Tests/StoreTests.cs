@@ -96,13 +96,14 @@ namespace TalvoTia.Tests
         }
 
         [Fact]
-        public void CommitAppliesTheNamedMutationToItsModuleState()
+        public void CommitAppliesTheAppsNamedMutationToItsModuleState()
         {
-            var store = NewStore();
+            var store = new TalvoTia.Store.TalvoTiaStore(new MutationFactoryActivator(), new ActivatorActionFactory());
+            store.InitializeStore();
 
-            store.Commit("AddToCounter", 4);
+            store.Commit("SetComesFromSystemSettings", true);
 
-            Assert.Equal(5, store.State.CounterState.Count);
+            Assert.True(store.State.TcContextState.ComesFromSystemSettings);
         }
 
         [Fact]
