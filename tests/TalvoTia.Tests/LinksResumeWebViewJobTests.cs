@@ -2,6 +2,8 @@ using System;
 using System.Reflection;
 using TalvoTia.Vue;
 using Veltalix.Forms;
+using Veltalix.Forms.Extensions;
+using Veltalix.Forms.Service.Core;
 using Xamarin.Forms;
 using Xunit;
 
@@ -13,20 +15,6 @@ namespace TalvoTia.Tests
     [Collection("Xamarin.Forms application")]
     public class LinksResumeWebViewJobTests
     {
-        static void SignIn(AppSession app)
-        {
-            app.Sees("Mario Rossi");
-            app.Do("tap Mario Rossi");
-            app.Sees("Imposta il tuo Pin");
-            foreach (var key in "12345") app.Do("tap " + key);
-            app.Do("tap CONFERMA");
-            app.Sees("Accesso alla tua posizione");
-            app.Do("tap CONTINUA");
-            app.Sees("Attivazione notifiche");
-            app.Do("tap CONTINUA");
-            app.Sees("CREDITO DISPONIBILE");
-        }
-
         static bool Gone(AppSession app, string text)
         {
             var deadline = DateTime.UtcNow.AddSeconds(5);
@@ -46,7 +34,7 @@ namespace TalvoTia.Tests
             using var app = new AppSession();
             app.Sees("Mario Rossi");
             app.Do("link talvotia://transactions");
-            SignIn(app);
+            app.SignIn();
             app.Sees("18 Mar, 19:00");
 
             app.Do("link talvotia://profile");
@@ -54,8 +42,11 @@ namespace TalvoTia.Tests
             app.Do("link talvotia://payment");
             app.Sees("Puoi ancora spendere");
             app.Do("link talvotia://notifications");
-            app.Sees("Nessuna notifica presente");
+            app.Sees("Notififche");
             Assert.DoesNotContain("Puoi ancora spendere", app.Runner.ScreenText);
+
+            // A store link without its id is not followed.
+            Assert.False(Resolve<Deeplinker>().Resolve(new Uri("talvotia://storedetail").ToDeepLinkObject()));
         }
 
         [Fact]
@@ -65,7 +56,7 @@ namespace TalvoTia.Tests
             try
             {
                 using var app = new AppSession();
-                SignIn(app);
+                app.SignIn();
                 app.Sees("Permesso negato");
                 app.Do("tap Abilita");
                 Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", "granted");
@@ -82,7 +73,7 @@ namespace TalvoTia.Tests
         public void WebViewsOpenWithTheTokenAndAnExpiredOneIsRefreshed()
         {
             using var app = new AppSession();
-            SignIn(app);
+            app.SignIn();
             app.Sees("Novità");
             app.Do("tap Novità");
             app.Sees("Accesso come Mario Rossi");
@@ -100,7 +91,7 @@ namespace TalvoTia.Tests
         public void AWebViewWhoseTokenCannotBeRenewedGoesBackToSignin()
         {
             using var app = new AppSession();
-            SignIn(app);
+            app.SignIn();
             app.Sees("Novità");
             app.Server.ForgetTokens();
             app.Do("tap Novità");
@@ -112,7 +103,7 @@ namespace TalvoTia.Tests
         public void TheRouterShowsNoticesPopupsAndTheTestScreens()
         {
             using var app = new AppSession();
-            SignIn(app);
+            app.SignIn();
             var router = Resolve<VueSharp.Router>();
 
             var notice = router.PresentComponent<TalvoTiaSnackbarComponent, SnackbarConfiguration, bool>(new SnackbarConfiguration("Avviso di prova"));

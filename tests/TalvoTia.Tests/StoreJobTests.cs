@@ -88,8 +88,12 @@ namespace TalvoTia.Tests
             app.Sees("Cena a Casa");
             app.Do("type servizi Spesa");
             Until(app, () => !app.Runner.ScreenText.Contains("Cena a Casa"));
+            // The search is debounced: the list settles before its row is tapped.
+            app.Runner.WaitFor("\0", TimeSpan.FromSeconds(1));
             app.Do("tap Spesa Online");
-            Assert.Contains("[browser] " + app.Server.Address.TrimEnd('/') + "/web/store/O1", phone.ToString());
+            var opened = "[browser] " + app.Server.Address.TrimEnd('/') + "/web/store/O1";
+            Until(app, () => phone.ToString().Contains(opened));
+            Assert.Contains(opened, phone.ToString());
         }
 
         [Fact]
