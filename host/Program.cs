@@ -5,7 +5,7 @@ namespace TalvoTia.Host
     /// <summary>
     /// The start: the phone's part around the app, on the console.
     /// </summary>
-    static partial class Program
+    static class Program
     {
         public static void Main()
         {
@@ -13,10 +13,8 @@ namespace TalvoTia.Host
             var server = Environment.GetEnvironmentVariable("TALVOTIA_SERVER");
             var runner = new HostRunner(Console.Out);
             runner.Print("TALVOTIA_SERVER=" + (server ?? "(unset)"));
-            StartApp(runner);
+            PhoneApp.Start(runner);
             runner.Run(Console.In);
         }
-
-        static partial void StartApp(HostRunner runner);
     }
 }

@@ -3,11 +3,6 @@ using Veltalix.Forms.Extensions;
 
 namespace TalvoTia.Host
 {
-    static partial class Program
-    {
-        static partial void StartApp(HostRunner runner) => PhoneApp.Start(runner);
-    }
-
     /// <summary>
     /// What the phone project does at launch: the app, its container, the start, and the entries
     /// for a deep link and the router's back.
