@@ -47,8 +47,7 @@ namespace TalvoTia.Tests
             phone.SendStart();
             Assert.False(phone.DeepLinkReceived(new Uri("talvotia://transactions").ToDeepLinkObject()));
             phone.Operate(new PhoneContainer());
-            SetPin(app, "Mario Rossi");
-            Permissions(app);
+            app.SignIn();
         }
 
         [Fact]
@@ -78,8 +77,7 @@ namespace TalvoTia.Tests
             app.Do("tap RIPROVA");
             app.Sees("[RIPROVA]\nOppure"); // tried again: the button's loader is gone
             app.Do("tap Torna alla login");
-            SetPin(app, "Mario Rossi");
-            Permissions(app);
+            app.SignIn();
         }
 
         [Fact]
@@ -87,8 +85,7 @@ namespace TalvoTia.Tests
         {
             using (var first = new AppSession())
             {
-                SetPin(first, "Mario Rossi");
-                Permissions(first);
+                first.SignIn();
             }
             using var app = new AppSession(sameDevice: true);
             TypePin(app, "11111");
@@ -104,8 +101,7 @@ namespace TalvoTia.Tests
         {
             using (var first = new AppSession())
             {
-                SetPin(first, "Mario Rossi");
-                Permissions(first);
+                first.SignIn();
             }
             using var app = new AppSession(sameDevice: true);
             app.Sees("Inserisci PIN");
