@@ -231,9 +231,11 @@ namespace TalvoTia.Tests
             Assert.Contains(panelContainer, RootLayout.Children);
             Assert.Same(Made<Panel>().Presenter, panelContainer.Content);
 
+            // One at a time: with no main loop here, two results handled at once would change the
+            // root's children from two threads.
             Made<Overlay>().Close();
-            Made<Panel>().Close();
             Assert.True(await overlay);
+            Made<Panel>().Close();
             Assert.True(await panel);
 
             Assert.DoesNotContain(overlayView, RootLayout.Children);
