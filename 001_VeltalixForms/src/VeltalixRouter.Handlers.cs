@@ -44,10 +44,12 @@ namespace Veltalix.Forms
             else if (component.IsSubclassOfRawGeneric(typeof(PanelContentComponent<,>)))
             {
 
-                this.DismissPanelComponent(component);
-
+                // A panel presented again while shown is tracked once, so only its first result
+                // dismisses it.
                 if(this.RootPanels.Contains(component))
                 {
+
+                    this.DismissPanelComponent(component);
 
                     this.RootPanels.Remove(component);
 

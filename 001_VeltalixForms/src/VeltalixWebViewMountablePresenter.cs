@@ -10,7 +10,7 @@ namespace Veltalix.Forms
     /// Page that fills itself with a WebViewPresenter created at construction, padded by the
     /// safe-area insets.
     /// </summary>
-    public class VeltalixWebViewMountablePresenter : ContentPage, VeltalixWebViewPresenter
+    public class VeltalixWebViewMountablePresenter : ContentPage, VeltalixWebViewPresenter, OverlayHost
     {
         private WebViewPresenter webViewPresenter;
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 namespace TalvoTia.Tests
@@ -18,12 +19,26 @@ namespace TalvoTia.Tests
         [Fact]
         public void HomeShowsTheCurrentAccountItsSectionsAndSwitchesAccount()
         {
+            var console = Console.Out;
+            var phone = new StringWriter();
+            Console.SetOut(phone);
             try
             {
                 using var app = SignIn("granted");
                 app.Sees("143,50 €\nBuoni pasto");
                 app.Sees("Paga con il tuo saldo direttamente dall'app.");
+                app.Do("tap X");
+                for (var i = 0; i < 50 && !phone.ToString().Contains("event_label=close"); i++) app.Runner.WaitFor("\0", TimeSpan.FromMilliseconds(100));
+                Assert.Contains("event_section=home, event_label=close", phone.ToString());
+                // A store of the carousel opens on its panel in the Store tab; the Home tab closes it.
                 app.Sees("Trattoria da Enzo");
+                app.Do("tap Trattoria da Enzo");
+                app.Sees("Via dei Vascellari 29, Roma");
+                app.Do("tap Home");
+                app.Sees("Ciao Mario");
+                app.Runner.WaitFor("\0", TimeSpan.FromSeconds(1));
+                Assert.DoesNotContain("Via dei Vascellari", app.Runner.ScreenText);
+                Assert.DoesNotContain("! System", app.Output.ToString());
                 app.Do("tap Novità");
                 app.Sees("Offerte della settimana");
                 app.Do("tap Chiudi");
@@ -40,6 +55,7 @@ namespace TalvoTia.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", null);
+                Console.SetOut(console);
             }
         }
 

@@ -42,7 +42,7 @@ namespace TalvoTia.Tests
             app.Do("link talvotia://payment");
             app.Sees("Puoi ancora spendere");
             app.Do("link talvotia://notifications");
-            app.Sees("Notififche");
+            app.Sees("[<]\nNotifiche\n");
             Assert.DoesNotContain("Puoi ancora spendere", app.Runner.ScreenText);
 
             // A store link without its id is not followed.
@@ -81,9 +81,13 @@ namespace TalvoTia.Tests
             app.Sees("CREDITO DISPONIBILE");
 
             app.Server.ExpireTokens();
+            app.Server.PagesDown = true;
             app.Do("tap Profilo");
             app.Sees("Dati personali e consensi privacy");
             app.Do("tap Dati personali e consensi privacy");
+            app.Sees("Qualcosa non ha funzionato");
+            app.Server.PagesDown = false;
+            app.Do("tap RIPROVA");
             app.Sees("Accesso come Mario Rossi");
         }
 

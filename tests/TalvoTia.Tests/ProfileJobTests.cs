@@ -59,6 +59,10 @@ namespace TalvoTia.Tests
                 app.Do("tap <");
                 app.Do("tap Termini e condizioni");
                 app.Do("tap Informativa Privacy");
+                app.Do("tap Credits");
+                app.Sees("Xamarin.Forms");
+                app.Do("back");
+                app.Sees("Esci");
                 app.Do("tap Esci");
                 app.Sees("Rifiuta");
                 Assert.Null(Preferences.Get("CustomerCredentials", null));
@@ -81,6 +85,8 @@ namespace TalvoTia.Tests
             app.Sees("Inserisci il tuo PIN attuale");
             Pin(app, "99999", "CONTINUA");
             app.Sees("Pin errato");
+            app.Do("tap RIPROVA");
+            app.Sees("[CONTINUA] (disabled)");
             Pin(app, "12345", "CONTINUA");
             app.Sees("Inserisci il nuovo PIN");
             Pin(app, "54321", "CONTINUA");

@@ -88,6 +88,10 @@ namespace TalvoTia.Tests
             app.Sees("Cena a Casa");
             app.Do("type servizi Spesa");
             Until(app, () => !app.Runner.ScreenText.Contains("Cena a Casa"));
+            app.Do("type servizi");
+            app.Sees("Cena a Casa");
+            app.Do("type servizi Spesa");
+            Until(app, () => !app.Runner.ScreenText.Contains("Cena a Casa"));
             // The search is debounced: the list settles before its row is tapped.
             app.Runner.WaitFor("\0", TimeSpan.FromSeconds(1));
             app.Do("tap Spesa Online");

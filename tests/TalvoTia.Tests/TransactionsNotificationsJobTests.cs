@@ -63,7 +63,7 @@ namespace TalvoTia.Tests
                 SignIn(app);
                 app.Do("link talvotia://notifications");
                 app.Sees("== 15/03/2025\n- Nuovi negozi | Ci sono nuovi negozi vicino a te");
-                Assert.Contains("== In primo piano\n- Benvenuto", app.Runner.ScreenText);
+                Assert.Contains("Notifiche\n== In primo piano\n- Benvenuto", app.Runner.ScreenText);
                 DisplayNotificationCell Row() => app.Runner.Screen.Lines.Select(l => l.Element?.BindingContext).OfType<DisplayNotificationCell>().First(c => c.Id == "M3");
                 Assert.False(Row().HasBeenRead);
 

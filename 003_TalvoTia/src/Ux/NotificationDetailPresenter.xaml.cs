@@ -66,7 +66,7 @@ namespace TalvoTia.Ux {
 		}
 
 		public void ApplyLocalization(ICatalog catalog) {
-			NavBar.Title = catalog.GetString("Notififche");
+			NavBar.Title = catalog.GetString("Notifiche");
 		}
 
 		public void Configure(Action<string> onInboxMessageButtonPressed) {

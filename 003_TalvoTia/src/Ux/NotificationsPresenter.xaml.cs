@@ -164,7 +164,7 @@ namespace TalvoTia.Ux
 
         public void ApplyLocalization(ICatalog catalog)
         {
-            NavBar.Title = catalog.GetString("Notififche");
+            NavBar.Title = catalog.GetString("Notifiche");
             EmptyStateLabel.Text = catalog.GetString("Nessuna notifica presente");
         }
 

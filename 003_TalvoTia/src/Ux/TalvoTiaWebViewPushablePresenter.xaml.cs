@@ -12,7 +12,7 @@ using Xamarin.Forms.GoogleMaps;
 
 namespace TalvoTia.Ux
 {
-	public partial class TalvoTiaWebViewPushablePresenter : ContentView, VeltalixWebViewPresenter
+	public partial class TalvoTiaWebViewPushablePresenter : ContentView, VeltalixWebViewPresenter, OverlayHost
     {
 	    private WebViewPresenter webViewPresenter;
 	    private WebViewPresenter WebViewPresenter

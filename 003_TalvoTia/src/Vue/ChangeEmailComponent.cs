@@ -210,6 +210,7 @@ namespace TalvoTia.Vue
             
             ChangeEmailPresenter.ShowPinKeypad();
             HasError = false;
+            ChangeEmailPresenter.Cta.Update(CanExecuteKeypadCta());
         }
 
         protected async Task<string> GetCurrentPin()
@@ -265,6 +266,7 @@ namespace TalvoTia.Vue
                 {
                     HasError = true;
                     ChangeEmailPresenter.ShowError(catalog.GetString("Pin errato"));
+                    ChangeEmailPresenter.Cta.Update(CanExecuteKeypadCta());
                 }
                 else
                 {

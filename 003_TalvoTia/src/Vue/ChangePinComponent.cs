@@ -197,6 +197,7 @@ namespace TalvoTia.Vue
                     {
                         HasError = true;
                         (Presenter as PinChangePresenter).ShowError(catalog.GetString("Pin errato"));
+                        (Presenter as PinChangePresenter).Cta.Update(CanExecuteKeypadCta());
                     }
                     else
                         ShowNextStep();
@@ -220,6 +221,7 @@ namespace TalvoTia.Vue
                     {
                         HasError = true;
                         (Presenter as PinChangePresenter).ShowError(catalog.GetString("I PIN devono corrispondere, riprova."));
+                        (Presenter as PinChangePresenter).Cta.Update(CanExecuteKeypadCta());
                     }
                     else
                         HandlePinSet();

@@ -492,7 +492,7 @@ namespace TalvoTia.Vue
                     margin: new Thickness(StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, 0, StaticUi.HOME_ELEMENT_HORIZONTAL_MARGIN, StaticUi.HOME_ELEMENT_VERTICAL_MARGIN)
                 );
 
-                subcomponent.Configure(this);
+                subcomponent.Configure(this, Tagger);
                 subcomponent.Prepare(config, infoBox);
                 HomePresenter?.AddChildren(infoBox);
             });

@@ -200,6 +200,7 @@ namespace TalvoTia.Vue
             {
                 NewPasswordPresenter.ShowPinKeypad();
                 HasError = false;
+                NewPasswordPresenter.Cta.Update(CanExecuteKeypadCta());
             }
         }
 
@@ -243,6 +244,7 @@ namespace TalvoTia.Vue
                 {
                     HasError = true;
                     NewPasswordPresenter.ShowError(catalog.GetString("Pin errato"));
+                    NewPasswordPresenter.Cta.Update(CanExecuteKeypadCta());
                 }
                 else
                     NewPasswordPresenter.ShowPasswordForm();

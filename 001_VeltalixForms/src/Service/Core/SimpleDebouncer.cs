@@ -7,8 +7,8 @@ namespace Veltalix.Forms.Service.Core
 {
     /// <summary>
     /// Runs a search for typed text once the text has stayed unchanged for the interval, and shows
-    /// the results unless newer text arrived meanwhile. Texts shorter than the minimum are not
-    /// searched.
+    /// the results unless newer text arrived meanwhile or the search failed (null). Non-empty
+    /// texts shorter than the minimum are not searched; a cleared text is.
     /// </summary>
     public class SimpleDebouncer<T>
     {
@@ -48,14 +48,14 @@ namespace Veltalix.Forms.Service.Core
                 return;
             }
 
-            if (text == null || text.Length < MinLength)
+            if (text == null || text.Length > 0 && text.Length < MinLength)
             {
                 return;
             }
 
             var results = await AutoCompleteFunction(text);
 
-            if (!pending.IsCancellationRequested)
+            if (results != null && !pending.IsCancellationRequested)
             {
                 await ShowAutocompleteUpdatesFunction(results);
             }

@@ -17,9 +17,10 @@ namespace TalvoTia.Vue.HomeSubcomponents
         internal override SquidContentView ContentElement { get; set; }
         private Tagger Tagger { get; set; }
 
-        public void Configure(Component parentComponent)
+        public void Configure(Component parentComponent, Tagger tagger)
         {
             ParentComponent = parentComponent;
+            Tagger = tagger;
         }
 
         public void Prepare(InfoBoxConfiguration state, SquidContentView contentElement)
