@@ -53,18 +53,25 @@ namespace TalvoTia.Tests
         [Fact]
         public void FirstSigninGoesThroughOnboardingAndPermissionsToHome()
         {
-            using var app = new AppSession();
-            app.Sees("Luca Verdi");
-            app.Do("tap Luca Verdi");
-            app.Sees("Imposta il tuo Pin");
-            foreach (var key in "1234") app.Do("tap " + key);
-            app.Sees("[CONFERMA] (disabled)");
-            app.Do("tap 5");
-            app.Do("tap CONFERMA");
-            app.Sees("Accesso come Luca Verdi");
-            app.Do("tap Chiudi");
-            Permissions(app);
+            using (var first = new AppSession())
+            {
+                first.Sees("Luca Verdi");
+                first.Do("tap Luca Verdi");
+                first.Sees("Imposta il tuo Pin");
+                foreach (var key in "1234") first.Do("tap " + key);
+                first.Sees("[CONFERMA] (disabled)");
+                first.Do("tap 5");
+                first.Do("tap CONFERMA");
+                first.Sees("Accesso come Luca Verdi");
+                first.Do("tap Chiudi");
+                Permissions(first);
+                first.Sees("50,00 €");
+            }
+            // The server keeps the accepted onboarding: the next sign-in goes straight home.
+            using var app = new AppSession(sameDevice: true);
+            TypePin(app, "12345");
             app.Sees("50,00 €");
+            Assert.DoesNotContain("Accesso come Luca Verdi", app.Output.ToString());
         }
 
         [Fact]
