@@ -73,10 +73,13 @@ namespace TalvoTia.Host
                 page?.SendAppearing();
             }
             Screen.Render();
-            if (page != null && (page.Bounds != Phone || Screen.Appeared))
+            // What the screen shows is laid out before it is read or tapped; what that reveals, in turn.
+            for (var pass = 0; page != null && pass < 3; pass++)
             {
+                var appeared = page.Bounds != Phone || Screen.Appeared;
                 if (page.Bounds != Phone) page.Layout(Phone);
-                else page.ForceLayout();
+                else if (appeared) page.ForceLayout();
+                if (!Screen.LayOut() && !appeared) break;
                 Screen.Render();
             }
             if (Screen.Text == printed) return;

@@ -99,7 +99,11 @@ namespace TalvoTia.Host
 
         void Walk(Element element, List<ScreenLine> lines, Element row)
         {
-            if (element == null || element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0)) return;
+            if (element == null || element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0))
+            {
+                Renderers(element as VisualElement);
+                return;
+            }
             visited.Add(element);
             // A view on screen has its renderer: Forms measures and lays out only such views.
             if (element is VisualElement shown && !shown.IsPlatformEnabled)
@@ -172,6 +176,35 @@ namespace TalvoTia.Host
                 Add(Get(element, "Title") is string title && title.Length > 0 ? "## " + title : null, Get(element, "Title") as string);
             }
             foreach (var child in children) Walk(child, lines, row);
+        }
+
+        /// <summary>
+        /// A transparent view is not read, but the phone gives it its renderer all the same: a
+        /// layout holds its children back while a view in it has none.
+        /// </summary>
+        static void Renderers(VisualElement view)
+        {
+            if (view == null || !view.IsVisible) return;
+            view.IsPlatformEnabled = true;
+            foreach (var child in ((IElementController)view).LogicalChildren) Renderers(child as VisualElement);
+        }
+
+        /// <summary>
+        /// Lays out, top down, each layout on screen that holds a view not laid out yet, as the
+        /// platform does before it draws, rather than waiting for Forms' pass on the main loop.
+        /// True when a view got its place.
+        /// </summary>
+        public bool LayOut()
+        {
+            var placed = false;
+            foreach (var layout in visited.OfType<Layout>())
+            {
+                var waiting = ((IElementController)layout).LogicalChildren.OfType<View>().Where(v => v.IsVisible && v.Width < 0).ToList();
+                if (waiting.Count == 0 || layout.Width <= 0 || layout.Height <= 0) continue;
+                layout.ForceLayout();
+                placed |= waiting.Any(v => v.Width >= 0);
+            }
+            return placed;
         }
 
         static bool IsPassword(Element element) => Get(element, "IsPassword") is bool password && password;

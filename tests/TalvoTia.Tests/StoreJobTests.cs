@@ -71,8 +71,7 @@ namespace TalvoTia.Tests
         public void ASearchedPlaceMovesTheMapAndOnlineServicesFilterByNameAndOpenInTheBrowser()
         {
             using var app = SignInToStore();
-            // The tab is drawn once its results panel is.
-            app.Sees("MOSTRA ELENCO STORE");
+            app.Sees("{Cerca");
             app.Do("tap Cerca");
             app.Sees("Cerca un indirizzo");
             app.Do("type indirizzo Navona");
