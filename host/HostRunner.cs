@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using Xamarin.Forms;
@@ -22,6 +23,8 @@ namespace TalvoTia.Host
         public HostRunner(TextWriter output)
         {
             this.output = output;
+            // The phone's locale: Italian, the app's own language, for amounts and dates.
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("it-IT");
             Loop = new MainLoop();
             SynchronizationContext.SetSynchronizationContext(Loop);
             Loop.Failed += e => Print("! " + e);

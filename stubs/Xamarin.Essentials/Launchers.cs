@@ -43,7 +43,7 @@ namespace Xamarin.Essentials
     {
         public static Task OpenAsync(Location location, MapLaunchOptions options)
         {
-            Console.WriteLine($"[maps] {options?.Name} at {location.Latitude},{location.Longitude}");
+            Console.WriteLine(FormattableString.Invariant($"[maps] {options?.Name} at {location.Latitude},{location.Longitude}"));
             return Task.CompletedTask;
         }
     }

@@ -33,7 +33,7 @@ namespace TalvoTia.Tests
                 app.Do("tap Carta regalo");
                 app.Sees("100,00 €\nCarta regalo");
                 // The sections follow the account: the gift card only goes to some restaurants.
-                app.Sees("[Vedi tutti]\n- Ristoranti | Osteria Centrale | 1.10 km\nCarte regalo");
+                app.Sees("[Vedi tutti]\n- Ristoranti | Osteria Centrale | 1,10 km\nCarte regalo");
                 app.Do("tap Vedi tutti");
                 app.Sees("MOSTRA ELENCO STORE");
             }
@@ -76,7 +76,7 @@ namespace TalvoTia.Tests
             app.Sees("Puoi ancora spendere\n143,50€\n14\n€");
             Assert.DoesNotContain("(disabled)", app.Runner.ScreenText);
             app.Do("tap GENERA");
-            app.Sees("TITOLARE\nMario Rossi\n14.00 €");
+            app.Sees("TITOLARE\nMario Rossi\n14,00 €");
             app.Do("tap TORNA ALLA HOME");
             app.Sees("Vuoi eliminare il Voucher?");
             app.Do("tap ELIMINA");
@@ -87,7 +87,7 @@ namespace TalvoTia.Tests
             app.Do("tap 5");
             app.Sees("5\n€");
             app.Do("tap GENERA");
-            app.Sees("TITOLARE\nMario Rossi\n5.00 €");
+            app.Sees("TITOLARE\nMario Rossi\n5,00 €");
             Assert.DoesNotContain("Voucher già esistente", app.Runner.ScreenText);
         }
     }

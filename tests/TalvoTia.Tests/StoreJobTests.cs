@@ -61,7 +61,7 @@ namespace TalvoTia.Tests
             Until(app, () => app.Runner.Screen.Lines.Any(l => l.Text == "Via Nazionale 200, Roma"));
             app.Do("tap Mercato Fresco Via");
             Until(app, () => app.Runner.Screen.Lines.Any(l => l.Text == "Via Nomentana 45, Roma"));
-            app.Do("tap 2.29 km");
+            app.Do("tap 2,29 km");
             Assert.Contains("[maps] Mercato Fresco at 41.91,12.5", phone.ToString());
             app.Do("tap PAGA");
             app.Sees("Puoi ancora spendere");
