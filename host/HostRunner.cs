@@ -117,7 +117,7 @@ namespace TalvoTia.Host
             switch (parts[0])
             {
                 case "tap":
-                    if (!Screen.Tap(argument)) Print("? nothing on screen shows \"" + argument + "\"");
+                    if (!Screen.Tap(argument)) Print(Screen.Disabled(argument) ? "? \"" + argument + "\" is disabled" : "? nothing on screen shows \"" + argument + "\"");
                     break;
                 case "type":
                     var quoted = argument.StartsWith("\"") ? argument.IndexOf('"', 1) : -1;

@@ -421,6 +421,11 @@ namespace TalvoTia.Host
         }
 
         /// <summary>
+        /// Whether the line that a tap on the text would find shows a disabled view.
+        /// </summary>
+        public bool Disabled(string text) => Find(text, l => true)?.Element is VisualElement view && !view.IsEnabled;
+
+        /// <summary>
         /// A view laid over the touched one (after it among its parent's children, covering its
         /// middle) takes the touch that this one leaves, as the finger meets the view on top.
         /// </summary>

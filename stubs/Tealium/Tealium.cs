@@ -38,7 +38,7 @@ namespace Tealium
 
         public void Track(string eventName, IDictionary<string, object> data)
         {
-            var values = string.Join(", ", (data ?? new Dictionary<string, object>()).Select(kv => $"{kv.Key}={kv.Value}"));
+            var values = string.Join(", ", (data ?? new Dictionary<string, object>()).Select(kv => $"{kv.Key}={(kv.Value is IEnumerable<object> items ? string.Join(";", items) : kv.Value)}"));
             Console.WriteLine($"[tealium {Config.Account}/{Config.Profile}/{Config.Environment}] {eventName} {values}");
         }
     }

@@ -59,6 +59,8 @@ namespace TalvoTia.Tests
             app.Sees("Imposta il tuo Pin");
             foreach (var key in "1234") app.Do("tap " + key);
             app.Sees("[CONFERMA] (disabled)");
+            app.Do("tap CONFERMA");
+            Assert.Contains("? \"CONFERMA\" is disabled", app.Output.ToString());
             app.Do("tap 5");
             app.Do("tap CONFERMA");
             app.Sees("Accesso come Luca Verdi");

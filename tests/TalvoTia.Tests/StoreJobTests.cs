@@ -85,6 +85,7 @@ namespace TalvoTia.Tests
             app.Do("tap Servizi online");
             app.Sees("Spesa Online");
             app.Sees("Cena a Casa");
+            Until(app, () => phone.ToString().Contains("TaggingMerchantListName=Cena a Casa;Spesa Online"));
             app.Do("type servizi Spesa");
             Until(app, () => !app.Runner.ScreenText.Contains("Cena a Casa"));
             // The search is debounced: the list settles before its row is tapped.
