@@ -107,7 +107,7 @@ namespace TalvoTia.Host
         }
 
         /// <summary>
-        /// tap &lt;text&gt;, type &lt;field&gt; &lt;text&gt; (a field of several words in quotes),
+        /// tap &lt;text&gt; (the n-th of several with #n), type &lt;field&gt; &lt;text&gt; (a field of several words in quotes),
         /// back, scroll, resume, link &lt;uri&gt;, quit.
         /// </summary>
         public void Execute(string command)
@@ -141,7 +141,7 @@ namespace TalvoTia.Host
                     Quitting = true;
                     break;
                 default:
-                    Print("? commands: tap <text>, type <field> <text>, back, scroll, resume, link <uri>, quit");
+                    Print("? commands: tap <text> [#n], type <field> <text>, back, scroll, resume, link <uri>, quit");
                     break;
             }
         }

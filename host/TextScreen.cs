@@ -370,14 +370,19 @@ namespace TalvoTia.Host
 
         ScreenLine Find(string text, Func<ScreenLine, bool> which)
         {
+            // "text #2": the second of the lines that show the text.
+            var nth = Regex.Match(text, @"^(.*\S)\s+#(\d+)$");
+            var skip = nth.Success ? int.Parse(nth.Groups[2].Value) - 1 : 0;
+            if (nth.Success) text = nth.Groups[1].Value;
             var candidates = AllLines().Where(which).ToList();
-            return candidates.FirstOrDefault(l => l.Name == text) ?? candidates.FirstOrDefault(l => string.Equals(l.Name, text, StringComparison.OrdinalIgnoreCase))
-                ?? candidates.FirstOrDefault(l => l.Name != null && l.Name.Contains(text, StringComparison.OrdinalIgnoreCase));
+            return candidates.Where(l => l.Name == text).Skip(skip).FirstOrDefault() ?? candidates.Where(l => string.Equals(l.Name, text, StringComparison.OrdinalIgnoreCase)).Skip(skip).FirstOrDefault()
+                ?? candidates.Where(l => l.Name != null && l.Name.Contains(text, StringComparison.OrdinalIgnoreCase)).Skip(skip).FirstOrDefault();
         }
 
         /// <summary>
-        /// Taps the first line showing the text (exactly, else in part): the nearest button,
-        /// tap gesture or command above its view handles it, else the row, tab or link.
+        /// Taps the first line showing the text (exactly, else in part), or the n-th with "#n":
+        /// the nearest button, tap gesture or command above its view handles it, else the row,
+        /// tab or link.
         /// </summary>
         public bool Tap(string text)
         {

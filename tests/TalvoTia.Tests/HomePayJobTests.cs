@@ -24,6 +24,12 @@ namespace TalvoTia.Tests
                 app.Sees("143,50 €\nBuoni pasto");
                 app.Sees("Paga con il tuo saldo direttamente dall'app.");
                 app.Sees("Trattoria da Enzo");
+                app.Sees("Spesa Online");
+                app.Do("tap Vedi tutti #2");
+                app.Sees("Non ci sono altri Servizi online da mostrare");
+                // The Store tab stays as it is left: its first "Vedi tutti" opens it as it is.
+                app.Do("tap Vicino a te");
+                app.Do("tap Home");
                 app.Do("tap Novità");
                 app.Sees("Offerte della settimana");
                 app.Do("tap Chiudi");
