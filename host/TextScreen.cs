@@ -166,6 +166,7 @@ namespace TalvoTia.Host
                 TemplatedRows(element, items, template, lines);
                 return;
             }
+            var before = lines.Count;
             // A control's own text, placeholder or title shows when no view inside it shows it.
             if (!(element is Page) && children.Count == 0)
             {
@@ -176,6 +177,26 @@ namespace TalvoTia.Host
                 Add(Get(element, "Title") is string title && title.Length > 0 ? "## " + title : null, Get(element, "Title") as string);
             }
             foreach (var child in children) Walk(child, lines, row);
+            // A control that takes a tap and shows nothing but an image is named by the image's file.
+            if (lines.Count == before && Tappable(element) && ImageName(element) is string image)
+            {
+                Add("[" + image + "]" + ((element as VisualElement)?.IsEnabled == false ? " (disabled)" : ""), image);
+            }
+        }
+
+        static bool Tappable(Element element) => element is ImageButton || (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Any() == true
+            || Get(element, "TappedCommand") is ICommand || Get(element, "Command") is ICommand;
+
+        /// <summary>
+        /// The file name, without folder and extension, of the first visible image in a view.
+        /// </summary>
+        static string ImageName(Element element)
+        {
+            if (element is VisualElement visual && !visual.IsVisible) return null;
+            var source = Get(element, "Source") as ImageSource;
+            var file = (source as FileImageSource)?.File ?? (source as UriImageSource)?.Uri?.AbsolutePath;
+            if (file != null) return System.IO.Path.GetFileNameWithoutExtension(file);
+            return ((IElementController)element).LogicalChildren.Select(ImageName).FirstOrDefault(name => name != null);
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 namespace TalvoTia.Tests
@@ -18,6 +19,9 @@ namespace TalvoTia.Tests
         [Fact]
         public void HomeShowsTheCurrentAccountItsSectionsAndSwitchesAccount()
         {
+            var console = Console.Out;
+            var phone = new StringWriter();
+            Console.SetOut(phone);
             try
             {
                 using var app = SignIn("granted");
@@ -30,6 +34,9 @@ namespace TalvoTia.Tests
                 // The Store tab stays as it is left: its first "Vedi tutti" opens it as it is.
                 app.Do("tap Vicino a te");
                 app.Do("tap Home");
+                app.Sees("[giftcard-1]");
+                app.Do("tap giftcard-1");
+                Assert.Contains("[browser] " + app.Server.Address.TrimEnd('/') + "/web/giftcards?card=G1&tokenWebView=", phone.ToString());
                 app.Do("tap Novità");
                 app.Sees("Offerte della settimana");
                 app.Do("tap Chiudi");
@@ -46,6 +53,7 @@ namespace TalvoTia.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", null);
+                Console.SetOut(console);
             }
         }
 
@@ -80,13 +88,17 @@ namespace TalvoTia.Tests
             // 144 is above the balance of 143,50: the digit is not taken.
             app.Do("tap 4");
             app.Sees("Puoi ancora spendere\n143,50€\n14\n€");
+            app.Do("tap backspace");
+            app.Sees("143,50€\n1\n€");
+            app.Do("tap 4");
+            app.Sees("143,50€\n14\n€");
             Assert.DoesNotContain("(disabled)", app.Runner.ScreenText);
             app.Do("tap GENERA");
             app.Sees("TITOLARE\nMario Rossi\n14,00 €");
             app.Do("tap TORNA ALLA HOME");
             app.Sees("Vuoi eliminare il Voucher?");
             app.Do("tap ELIMINA");
-            Assert.True(app.Runner.WaitFor("Carte regalo\n[Scopri]\nRegala un'esperienza\nHome", TimeSpan.FromSeconds(10)), app.Runner.ScreenText);
+            Assert.True(app.Runner.WaitFor("Carte regalo\n[Scopri]\nRegala un'esperienza\n[giftcard-1]\nHome", TimeSpan.FromSeconds(10)), app.Runner.ScreenText);
             // The server holds no voucher any more: a new one is made at once.
             app.Do("tap PAGA");
             app.Sees("Puoi ancora spendere\n143,50€");

@@ -133,6 +133,15 @@ namespace TalvoTia.Tests
                     Assert.DoesNotContain("Inserisci PIN", again.Output.ToString());
                 }
                 Environment.SetEnvironmentVariable("TALVOTIA_FINGERPRINT", "FallbackRequested");
+                using (var pin = new AppSession(sameDevice: true))
+                {
+                    // On the PIN page, the biometric button asks the sensor again.
+                    pin.Sees("Inserisci PIN");
+                    Environment.SetEnvironmentVariable("TALVOTIA_FINGERPRINT", "Succeeded");
+                    pin.Do("tap icon_login_fingerprint");
+                    pin.Sees("CREDITO DISPONIBILE");
+                }
+                Environment.SetEnvironmentVariable("TALVOTIA_FINGERPRINT", "FallbackRequested");
                 using var app = new AppSession(sameDevice: true);
                 app.Sees("Inserisci PIN");
                 app.Do("tap Cambia utente");

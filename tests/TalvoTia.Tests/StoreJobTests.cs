@@ -81,6 +81,9 @@ namespace TalvoTia.Tests
             var map = app.Runner.Screen.Lines.Select(l => l.Element).OfType<Map>().First();
             Assert.Equal(41.8992, map.CameraPosition.Target.Latitude, 4);
             Assert.Equal(12.4731, map.CameraPosition.Target.Longitude, 4);
+            // Locate brings the map back to the phone's position.
+            app.Do("tap icon_localize");
+            Until(app, () => Stores(app).FirstOrDefault() == "Osteria Centrale" && map.CameraPosition.Target.Latitude == 41.8986);
 
             app.Do("tap Servizi online");
             app.Sees("Spesa Online");

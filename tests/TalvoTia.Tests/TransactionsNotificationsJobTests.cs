@@ -61,16 +61,16 @@ namespace TalvoTia.Tests
             {
                 using var app = new AppSession();
                 SignIn(app);
-                app.Do("link talvotia://notifications");
+                app.Do("tap icon_notification");
                 app.Sees("== 15/03/2025\n- Nuovi negozi | Ci sono nuovi negozi vicino a te");
                 Assert.Contains("== In primo piano\n- Benvenuto", app.Runner.ScreenText);
-                DisplayNotificationCell Row() => app.Runner.Screen.Lines.Select(l => l.Element?.BindingContext).OfType<DisplayNotificationCell>().First(c => c.Id == "M3");
+                DisplayNotificationCell Row() => app.Runner.Screen.Lines.Select(l => l.Element?.BindingContext).OfType<DisplayNotificationCell>().FirstOrDefault(c => c.Id == "M3");
                 Assert.False(Row().HasBeenRead);
 
                 app.Do("tap Nuovi negozi");
                 app.Sees("Tre nuovi negozi accettano i tuoi buoni.");
                 app.Do("back");
-                Assert.True(Until(app, () => Row().HasBeenRead));
+                Assert.True(Until(app, () => Row()?.HasBeenRead == true));
 
                 using var http = new HttpClient();
                 bool ReadOnServer() => JsonNode.Parse(http.GetStringAsync(app.Server.Address.TrimEnd('/') + "/api/rest/v13/inbox/messages?email=mario.rossi@example.com").Result)
