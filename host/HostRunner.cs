@@ -108,7 +108,7 @@ namespace TalvoTia.Host
 
         /// <summary>
         /// tap &lt;text&gt; (the n-th of several with #n), type &lt;field&gt; &lt;text&gt; (a field of several words in quotes),
-        /// back, scroll, resume, link &lt;uri&gt;, quit.
+        /// back, scroll, pan &lt;latitude&gt;,&lt;longitude&gt;, resume, link &lt;uri&gt;, quit.
         /// </summary>
         public void Execute(string command)
         {
@@ -131,6 +131,12 @@ namespace TalvoTia.Host
                 case "scroll":
                     Screen.Scroll();
                     break;
+                case "pan":
+                    var position = argument.Split(',');
+                    if (position.Length != 2 || !double.TryParse(position[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var latitude)
+                        || !double.TryParse(position[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude)) Print("? pan <latitude>,<longitude>");
+                    else if (!Screen.Pan(latitude, longitude)) Print("? no map on screen");
+                    break;
                 case "resume":
                     Application.Current?.SendResume();
                     break;
@@ -141,7 +147,7 @@ namespace TalvoTia.Host
                     Quitting = true;
                     break;
                 default:
-                    Print("? commands: tap <text> [#n], type <field> <text>, back, scroll, resume, link <uri>, quit");
+                    Print("? commands: tap <text> [#n], type <field> <text>, back, scroll, pan <latitude>,<longitude>, resume, link <uri>, quit");
                     break;
             }
         }

@@ -576,6 +576,16 @@ namespace TalvoTia.Host
             }
         }
 
+        /// <summary>
+        /// Drags the map on screen until its camera looks at the position.
+        /// </summary>
+        public bool Pan(double latitude, double longitude)
+        {
+            var map = visited.OfType<Xamarin.Forms.GoogleMaps.Map>().FirstOrDefault();
+            map?.SendPanned(new Xamarin.Forms.GoogleMaps.Position(latitude, longitude));
+            return map != null;
+        }
+
         void Browse(WebView web, List<ScreenLine> lines, Element row)
         {
             var browser = browsers.GetValue(web, w =>

@@ -77,6 +77,9 @@ namespace Xamarin.Forms.GoogleMaps
             Device.BeginInvokeOnMainThread(() => CameraIdled?.Invoke(this, new CameraIdledEventArgs()));
         }
 
+        // A user's drag: the camera moves to the target at its zoom and, as after any move, reports that it is idle.
+        public void SendPanned(Position target) => MoveCamera(new CameraUpdate(current => new CameraPosition(target, current.Zoom)));
+
         // A touch on a pin: unless a handler takes it, the pin becomes the selected one.
         public void SendPinClicked(Pin pin)
         {

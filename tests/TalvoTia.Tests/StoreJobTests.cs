@@ -84,6 +84,11 @@ namespace TalvoTia.Tests
             // Locate brings the map back to the phone's position.
             app.Do("tap icon_localize");
             Until(app, () => Stores(app).FirstOrDefault() == "Osteria Centrale" && map.CameraPosition.Target.Latitude == 41.8986);
+            // A drag far from the last search offers a search there.
+            app.Do("pan 45.4642,9.19");
+            app.Sees("[Cerca in quest'area]");
+            app.Do("tap Cerca in quest'area");
+            Until(app, () => Stores(app).SequenceEqual(new[] { "Supermercato Duomo" }));
 
             app.Do("tap Servizi online");
             app.Sees("Spesa Online");
