@@ -132,6 +132,14 @@ namespace TalvoTia.Host
                     // A page without a title is named by its class, so that the reader knows which is up.
                     Add("# " + (string.IsNullOrEmpty(page.Title) ? "(" + page.GetType().Name + ")" : page.Title), page.Title ?? "");
                     break;
+                case Label label when label.TextType == TextType.Html:
+                    // As the phone draws it: the text without its tags, and a touch on a link opens it.
+                    Add(HtmlText(label.Text));
+                    foreach (var (text, href) in Browser.LinksIn(label.Text ?? ""))
+                    {
+                        lines.Add(new ScreenLine { Text = "-> " + text, Name = text, Element = label, Row = label, Tap = () => Open(href) });
+                    }
+                    return;
                 case Label label:
                     Add(label.Text ?? label.FormattedText?.ToString());
                     return;
@@ -226,6 +234,20 @@ namespace TalvoTia.Host
                 placed |= waiting.Any(v => v.Width >= 0);
             }
             return placed;
+        }
+
+        /// <summary>
+        /// The text of simple HTML as a label shows it: tags dropped, line breaks kept.
+        /// </summary>
+        static string HtmlText(string html) => WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html ?? "", @"<br\s*/?>", "\n", RegexOptions.IgnoreCase), "<[^>]*>", ""));
+
+        /// <summary>
+        /// What the phone does with an address it is handed: a web address opens in the browser.
+        /// </summary>
+        static void Open(string address)
+        {
+            if (address.StartsWith("http://") || address.StartsWith("https://")) Xamarin.Essentials.Browser.OpenAsync(address);
+            else Xamarin.Essentials.Launcher.OpenAsync(new Uri(address));
         }
 
         static bool IsPassword(Element element) => Get(element, "IsPassword") is bool password && password;
@@ -678,12 +700,18 @@ namespace TalvoTia.Host
             {
                 Url = url;
                 html = Regex.Replace(html ?? "", @"<(script|style|head)[^>]*>.*?</\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
-                Links = Regex.Matches(html, @"<a\s[^>]*href\s*=\s*[""']([^""']*)[""'][^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase)
-                    .Select(m => (Plain(m.Groups[2].Value), WebUtility.HtmlDecode(m.Groups[1].Value))).ToList();
+                Links = LinksIn(html);
                 var text = Regex.Replace(html, @"<a\s.*?</a>", "\n", RegexOptions.Singleline | RegexOptions.IgnoreCase);
                 text = Regex.Replace(text, @"<(br|/p|/div|/li|/h\d|/tr|/title)[^>]*>", "\n", RegexOptions.IgnoreCase);
                 Texts = text.Split('\n').Select(Plain).Where(t => t.Length > 0).ToList();
             }
+
+            /// <summary>
+            /// The text and address of each link, its address quoted or not.
+            /// </summary>
+            public static List<(string Text, string Href)> LinksIn(string html) =>
+                Regex.Matches(html, @"<a\s[^>]*href\s*=\s*(?:[""']([^""']*)[""']|([^\s>]+))[^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase)
+                    .Select(m => (Plain(m.Groups[3].Value), WebUtility.HtmlDecode(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value))).ToList();
 
             static string Plain(string html) => Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(html, "<[^>]*>", " ")), @"\s+", " ").Trim();
         }

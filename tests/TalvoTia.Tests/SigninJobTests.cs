@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using TalvoTia.Host;
 using Veltalix.Forms.Extensions;
 using Xunit;
@@ -156,9 +157,22 @@ namespace TalvoTia.Tests
         [Fact]
         public void ACustomerWithoutAWalletEndsOnTheNoWalletPage()
         {
-            using var app = new AppSession();
-            SetPin(app, "Giulia Bianchi");
-            app.Sees("non hai conti attivi");
+            var console = Console.Out;
+            var phone = new StringWriter();
+            Console.SetOut(phone);
+            try
+            {
+                using var app = new AppSession();
+                SetPin(app, "Giulia Bianchi");
+                app.Sees("non hai conti attivi");
+                app.Sees("Clicca qui per scoprire come acquistare");
+                app.Do("tap Clicca qui");
+                Assert.Contains("[browser] http://vouchers-info.example/", phone.ToString());
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
         }
     }
 }
