@@ -22,6 +22,8 @@ namespace TalvoTia.Host
             app.Operate(container);
             app.SendStart();
             runner.DeepLink = uri => app.DeepLinkReceived(uri.ToDeepLinkObject());
+            // The app's own scheme, as the phone project declares it: the system hands its addresses to the app.
+            Xamarin.Essentials.Launcher.OwnLinks = ("talvotia", runner.DeepLink);
             runner.Screen.PopModal = () => container.Resolve<VueSharp.Router>().PopModalComponent();
             return app;
         }

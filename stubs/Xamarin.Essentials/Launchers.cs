@@ -1,4 +1,4 @@
-// Stands in for Xamarin.Essentials' Browser, Launcher, Map and PhoneDialer: each prints what the phone would open.
+// Stands in for Xamarin.Essentials' Browser, Launcher, Map and PhoneDialer: each prints what the phone would open; the launcher hands an address of the app's own scheme back to the app.
 using System;
 using System.Threading.Tasks;
 
@@ -17,9 +17,17 @@ namespace Xamarin.Essentials
 
     public static class Launcher
     {
+        // Set by the phone: the scheme that the app declares as its own and the app's entry for such an address.
+        public static (string Scheme, Action<Uri> Open) OwnLinks { get; set; }
+
+        // An address of the app's own scheme the system hands back to the app, once this call is done.
         public static Task OpenAsync(Uri uri)
         {
             Console.WriteLine($"[launcher] {uri}");
+            if (OwnLinks.Open != null && uri.Scheme == OwnLinks.Scheme)
+            {
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => OwnLinks.Open(uri));
+            }
             return Task.CompletedTask;
         }
 

@@ -49,6 +49,12 @@ namespace TalvoTia.Tests
                 app.Sees("[Vedi tutti]\n- Ristoranti | Osteria Centrale | 1,10 km\nCarte regalo");
                 app.Do("tap Vedi tutti");
                 app.Sees("MOSTRA ELENCO STORE");
+                // The "Negozi" banner opens the app's own address: the Store tab with its list open,
+                // where the map's MOSTRA ELENCO STORE was.
+                app.Do("tap Home");
+                app.Sees("- Negozi | Trova dove spendere i tuoi buoni.");
+                app.Do("tap Negozi");
+                app.Sees("- Supermercati\nHome");
             }
             finally
             {
