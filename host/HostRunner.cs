@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using Xamarin.Forms;
@@ -22,6 +23,8 @@ namespace TalvoTia.Host
         public HostRunner(TextWriter output)
         {
             this.output = output;
+            // The phone's locale: Italian, the app's own language, for amounts and dates.
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("it-IT");
             Loop = new MainLoop();
             SynchronizationContext.SetSynchronizationContext(Loop);
             Loop.Failed += e => Print("! " + e);
@@ -73,10 +76,13 @@ namespace TalvoTia.Host
                 page?.SendAppearing();
             }
             Screen.Render();
-            if (page != null && (page.Bounds != Phone || Screen.Appeared))
+            // What the screen shows is laid out before it is read or tapped; what that reveals, in turn.
+            for (var pass = 0; page != null && pass < 3; pass++)
             {
+                var appeared = page.Bounds != Phone || Screen.Appeared;
                 if (page.Bounds != Phone) page.Layout(Phone);
-                else page.ForceLayout();
+                else if (appeared) page.ForceLayout();
+                if (!Screen.LayOut() && !appeared) break;
                 Screen.Render();
             }
             if (Screen.Text == printed) return;
@@ -101,8 +107,8 @@ namespace TalvoTia.Host
         }
 
         /// <summary>
-        /// tap &lt;text&gt;, type &lt;field&gt; &lt;text&gt; (a field of several words in quotes),
-        /// back, scroll, resume, link &lt;uri&gt;, quit.
+        /// tap &lt;text&gt; (the n-th of several with #n), type &lt;field&gt; &lt;text&gt; (a field of several words in quotes),
+        /// back, scroll, pan &lt;latitude&gt;,&lt;longitude&gt;, resume, link &lt;uri&gt;, quit.
         /// </summary>
         public void Execute(string command)
         {
@@ -111,7 +117,7 @@ namespace TalvoTia.Host
             switch (parts[0])
             {
                 case "tap":
-                    if (!Screen.Tap(argument)) Print("? nothing on screen shows \"" + argument + "\"");
+                    if (!Screen.Tap(argument)) Print(Screen.Disabled(argument) ? "? \"" + argument + "\" is disabled" : "? nothing on screen shows \"" + argument + "\"");
                     break;
                 case "type":
                     var quoted = argument.StartsWith("\"") ? argument.IndexOf('"', 1) : -1;
@@ -125,6 +131,12 @@ namespace TalvoTia.Host
                 case "scroll":
                     Screen.Scroll();
                     break;
+                case "pan":
+                    var position = argument.Split(',');
+                    if (position.Length != 2 || !double.TryParse(position[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var latitude)
+                        || !double.TryParse(position[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude)) Print("? pan <latitude>,<longitude>");
+                    else if (!Screen.Pan(latitude, longitude)) Print("? no map on screen");
+                    break;
                 case "resume":
                     Application.Current?.SendResume();
                     break;
@@ -135,7 +147,7 @@ namespace TalvoTia.Host
                     Quitting = true;
                     break;
                 default:
-                    Print("? commands: tap <text>, type <field> <text>, back, scroll, resume, link <uri>, quit");
+                    Print("? commands: tap <text> [#n], type <field> <text>, back, scroll, pan <latitude>,<longitude>, resume, link <uri>, quit");
                     break;
             }
         }

@@ -99,7 +99,11 @@ namespace TalvoTia.Host
 
         void Walk(Element element, List<ScreenLine> lines, Element row)
         {
-            if (element == null || element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0)) return;
+            if (element == null || element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0))
+            {
+                Renderers(element as VisualElement);
+                return;
+            }
             visited.Add(element);
             // A view on screen has its renderer: Forms measures and lays out only such views.
             if (element is VisualElement shown && !shown.IsPlatformEnabled)
@@ -128,6 +132,14 @@ namespace TalvoTia.Host
                     // A page without a title is named by its class, so that the reader knows which is up.
                     Add("# " + (string.IsNullOrEmpty(page.Title) ? "(" + page.GetType().Name + ")" : page.Title), page.Title ?? "");
                     break;
+                case Label label when label.TextType == TextType.Html:
+                    // As the phone draws it: the text without its tags, and a touch on a link opens it.
+                    Add(HtmlText(label.Text));
+                    foreach (var (text, href) in Browser.LinksIn(label.Text ?? ""))
+                    {
+                        lines.Add(new ScreenLine { Text = "-> " + text, Name = text, Element = label, Row = label, Tap = () => Open(href) });
+                    }
+                    return;
                 case Label label:
                     Add(label.Text ?? label.FormattedText?.ToString());
                     return;
@@ -162,6 +174,7 @@ namespace TalvoTia.Host
                 TemplatedRows(element, items, template, lines);
                 return;
             }
+            var before = lines.Count;
             // A control's own text, placeholder or title shows when no view inside it shows it.
             if (!(element is Page) && children.Count == 0)
             {
@@ -172,6 +185,69 @@ namespace TalvoTia.Host
                 Add(Get(element, "Title") is string title && title.Length > 0 ? "## " + title : null, Get(element, "Title") as string);
             }
             foreach (var child in children) Walk(child, lines, row);
+            // A control that takes a tap and shows nothing but an image is named by the image's file.
+            if (lines.Count == before && Tappable(element) && ImageName(element) is string image)
+            {
+                Add("[" + image + "]" + ((element as VisualElement)?.IsEnabled == false ? " (disabled)" : ""), image);
+            }
+        }
+
+        static bool Tappable(Element element) => element is ImageButton || (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Any() == true
+            || Get(element, "TappedCommand") is ICommand || Get(element, "Command") is ICommand;
+
+        /// <summary>
+        /// The file name, without folder and extension, of the first visible image in a view.
+        /// </summary>
+        static string ImageName(Element element)
+        {
+            if (element is VisualElement visual && !visual.IsVisible) return null;
+            var source = Get(element, "Source") as ImageSource;
+            var file = (source as FileImageSource)?.File ?? (source as UriImageSource)?.Uri?.AbsolutePath;
+            if (file != null) return System.IO.Path.GetFileNameWithoutExtension(file);
+            return ((IElementController)element).LogicalChildren.Select(ImageName).FirstOrDefault(name => name != null);
+        }
+
+        /// <summary>
+        /// A transparent view is not read, but the phone gives it its renderer all the same: a
+        /// layout holds its children back while a view in it has none.
+        /// </summary>
+        static void Renderers(VisualElement view)
+        {
+            if (view == null || !view.IsVisible) return;
+            view.IsPlatformEnabled = true;
+            foreach (var child in ((IElementController)view).LogicalChildren) Renderers(child as VisualElement);
+        }
+
+        /// <summary>
+        /// Lays out, top down, each layout on screen that holds a view not laid out yet, as the
+        /// platform does before it draws, rather than waiting for Forms' pass on the main loop.
+        /// True when a view got its place.
+        /// </summary>
+        public bool LayOut()
+        {
+            var placed = false;
+            foreach (var layout in visited.OfType<Layout>())
+            {
+                var waiting = ((IElementController)layout).LogicalChildren.OfType<View>().Where(v => v.IsVisible && v.Width < 0).ToList();
+                if (waiting.Count == 0 || layout.Width <= 0 || layout.Height <= 0) continue;
+                layout.ForceLayout();
+                placed |= waiting.Any(v => v.Width >= 0);
+            }
+            return placed;
+        }
+
+        /// <summary>
+        /// The text of simple HTML as a label shows it: tags dropped, line breaks kept.
+        /// </summary>
+        static string HtmlText(string html) => WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html ?? "", @"<br\s*/?>", "\n", RegexOptions.IgnoreCase), "<[^>]*>", ""));
+
+        /// <summary>
+        /// What the phone does with an address it is handed: a web address opens in the browser.
+        /// </summary>
+        static void Open(string address)
+        {
+            if (address.StartsWith("http://") || address.StartsWith("https://")) Xamarin.Essentials.Browser.OpenAsync(address);
+            else Xamarin.Essentials.Launcher.OpenAsync(new Uri(address));
         }
 
         static bool IsPassword(Element element) => Get(element, "IsPassword") is bool password && password;
@@ -337,14 +413,19 @@ namespace TalvoTia.Host
 
         ScreenLine Find(string text, Func<ScreenLine, bool> which)
         {
+            // "text #2": the second of the lines that show the text.
+            var nth = Regex.Match(text, @"^(.*\S)\s+#(\d+)$");
+            var skip = nth.Success ? int.Parse(nth.Groups[2].Value) - 1 : 0;
+            if (nth.Success) text = nth.Groups[1].Value;
             var candidates = AllLines().Where(which).ToList();
-            return candidates.FirstOrDefault(l => l.Name == text) ?? candidates.FirstOrDefault(l => string.Equals(l.Name, text, StringComparison.OrdinalIgnoreCase))
-                ?? candidates.FirstOrDefault(l => l.Name != null && l.Name.Contains(text, StringComparison.OrdinalIgnoreCase));
+            return candidates.Where(l => l.Name == text).Skip(skip).FirstOrDefault() ?? candidates.Where(l => string.Equals(l.Name, text, StringComparison.OrdinalIgnoreCase)).Skip(skip).FirstOrDefault()
+                ?? candidates.Where(l => l.Name != null && l.Name.Contains(text, StringComparison.OrdinalIgnoreCase)).Skip(skip).FirstOrDefault();
         }
 
         /// <summary>
-        /// Taps the first line showing the text (exactly, else in part): the nearest button,
-        /// tap gesture or command above its view handles it, else the row, tab or link.
+        /// Taps the first line showing the text (exactly, else in part), or the n-th with "#n":
+        /// the nearest button, tap gesture or command above its view handles it, else the row,
+        /// tab or link.
         /// </summary>
         public bool Tap(string text)
         {
@@ -386,6 +467,11 @@ namespace TalvoTia.Host
             }
             return new Point(x, y);
         }
+
+        /// <summary>
+        /// Whether the line that a tap on the text would find shows a disabled view.
+        /// </summary>
+        public bool Disabled(string text) => Find(text, l => true)?.Element is VisualElement view && !view.IsEnabled;
 
         /// <summary>
         /// A view laid over the touched one (after it among its parent's children, covering its
@@ -512,6 +598,16 @@ namespace TalvoTia.Host
             }
         }
 
+        /// <summary>
+        /// Drags the map on screen until its camera looks at the position.
+        /// </summary>
+        public bool Pan(double latitude, double longitude)
+        {
+            var map = visited.OfType<Xamarin.Forms.GoogleMaps.Map>().FirstOrDefault();
+            map?.SendPanned(new Xamarin.Forms.GoogleMaps.Position(latitude, longitude));
+            return map != null;
+        }
+
         void Browse(WebView web, List<ScreenLine> lines, Element row)
         {
             var browser = browsers.GetValue(web, w =>
@@ -604,12 +700,18 @@ namespace TalvoTia.Host
             {
                 Url = url;
                 html = Regex.Replace(html ?? "", @"<(script|style|head)[^>]*>.*?</\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
-                Links = Regex.Matches(html, @"<a\s[^>]*href\s*=\s*[""']([^""']*)[""'][^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase)
-                    .Select(m => (Plain(m.Groups[2].Value), WebUtility.HtmlDecode(m.Groups[1].Value))).ToList();
+                Links = LinksIn(html);
                 var text = Regex.Replace(html, @"<a\s.*?</a>", "\n", RegexOptions.Singleline | RegexOptions.IgnoreCase);
                 text = Regex.Replace(text, @"<(br|/p|/div|/li|/h\d|/tr|/title)[^>]*>", "\n", RegexOptions.IgnoreCase);
                 Texts = text.Split('\n').Select(Plain).Where(t => t.Length > 0).ToList();
             }
+
+            /// <summary>
+            /// The text and address of each link, its address quoted or not.
+            /// </summary>
+            public static List<(string Text, string Href)> LinksIn(string html) =>
+                Regex.Matches(html, @"<a\s[^>]*href\s*=\s*(?:[""']([^""']*)[""']|([^\s>]+))[^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase)
+                    .Select(m => (Plain(m.Groups[3].Value), WebUtility.HtmlDecode(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value))).ToList();
 
             static string Plain(string html) => Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(html, "<[^>]*>", " ")), @"\s+", " ").Trim();
         }

@@ -30,15 +30,15 @@ namespace TalvoTia.Tests
                 app.Do("tap X");
                 for (var i = 0; i < 50 && !phone.ToString().Contains("event_label=close"); i++) app.Runner.WaitFor("\0", TimeSpan.FromMilliseconds(100));
                 Assert.Contains("event_section=home, event_label=close", phone.ToString());
-                // A store of the carousel opens on its panel in the Store tab; the Home tab closes it.
-                app.Sees("Trattoria da Enzo");
-                app.Do("tap Trattoria da Enzo");
-                app.Sees("Via dei Vascellari 29, Roma");
+                app.Sees("Spesa Online");
+                app.Do("tap Vedi tutti #2");
+                app.Sees("Non ci sono altri Servizi online da mostrare");
+                // The Store tab stays as it is left: its first "Vedi tutti" opens it as it is.
+                app.Do("tap Vicino a te");
                 app.Do("tap Home");
-                app.Sees("Ciao Mario");
-                app.Runner.WaitFor("\0", TimeSpan.FromSeconds(1));
-                Assert.DoesNotContain("Via dei Vascellari", app.Runner.ScreenText);
-                Assert.DoesNotContain("! System", app.Output.ToString());
+                app.Sees("[giftcard-1]");
+                app.Do("tap giftcard-1");
+                Assert.Contains("[browser] " + app.Server.Address.TrimEnd('/') + "/web/giftcards?card=G1&tokenWebView=", phone.ToString());
                 app.Do("tap Novità");
                 app.Sees("Offerte della settimana");
                 app.Do("tap Chiudi");
@@ -48,9 +48,25 @@ namespace TalvoTia.Tests
                 app.Do("tap Carta regalo");
                 app.Sees("100,00 €\nCarta regalo");
                 // The sections follow the account: the gift card only goes to some restaurants.
-                app.Sees("[Vedi tutti]\n- Ristoranti | Osteria Centrale | 1.10 km\nCarte regalo");
+                app.Sees("[Vedi tutti]\n- Ristoranti | Osteria Centrale | 1,10 km\nCarte regalo");
                 app.Do("tap Vedi tutti");
                 app.Sees("MOSTRA ELENCO STORE");
+                // The "Negozi" banner opens the app's own address: the Store tab with its list open,
+                // where the map's MOSTRA ELENCO STORE was.
+                app.Do("tap Home");
+                app.Sees("- Negozi | Trova dove spendere i tuoi buoni.");
+                app.Do("tap Negozi");
+                app.Sees("- Supermercati\nHome");
+                // A store of the carousel opens on its panel in the Store tab; the Home tab closes it.
+                app.Do("tap Home");
+                app.Sees("- Ristoranti | Osteria Centrale | 1,10 km");
+                app.Do("tap Osteria Centrale");
+                app.Sees("Osteria Centrale\nVia del Corso 112, Roma\n1,1 km\n[PAGA]");
+                app.Do("tap Home");
+                app.Sees("Ciao Mario");
+                app.Runner.WaitFor("\0", TimeSpan.FromSeconds(1));
+                Assert.DoesNotContain("Via del Corso", app.Runner.ScreenText);
+                Assert.DoesNotContain("! System", app.Output.ToString());
             }
             finally
             {
@@ -90,20 +106,24 @@ namespace TalvoTia.Tests
             // 144 is above the balance of 143,50: the digit is not taken.
             app.Do("tap 4");
             app.Sees("Puoi ancora spendere\n143,50€\n14\n€");
+            app.Do("tap backspace");
+            app.Sees("143,50€\n1\n€");
+            app.Do("tap 4");
+            app.Sees("143,50€\n14\n€");
             Assert.DoesNotContain("(disabled)", app.Runner.ScreenText);
             app.Do("tap GENERA");
-            app.Sees("TITOLARE\nMario Rossi\n14.00 €");
+            app.Sees("TITOLARE\nMario Rossi\n14,00 €");
             app.Do("tap TORNA ALLA HOME");
             app.Sees("Vuoi eliminare il Voucher?");
             app.Do("tap ELIMINA");
-            Assert.True(app.Runner.WaitFor("Carte regalo\n[Scopri]\nRegala un'esperienza\nHome", TimeSpan.FromSeconds(10)), app.Runner.ScreenText);
+            Assert.True(app.Runner.WaitFor("Carte regalo\n[Scopri]\nRegala un'esperienza\n[giftcard-1]\nHome", TimeSpan.FromSeconds(10)), app.Runner.ScreenText);
             // The server holds no voucher any more: a new one is made at once.
             app.Do("tap PAGA");
             app.Sees("Puoi ancora spendere\n143,50€");
             app.Do("tap 5");
             app.Sees("5\n€");
             app.Do("tap GENERA");
-            app.Sees("TITOLARE\nMario Rossi\n5.00 €");
+            app.Sees("TITOLARE\nMario Rossi\n5,00 €");
             Assert.DoesNotContain("Voucher già esistente", app.Runner.ScreenText);
         }
     }

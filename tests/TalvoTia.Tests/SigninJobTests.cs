@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using TalvoTia.Host;
 using Veltalix.Forms.Extensions;
 using Xunit;
@@ -60,6 +61,8 @@ namespace TalvoTia.Tests
                 first.Sees("Imposta il tuo Pin");
                 foreach (var key in "1234") first.Do("tap " + key);
                 first.Sees("[CONFERMA] (disabled)");
+                first.Do("tap CONFERMA");
+                Assert.Contains("? \"CONFERMA\" is disabled", first.Output.ToString());
                 first.Do("tap 5");
                 first.Do("tap CONFERMA");
                 first.Sees("Accesso come Luca Verdi");
@@ -138,6 +141,15 @@ namespace TalvoTia.Tests
                     Assert.DoesNotContain("Inserisci PIN", again.Output.ToString());
                 }
                 Environment.SetEnvironmentVariable("TALVOTIA_FINGERPRINT", "FallbackRequested");
+                using (var pin = new AppSession(sameDevice: true))
+                {
+                    // On the PIN page, the biometric button asks the sensor again.
+                    pin.Sees("Inserisci PIN");
+                    Environment.SetEnvironmentVariable("TALVOTIA_FINGERPRINT", "Succeeded");
+                    pin.Do("tap icon_login_fingerprint");
+                    pin.Sees("CREDITO DISPONIBILE");
+                }
+                Environment.SetEnvironmentVariable("TALVOTIA_FINGERPRINT", "FallbackRequested");
                 using var app = new AppSession(sameDevice: true);
                 app.Sees("Inserisci PIN");
                 app.Do("tap Cambia utente");
@@ -152,9 +164,22 @@ namespace TalvoTia.Tests
         [Fact]
         public void ACustomerWithoutAWalletEndsOnTheNoWalletPage()
         {
-            using var app = new AppSession();
-            SetPin(app, "Giulia Bianchi");
-            app.Sees("non hai conti attivi");
+            var console = Console.Out;
+            var phone = new StringWriter();
+            Console.SetOut(phone);
+            try
+            {
+                using var app = new AppSession();
+                SetPin(app, "Giulia Bianchi");
+                app.Sees("non hai conti attivi");
+                app.Sees("Clicca qui per scoprire come acquistare");
+                app.Do("tap Clicca qui");
+                Assert.Contains("[browser] http://vouchers-info.example/", phone.ToString());
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
         }
     }
 }

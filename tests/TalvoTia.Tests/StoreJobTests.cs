@@ -61,7 +61,7 @@ namespace TalvoTia.Tests
             Until(app, () => app.Runner.Screen.Lines.Any(l => l.Text == "Via Nazionale 200, Roma"));
             app.Do("tap Mercato Fresco Via");
             Until(app, () => app.Runner.Screen.Lines.Any(l => l.Text == "Via Nomentana 45, Roma"));
-            app.Do("tap 2.29 km");
+            app.Do("tap 2,29 km");
             Assert.Contains("[maps] Mercato Fresco at 41.91,12.5", phone.ToString());
             app.Do("tap PAGA");
             app.Sees("Puoi ancora spendere");
@@ -71,8 +71,7 @@ namespace TalvoTia.Tests
         public void ASearchedPlaceMovesTheMapAndOnlineServicesFilterByNameAndOpenInTheBrowser()
         {
             using var app = SignInToStore();
-            // The tab is drawn once its results panel is.
-            app.Sees("MOSTRA ELENCO STORE");
+            app.Sees("{Cerca");
             app.Do("tap Cerca");
             app.Sees("Cerca un indirizzo");
             app.Do("type indirizzo Navona");
@@ -82,10 +81,19 @@ namespace TalvoTia.Tests
             var map = app.Runner.Screen.Lines.Select(l => l.Element).OfType<Map>().First();
             Assert.Equal(41.8992, map.CameraPosition.Target.Latitude, 4);
             Assert.Equal(12.4731, map.CameraPosition.Target.Longitude, 4);
+            // Locate brings the map back to the phone's position.
+            app.Do("tap icon_localize");
+            Until(app, () => Stores(app).FirstOrDefault() == "Osteria Centrale" && map.CameraPosition.Target.Latitude == 41.8986);
+            // A drag far from the last search offers a search there.
+            app.Do("pan 45.4642,9.19");
+            app.Sees("[Cerca in quest'area]");
+            app.Do("tap Cerca in quest'area");
+            Until(app, () => Stores(app).SequenceEqual(new[] { "Supermercato Duomo" }));
 
             app.Do("tap Servizi online");
             app.Sees("Spesa Online");
             app.Sees("Cena a Casa");
+            Until(app, () => phone.ToString().Contains("TaggingMerchantListName=Cena a Casa;Spesa Online"));
             app.Do("type servizi Spesa");
             Until(app, () => !app.Runner.ScreenText.Contains("Cena a Casa"));
             app.Do("type servizi");
