@@ -44,6 +44,14 @@ namespace TalvoTia.Tests
 
         public void Do(string command) => Runner.Execute(command);
 
+        /// <summary>Runs the app until the condition holds or the time runs out; whether it holds.</summary>
+        public bool Until(Func<bool> done, int seconds = 10)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(seconds);
+            while (!done() && DateTime.UtcNow < deadline) Runner.WaitFor("\u0001", TimeSpan.FromMilliseconds(50));
+            return done();
+        }
+
         /// <summary>Mario's first sign-in, from the sign-in page to the Home tab.</summary>
         public void SignIn()
         {
@@ -69,5 +77,21 @@ namespace TalvoTia.Tests
             listener.Stop();
             return port;
         }
+    }
+
+    /// <summary>
+    /// What is printed to the console while it lives: what the device stand-ins open (browser,
+    /// launcher, maps), analytics events, the backend's mails.
+    /// </summary>
+    public sealed class ConsolePrints : IDisposable
+    {
+        readonly TextWriter console = Console.Out;
+        readonly StringWriter printed = new StringWriter();
+
+        public ConsolePrints() => Console.SetOut(printed);
+
+        public override string ToString() => printed.ToString();
+
+        public void Dispose() => Console.SetOut(console);
     }
 }

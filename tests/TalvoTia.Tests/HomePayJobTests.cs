@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Xunit;
 
 namespace TalvoTia.Tests
@@ -19,17 +18,14 @@ namespace TalvoTia.Tests
         [Fact]
         public void HomeShowsTheCurrentAccountItsSectionsAndSwitchesAccount()
         {
-            var console = Console.Out;
-            var phone = new StringWriter();
-            Console.SetOut(phone);
+            using var phone = new ConsolePrints();
             try
             {
                 using var app = SignIn("granted");
                 app.Sees("143,50 €\nBuoni pasto");
                 app.Sees("Paga con il tuo saldo direttamente dall'app.");
                 app.Do("tap X");
-                for (var i = 0; i < 50 && !phone.ToString().Contains("event_label=close"); i++) app.Runner.WaitFor("\0", TimeSpan.FromMilliseconds(100));
-                Assert.Contains("event_section=home, event_label=close", phone.ToString());
+                Assert.True(app.Until(() => phone.ToString().Contains("event_section=home, event_label=close")), phone.ToString());
                 app.Sees("Spesa Online");
                 app.Do("tap Vedi tutti #2");
                 app.Sees("Non ci sono altri Servizi online da mostrare");
@@ -71,7 +67,6 @@ namespace TalvoTia.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", null);
-                Console.SetOut(console);
             }
         }
 

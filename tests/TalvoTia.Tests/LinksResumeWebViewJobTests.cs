@@ -15,12 +15,7 @@ namespace TalvoTia.Tests
     [Collection("Xamarin.Forms application")]
     public class LinksResumeWebViewJobTests
     {
-        static bool Gone(AppSession app, string text)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(5);
-            while (app.Runner.ScreenText.Contains(text) && DateTime.UtcNow < deadline) app.Runner.WaitFor("\u0001", TimeSpan.FromMilliseconds(50));
-            return !app.Runner.ScreenText.Contains(text);
-        }
+        static bool Gone(AppSession app, string text) => app.Until(() => !app.Runner.ScreenText.Contains(text), 5);
 
         /// <summary>
         /// What the phone project holds: the app's container, for a caller of the router.

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Xamarin.Essentials;
 using Xunit;
 
@@ -40,9 +39,7 @@ namespace TalvoTia.Tests
         [Fact]
         public void ProfileShowsTheCustomerKeepsBiometricsOpensAssistanceAndPagesAndSignsOut()
         {
-            var console = Console.Out;
-            var phone = new StringWriter();
-            Console.SetOut(phone);
+            using var phone = new ConsolePrints();
             Environment.SetEnvironmentVariable("TALVOTIA_FINGERPRINT", "Succeeded");
             try
             {
@@ -73,7 +70,6 @@ namespace TalvoTia.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("TALVOTIA_FINGERPRINT", null);
-                Console.SetOut(console);
             }
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using TalvoTia.Host;
 using Veltalix.Forms.Extensions;
 using Xunit;
@@ -164,22 +163,13 @@ namespace TalvoTia.Tests
         [Fact]
         public void ACustomerWithoutAWalletEndsOnTheNoWalletPage()
         {
-            var console = Console.Out;
-            var phone = new StringWriter();
-            Console.SetOut(phone);
-            try
-            {
-                using var app = new AppSession();
-                SetPin(app, "Giulia Bianchi");
-                app.Sees("non hai conti attivi");
-                app.Sees("Clicca qui per scoprire come acquistare");
-                app.Do("tap Clicca qui");
-                Assert.Contains("[browser] http://vouchers-info.example/", phone.ToString());
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            using var phone = new ConsolePrints();
+            using var app = new AppSession();
+            SetPin(app, "Giulia Bianchi");
+            app.Sees("non hai conti attivi");
+            app.Sees("Clicca qui per scoprire come acquistare");
+            app.Do("tap Clicca qui");
+            Assert.Contains("[browser] http://vouchers-info.example/", phone.ToString());
         }
     }
 }

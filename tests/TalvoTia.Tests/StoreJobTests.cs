@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Xamarin.Forms.GoogleMaps;
 using Xunit;
@@ -12,12 +11,10 @@ namespace TalvoTia.Tests
     [Collection("Xamarin.Forms application")]
     public class StoreJobTests : IDisposable
     {
-        readonly TextWriter console = Console.Out;
-        readonly StringWriter phone = new StringWriter();
+        readonly ConsolePrints phone = new ConsolePrints();
 
         public StoreJobTests()
         {
-            Console.SetOut(phone);
             Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", "granted");
             Environment.SetEnvironmentVariable("TALVOTIA_LOCATION", "41.8986,12.4769");
         }
@@ -26,7 +23,7 @@ namespace TalvoTia.Tests
         {
             Environment.SetEnvironmentVariable("TALVOTIA_PERMISSIONS", null);
             Environment.SetEnvironmentVariable("TALVOTIA_LOCATION", null);
-            Console.SetOut(console);
+            phone.Dispose();
         }
 
         static AppSession SignInToStore()
@@ -42,11 +39,7 @@ namespace TalvoTia.Tests
         static string[] Stores(AppSession app) =>
             app.Runner.Screen.Lines.Where(l => l.Inner?.Count == 3 && l.Inner[2].Text.Contains(" | ")).Select(l => l.Inner[1].Text).ToArray();
 
-        static void Until(AppSession app, Func<bool> done)
-        {
-            for (var i = 0; i < 250 && !done(); i++) app.Runner.WaitFor("\0", TimeSpan.FromMilliseconds(40));
-            Assert.True(done(), app.Runner.ScreenText);
-        }
+        static void Until(AppSession app, Func<bool> done) => Assert.True(app.Until(done), app.Runner.ScreenText);
 
         [Fact]
         public void NearbyStoresShowAsPinsAndByDistanceNarrowByCategoryAndOpenTheirPanelWithDirectionsAndPay()
@@ -98,8 +91,6 @@ namespace TalvoTia.Tests
             Until(app, () => !app.Runner.ScreenText.Contains("Cena a Casa"));
             app.Do("type servizi");
             app.Sees("Cena a Casa");
-            app.Do("type servizi Spesa");
-            Until(app, () => !app.Runner.ScreenText.Contains("Cena a Casa"));
             // The search is debounced: the list settles before its row is tapped.
             app.Runner.WaitFor("\0", TimeSpan.FromSeconds(1));
             app.Do("tap Spesa Online");

@@ -16,13 +16,6 @@ namespace TalvoTia.Tests
             app.Sees("143,50 €");
         }
 
-        static bool Until(AppSession app, Func<bool> condition)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(10);
-            while (!condition() && DateTime.UtcNow < deadline) app.Runner.WaitFor("\u0001", TimeSpan.FromMilliseconds(100));
-            return condition();
-        }
-
         [Fact]
         public void TransactionsTabPagesTheListAndShowsAnAccountWithoutAny()
         {
@@ -49,7 +42,7 @@ namespace TalvoTia.Tests
             app.Sees("Natale 2025");
             app.Do("tap Carta regalo");
             app.Sees("100,00 €");
-            Assert.True(Until(app, () => !app.Runner.ScreenText.Contains("Mercato Fresco")), app.Runner.ScreenText);
+            Assert.True(app.Until(() => !app.Runner.ScreenText.Contains("Mercato Fresco")), app.Runner.ScreenText);
             app.Sees("Non hai altri movimenti da visualizzare");
         }
 
@@ -70,12 +63,12 @@ namespace TalvoTia.Tests
                 app.Do("tap Nuovi negozi");
                 app.Sees("Tre nuovi negozi accettano i tuoi buoni.");
                 app.Do("back");
-                Assert.True(Until(app, () => Row()?.HasBeenRead == true));
+                Assert.True(app.Until(() => Row()?.HasBeenRead == true));
 
                 using var http = new HttpClient();
                 bool ReadOnServer() => JsonNode.Parse(http.GetStringAsync(app.Server.Address.TrimEnd('/') + "/api/rest/v13/inbox/messages?email=mario.rossi@example.com").Result)
                     .AsArray().Single(m => (string)m["id"] == "M3")["isRead"].GetValue<bool>();
-                Assert.True(Until(app, ReadOnServer));
+                Assert.True(app.Until(ReadOnServer));
             }
             finally
             {
