@@ -584,27 +584,29 @@ namespace Veltalix.Forms.Controls
         
                     // The first item snaps to the start and the last to the end, so both edge
                     // items can rest flush against the edge. Every other item snaps to the centre.
-                    // Each branch runs only when the alignment actually changes.
-                    if (e.CenterItemIndex == 0 && currentAlignment != SnapPointsAlignment.Start)
+                    // The alignment is set only when it actually changes.
+                    if (e.CenterItemIndex == 0)
                     {
                         VisibileItemIndex = e.FirstVisibleItemIndex;
-                        layout.SnapPointsAlignment = SnapPointsAlignment.Start;
+                        if (currentAlignment != SnapPointsAlignment.Start)
+                            layout.SnapPointsAlignment = SnapPointsAlignment.Start;
                         return;
                     }
         
                     // For example, with 5 items a centre index of 4 switches to end alignment.
                     // With 1 item the start branch is taken first, and it returns before this
                     // check.
-                    if (e.CenterItemIndex == totalCount - 1 && currentAlignment != SnapPointsAlignment.End)
+                    if (e.CenterItemIndex == totalCount - 1)
                     {
                         VisibileItemIndex = e.LastVisibleItemIndex;
-                        layout.SnapPointsAlignment = SnapPointsAlignment.End;
+                        if (currentAlignment != SnapPointsAlignment.End)
+                            layout.SnapPointsAlignment = SnapPointsAlignment.End;
                         return;
                     }
         
+                    VisibileItemIndex = e.CenterItemIndex;
                     if (currentAlignment != SnapPointsAlignment.Center)
                     {
-                        VisibileItemIndex = e.CenterItemIndex;
                         layout.SnapPointsAlignment = SnapPointsAlignment.Center;
                     }
                 }
