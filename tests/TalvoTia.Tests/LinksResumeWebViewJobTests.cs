@@ -39,6 +39,9 @@ namespace TalvoTia.Tests
             app.Do("link talvotia://notifications");
             app.Sees("[<]\nNotifiche\n");
             Assert.DoesNotContain("Puoi ancora spendere", app.Runner.ScreenText);
+            // A bare value in the query, with no name, is left out of the link's parameters.
+            app.Do("link talvotia://transactions?promo");
+            app.Sees("18 Mar, 19:00");
 
             // A store link without its id is not followed.
             Assert.False(Resolve<Deeplinker>().Resolve(new Uri("talvotia://storedetail").ToDeepLinkObject()));

@@ -34,7 +34,7 @@ namespace Veltalix.Forms.Extensions
             }
 
             var parsedQuery = HttpUtility.ParseQueryString(uri.Query);
-            var keys = parsedQuery.AllKeys.ToList();
+            var keys = parsedQuery.AllKeys.Where(k => k != null).ToList();
 
             if (keys.Count == 0)
             {
