@@ -1,6 +1,7 @@
 using Veltalix.Forms.Controls.Internal;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -29,10 +30,12 @@ namespace Veltalix.Forms
 
         public ICollection<object> ItemsSource
         {
-            get => (ICollection<object>)GetValue(ItemsSourceProperty);
+            get => GetValue(ItemsSourceProperty) is ICollection<object> items
+                ? items
+                : (GetValue(ItemsSourceProperty) as IEnumerable)?.Cast<object>().ToList();
             set
             {
-                if (Equals(ItemsSource, value))
+                if (Equals(GetValue(ItemsSourceProperty), value))
                     return;
 
                 SetValue(ItemsSourceProperty, value);
