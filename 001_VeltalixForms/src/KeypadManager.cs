@@ -120,6 +120,8 @@ namespace Veltalix.Forms
             if (key != DecimalSeparator && key.ToUpper() != "X")
             {
                 var value = int.Parse(key);
+                if (GetTemporaryAmount((InputIntegerDigits * 10) + value, InputDecimalDigits) > MaxAmount)
+                    return;
                 InputIntegerDigits = (InputIntegerDigits * 10) + value;
                 IsDecimalSeparatorActive = true;
                 CurrentKeypadInputState = KeypadInputState.WaitingForIntegerDigitInput;
