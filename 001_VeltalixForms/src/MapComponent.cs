@@ -34,7 +34,7 @@ namespace Veltalix.Forms
 
         protected CameraUpdate CurrentCameraUpdate { get; set; }
         protected CameraPosition LastCameraPosition { get; set; }
-        protected List<CameraUpdateInfo> CameraUpdateInfos { get; set; }
+        protected List<CameraUpdateInfo> CameraUpdateInfos { get; set; } = new List<CameraUpdateInfo>();
         protected Position? FirstDetectedUserPosition { get; set; } = null;
         protected abstract MapContainerPresenter MapPage { get; }
 
@@ -191,7 +191,7 @@ namespace Veltalix.Forms
                 CameraUpdateInfos.Add(cameraUpdateInfo);
                 CameraUpdate cameraUpdate = Xamarin.Forms.GoogleMaps.CameraUpdateFactory.NewPositionZoom(mapCenter, zoom);
                 CurrentCameraUpdate = cameraUpdate;
-                MapPage.Uodate(cameraUpdate);
+                MapPage.Update(cameraUpdate);
             }
         }
 

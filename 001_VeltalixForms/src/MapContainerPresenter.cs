@@ -419,7 +419,7 @@ namespace Veltalix.Forms
         /// The camera move is queued on the main thread, so this returns before the camera has
         /// moved.
         /// </summary>
-        public void Uodate(CameraUpdate cameraUpdate)
+        public void Update(CameraUpdate cameraUpdate)
         {
             MainThread.BeginInvokeOnMainThread(() => OwnMap.MoveCamera(cameraUpdate));
         }

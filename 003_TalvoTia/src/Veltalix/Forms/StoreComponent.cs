@@ -352,7 +352,7 @@ namespace Veltalix.Forms
                 // The saved camera is restored only after Enroll has run, since before that there
                 // is no earlier map view to return to.
                 if ((WasEnrolled) && (CurrentCameraUpdate != null))
-                   MapPage.Uodate(CurrentCameraUpdate);
+                   MapPage.Update(CurrentCameraUpdate);
 
                 if (CurrentContext == ContextTarget.NearBy)
                 {
@@ -460,7 +460,7 @@ namespace Veltalix.Forms
                     MainThread.InvokeOnMainThreadAsync(async () =>
                     {
                         await Task.Delay(1000);
-                        MapPage.Uodate(CurrentCameraUpdate);
+                        MapPage.Update(CurrentCameraUpdate);
                     });
                 }
             }
