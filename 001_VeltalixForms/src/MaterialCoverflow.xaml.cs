@@ -377,6 +377,11 @@ namespace Veltalix.Forms
 			CoverflowContainer.Content = null;
 			MyCoverFlow = null;
 			EnsureCoverFlowView();
+
+			if (ShowIndicators)
+			{
+				MyCoverFlow.Children.Add(new CoverFlowIndicators());
+			}
 		}
 
 		#region BindingChanging
