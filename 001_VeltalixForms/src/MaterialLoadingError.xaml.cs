@@ -136,7 +136,7 @@ namespace Veltalix.Forms
                     // Each border callback writes all three fields from the current property
                     // values. A Border created here therefore carries the other two settings, not
                     // the Border defaults.
-                    if (bindable is MaterialLoadingError c)
+                    if (bindable is MaterialLoadingError c && c.HasBorder)
                     {
                         if (c.MyContent.Border == null)
                             c.MyContent.Border = new Border();
@@ -167,7 +167,7 @@ namespace Veltalix.Forms
                 typeof(int), typeof(MaterialLoadingError),
                 1, BindingMode.TwoWay, default, (bindable, oldVal, newVal) =>
                 {
-                    if (bindable is MaterialLoadingError c)
+                    if (bindable is MaterialLoadingError c && c.HasBorder)
                     {
                         if (c.MyContent.Border == null)
                             c.MyContent.Border = new Border();
@@ -194,7 +194,7 @@ namespace Veltalix.Forms
                 typeof(BorderDrawingStyle), typeof(MaterialLoadingError),
                 BorderDrawingStyle.Inside, BindingMode.TwoWay, default, (bindable, oldVal, newVal) =>
                 {
-                    if (bindable is MaterialLoadingError c)
+                    if (bindable is MaterialLoadingError c && c.HasBorder)
                     {
                         if (c.MyContent.Border == null)
                             c.MyContent.Border = new Border();
@@ -790,8 +790,15 @@ namespace Veltalix.Forms
 
             UpdateActingUI();
 
-            if (ActOnReload != null)
-                await ActOnReload();
+            try
+            {
+                if (ActOnReload != null)
+                    await ActOnReload();
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
+            }
 
             IsActing = false;
 
