@@ -151,17 +151,19 @@ namespace Veltalix.Forms
             if (SelectionMode != SelectionMode.None)
             {
                 IEnumerable<SelectableItem> collection = ((IEnumerable<SelectableItem>)CollectionView.ItemsSource);
+                int numberOfSelectedItems = 0;
                 foreach (SelectableItem sItem in collection)
                 {
-                    // The count is taken again for every item. In Single mode, this means that
-                    // once any item is selected, every later item is cleared. When nothing was
-                    // selected beforehand, the first item matching the predicate wins.
-                    int numberOfSelectedItems = collection.Count(sItem => sItem.IsSelected);
+                    // Only items selected earlier in this pass are counted. In Single mode, this
+                    // means that once any item is selected, every later item is cleared, so the
+                    // first item matching the predicate wins.
                     if (SelectionMode == SelectionMode.Single && numberOfSelectedItems == 0 ||
                         SelectionMode == SelectionMode.Multiple)
                     {
                         // A null predicate leaves every item unselected.
                         sItem.IsSelected = isSelectedPredicate?.Invoke(sItem.Item) ?? false;
+                        if (sItem.IsSelected)
+                            numberOfSelectedItems++;
                     }
                     else
                     {
