@@ -135,9 +135,9 @@ namespace Veltalix.Forms
                 if (isRegion)
                 {
                     InitialTranslationY = TranslationY;
-                    // TotalDistance is added to the current translation on each event, not to the
-                    // value at the start, so movement compounds as the gesture goes on.
-                    var newTranslationY = TranslationY + e.TotalDistance.Y;
+                    // TotalDistance is added to the translation at the start of the gesture, so the
+                    // panel follows the finger.
+                    var newTranslationY = InitialTranslationY + e.TotalDistance.Y;
                     // A step that would pass OffsetY is dropped whole rather than clamped, so the
                     // panel can stop short of the limit.
                     if (newTranslationY >= OffsetY)
@@ -148,7 +148,7 @@ namespace Veltalix.Forms
             }
             else
             {
-                var newTranslationY = TranslationY + e.TotalDistance.Y;
+                var newTranslationY = InitialTranslationY + e.TotalDistance.Y;
                 if (newTranslationY >= OffsetY)
                 {
                     TranslationY = newTranslationY;
