@@ -58,7 +58,9 @@ namespace Veltalix.Forms
             // Only the first tab that is both selected and not disabled gets opened. If no tab
             // qualifies, the presenter's selection is left unchanged.
             TabBarItemQualification? tabId = TabBarQualification.ItemQualifications
-                .FirstOrDefault(q => q.IsSelected && !q.IsDisabled);
+                .Where(q => q.IsSelected && !q.IsDisabled)
+                .Select(q => (TabBarItemQualification?)q)
+                .FirstOrDefault();
             if (tabId.HasValue)
             {
                 SelectTab(tabId.Value.TabId);
