@@ -19,6 +19,7 @@ namespace Veltalix.Forms
         private Func<string, Task<bool>> actOnNavigating;
         private double SafeAreaInsetTopValue;
         private double SafeAreaInsetBottomValue;
+        private string approvedNavigationUrl;
 
         private Func<string, Task<bool>> ActOnNavigating
         {
@@ -115,12 +116,32 @@ namespace Veltalix.Forms
 
         private async void HandleNavigating(object sender, WebNavigatingEventArgs e)
         {
-            // With no handler set, every navigation proceeds. Otherwise a false result cancels it
-            // and true lets it continue.
+            // With no handler set, every navigation proceeds. Otherwise a false answer cancels it.
+            // An answer that comes after this event has returned finds the navigation held, and
+            // true loads the address again.
             if (ActOnNavigating != null)
             {
-                var result = await ActOnNavigating(e.Url);
-                e.Cancel = !result;
+                var url = e.Url;
+                if (url != null && url == approvedNavigationUrl)
+                {
+                    approvedNavigationUrl = null;
+                    return;
+                }
+                var check = ActOnNavigating(url);
+                if (check.IsCompleted)
+                {
+                    e.Cancel = !check.Result;
+                    return;
+                }
+                e.Cancel = true;
+                if (await check)
+                {
+                    MainThread.BeginInvokeOnMainThread(() =>
+                    {
+                        approvedNavigationUrl = url;
+                        WebPage.Source = url;
+                    });
+                }
             }
         }
     }
