@@ -379,11 +379,17 @@ namespace Veltalix.Forms
             // Set before awaiting so a second tap arriving during the await sees the flag and
             // returns.
             IsActing = true;
-            if(ActOnSecondaryButtonClicked != null)
+            try
             {
-                await ActOnSecondaryButtonClicked();
+                if(ActOnSecondaryButtonClicked != null)
+                {
+                    await ActOnSecondaryButtonClicked();
+                }
             }
-            IsActing = false;
+            finally
+            {
+                IsActing = false;
+            }
         }
 
         private async Task HandlePrimaryButtonClicked()
@@ -393,11 +399,17 @@ namespace Veltalix.Forms
                 return;
             }
             IsActing = true;
-            if (ActOnPrimaryButtonClicked != null)
+            try
             {
-                await ActOnPrimaryButtonClicked();
+                if (ActOnPrimaryButtonClicked != null)
+                {
+                    await ActOnPrimaryButtonClicked();
+                }
             }
-            IsActing = false;
+            finally
+            {
+                IsActing = false;
+            }
         }
 
         /// <summary>
@@ -411,11 +423,17 @@ namespace Veltalix.Forms
                 return;
             }
             IsActing = true;
-            if (ActOnLinkButtonTapped != null)
+            try
             {
-                await ActOnLinkButtonTapped();
+                if (ActOnLinkButtonTapped != null)
+                {
+                    await ActOnLinkButtonTapped();
+                }
             }
-            IsActing = false;
+            finally
+            {
+                IsActing = false;
+            }
         }
     }
 }
