@@ -967,9 +967,14 @@ namespace Veltalix.Forms
         protected void DismissPanelComponent(Component component)
         {
 
-            // panelContent is dereferenced without a check, so this throws for panel components
-            // that are not FormsPanelContent.
+            // Panel components that are not FormsPanelContent were never mounted, so there is
+            // nothing to remove for them.
             var panelContent = component as FormsPanelContent;
+
+            if (panelContent == null)
+            {
+                return;
+            }
 
             var layout = component.Presenter as Layout;
 
