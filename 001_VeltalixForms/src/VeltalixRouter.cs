@@ -155,8 +155,8 @@ namespace Veltalix.Forms
             }
 
             // didPresent is set inside a lambda queued with BeginInvokeOnMainThread, and nothing
-            // waits for that lambda. The check below can therefore read false before the push has
-            // happened.
+            // waits for that lambda. The check is therefore made inside the same lambda, after the
+            // push has happened.
             var didPresent = false;
 
             // A component that is already tracked is not pushed again, but it still goes through
@@ -166,12 +166,12 @@ namespace Veltalix.Forms
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
                     didPresent = this.PushComponent(component, PushMode.FullScreen);
-                });
 
-                if (didPresent)
-                {
-                    this.PushedComponents.Add(component);
-                }
+                    if (didPresent)
+                    {
+                        this.PushedComponents.Add(component);
+                    }
+                });
             }
 
             // This uses the same by-name reflective lookup as PresentComponent, so the same rename
@@ -264,9 +264,8 @@ namespace Veltalix.Forms
         public virtual Task UnpresentRootComponent()
         {
 
-            // This throws a NullReferenceException when no component is mounted, because
-            // MountedComponent is dereferenced before any null check.
-            this.MountedComponent.Unpresent();
+            // MountedComponent may be null when no component is mounted, so it is checked first.
+            this.MountedComponent?.Unpresent();
 
             this.CurrentTabComponent = null;
 
