@@ -95,7 +95,7 @@ namespace Veltalix.Forms {
             this.CurrentNavigatingStatus = null;
 
             var didHandle = await this.HandleNavigatingInternal(destinationUrl);
-            var shouldCancel = !didHandle;
+            var shouldCancel = didHandle;
 
             if (didHandle) return shouldCancel;
 
