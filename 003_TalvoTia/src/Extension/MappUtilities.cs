@@ -54,7 +54,7 @@ namespace TalvoTia.Extension
 
         /// <summary>
         /// Only public properties marked with MappFieldNameAttribute are sent, each under the
-        /// attribute's field name. A null property value throws NullReferenceException on ToString.
+        /// attribute's field name. A property whose value is null is skipped.
         /// </summary>
         public static string ToMappJson(this object entity) 
         {
@@ -71,7 +71,10 @@ namespace TalvoTia.Extension
                         var field = ((MappFieldNameAttribute)attribute).FieldName;
                         // Every value is sent as its ToString text, so numbers and dates follow
                         // the current culture's formatting.
-                        var valuestring = propertyInfo.GetValue(entity).ToString();
+                        var value = propertyInfo.GetValue(entity);
+                        if (value == null)
+                            continue;
+                        var valuestring = value.ToString();
 
                         var mappfield = new MappField(field, valuestring);
                         fields.Add(mappfield);
