@@ -350,9 +350,10 @@ namespace TalvoTia.Service
                     }
                 }
             };
+            DidRetrieve = false;
             await Router.PresentComponent<TalvoTiaPopupComponent, Veltalix.Forms.PopupConfiguration, Veltalix.Forms.PopupShowAgainCriteria>(configuration);
-            // DidRetrieve is set by the button commands while the popup is open. It stays at its
-            // previous value if the popup is closed by tapping outside, because no command runs.
+            // DidRetrieve is set by the button commands while the popup is open. It stays false
+            // if the popup is closed by tapping outside, because no command runs.
             return DidRetrieve;
         }
 
