@@ -36,34 +36,41 @@ namespace TalvoTia.Service.Messaging
         public async void SyncAlias(Customer customer)
         {
             var didSetAlias = false;
-            if (await TryEngage())
+            try
             {
-                var customerAlias = GetCustomerAlias(customer);
+                if (await TryEngage())
+                {
+                    var customerAlias = GetCustomerAlias(customer);
 
-                // IsFirstLaunch clears its flag on the first read, so it is true for only one call
-                // per install. Calling it again elsewhere would turn the first launch into an
-                // ordinary one.
-                if (IsFirstLaunch())
-                {
-                    await SetDeviceAlias(customerAlias);
-                    didSetAlias = true;
-                }
-                else
-                {
-                    if (await ConfigurationProvider.GetAppConfiguration() is TalvoTiaConfiguration configuration)
+                    // IsFirstLaunch clears its flag on the first read, so it is true for only one call
+                    // per install. Calling it again elsewhere would turn the first launch into an
+                    // ordinary one.
+                    if (IsFirstLaunch())
                     {
-                        // Waits the configured delay before reading the device alias. The alias is
-                        // compared only when the app configuration is a TalvoTiaConfiguration;
-                        // otherwise it is left unchanged.
-                        await Task.Delay(configuration.MappSyncDelayMs);
-                        var deviceAlias = await GetDeviceAlias();
-                        if (customerAlias != deviceAlias)
+                        await SetDeviceAlias(customerAlias);
+                        didSetAlias = true;
+                    }
+                    else
+                    {
+                        if (await ConfigurationProvider.GetAppConfiguration() is TalvoTiaConfiguration configuration)
                         {
-                            await SetDeviceAlias(customerAlias);
-                            didSetAlias = true;
+                            // Waits the configured delay before reading the device alias. The alias is
+                            // compared only when the app configuration is a TalvoTiaConfiguration;
+                            // otherwise it is left unchanged.
+                            await Task.Delay(configuration.MappSyncDelayMs);
+                            var deviceAlias = await GetDeviceAlias();
+                            if (customerAlias != deviceAlias)
+                            {
+                                await SetDeviceAlias(customerAlias);
+                                didSetAlias = true;
+                            }
                         }
                     }
                 }
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
             }
 
             // Runs even when TryEngage fails, so the profile is still pushed.
