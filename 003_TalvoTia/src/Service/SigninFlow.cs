@@ -278,10 +278,11 @@ namespace TalvoTia.Service
 
             //Retry mode
             var retryMode = RetryMode.RetrySignin;
+            var didAuthenticate = false;
 
-            // Each pass binds the customer and permissions again. While retryMode is RetrySignin
-            // the user must pass biometrics or PIN; any other mode skips straight to the tamper
-            // check and bootstrap.
+            // Each pass binds the customer and permissions again. Until the user has passed
+            // biometrics or PIN, or while retryMode is RetrySignin, they must pass it; otherwise the
+            // pass skips straight to the tamper check and bootstrap.
             while (!didSignin)
             {
                 try
@@ -294,7 +295,7 @@ namespace TalvoTia.Service
                     //Settings Permissions
                     await this.Store.BindPermissions();
 
-                    if (retryMode == RetryMode.RetrySignin)
+                    if (retryMode == RetryMode.RetrySignin || !didAuthenticate)
                     {
                         //Try biometrics signin
                         var result = await TryBiometricsSignin(customer, customerCredentials);
@@ -340,6 +341,8 @@ namespace TalvoTia.Service
                     //Now proceed with the implicit signin
                     if (canProceed)
                     {
+                        didAuthenticate = true;
+
                         //Tamper check
                         await CheckTampering();
 
@@ -377,7 +380,7 @@ namespace TalvoTia.Service
                 catch (Exception)
                 {
                     // RetrySignin gives up on this customer: sign out and rethrow. Any other
-                    // answer loops again without asking for biometrics or PIN.
+                    // answer loops again, asking for biometrics or PIN only if not yet passed.
                     retryMode = await this.Router.PresentComponent<CourtesyPageComponent, CourtesyPageConfiguration, RetryMode>(new CourtesyPageConfiguration(true));
 
                     // If this is the case even if user requested retry just retry whole cycle
