@@ -322,7 +322,7 @@ namespace TalvoTia.Store
             else
             {
                 var checkTrackingPermission = await PermissionProvider.CheckTrackingPermission();
-                if (trackingStatus == PermissionStatus.Granted)
+                if (checkTrackingPermission == PermissionStatus.Granted)
                 {
                     trackingStatus = checkTrackingPermission;
                 }
