@@ -12,7 +12,7 @@ using TalvoTia.Vue;
 namespace TalvoTia.Store
 {
     /// <summary>
-    /// Replaces the account list and keeps the current account only when its id was in the previous
+    /// Replaces the account list and keeps the current account only when its id is in the new
     /// list.
     /// </summary>
     public class SetAccounts : Mutation<TcContextState, IEnumerable<Account>>
@@ -23,9 +23,9 @@ namespace TalvoTia.Store
 
             if (state.CurrentAccount.HasValue)
             {
-                // The lookup runs on the old list, so the kept value is the old entry, even when
-                // the new list differs. If the id is not found, the current account becomes null.
-                currentAccount = state.Accounts.Where(a => a.Id == state.CurrentAccount.Value.Id).Cast<Account?>().FirstOrDefault();
+                // The lookup runs on the new list, so the kept value is the new entry.
+                // If the id is not found, the current account becomes null.
+                currentAccount = accounts.Where(a => a.Id == state.CurrentAccount.Value.Id).Cast<Account?>().FirstOrDefault();
             }
 
             state = state.WithAccounts(accounts, currentAccount);
