@@ -109,7 +109,7 @@ namespace TalvoTia.Ux
             // iOS calls the fingerprint sensor Touch ID and other platforms call it Fingerprint.
             // The name fills the {0} placeholder below.
             string biometryName = DeviceInfo.Platform == DevicePlatform.iOS ? "Touch ID" : "Fingerprint";
-            FaceIdSensorDescription = catalog.GetString("Veltalix utilizza il Touch ID per permetterti di accedere più facilmente all’app");
+            FaceIdSensorDescription = catalog.GetString("Veltalix utilizza il {0} per permetterti di accedere più facilmente all’app", "Face ID");
             TouchIdSensorDescription = catalog.GetString("Veltalix utilizza il {0} per permetterti di accedere più facilmente all’app", biometryName);
             FaceIdAndFingerPrintSensorDescription = catalog.GetString("Veltalix utilizza il Face ID oppur e il Fingerprint per permetterti di accedere più facilmente all’app");
             EnableButtonSuffix = catalog.GetString("Abilita");
