@@ -1,8 +1,8 @@
 namespace Veltalix.Forms.Model
 {
     /// <summary>
-    /// What a control shows. Several names mean the same state; the loading steps (stop, resume,
-    /// destroy) drive a control's shimmer and show its content.
+    /// What a control shows. Several names mean the same state; Idle, Loading and Destroyed also
+    /// stop, resume and destroy a control's shimmer.
     /// </summary>
     public enum ControlState
     {
@@ -12,17 +12,14 @@ namespace Veltalix.Forms.Model
         Empty,
         Error,
         Idle,
-        StopLoading,
-        DestroyLoading,
+        Destroyed,
         Placeholder,
 
         Default = None,
-        ResumeLoading = Loading,
         Loaded = Success,
         Ok = Success,
         Presented = Success,
         Done = Success,
-        NoData = Empty,
-        Destroyed = DestroyLoading
+        NoData = Empty
     }
 }

@@ -90,9 +90,9 @@ namespace TalvoTia.Ux.HomePageControls
         {
             switch (state)
             {
-                case ControlState.DestroyLoading: DestroyLoading(); break;
-                case ControlState.StopLoading: StopLoading(); break;
-                case ControlState.ResumeLoading: ResumeLoading(); break;
+                case ControlState.Destroyed: DestroyLoading(); break;
+                case ControlState.Idle: StopLoading(); break;
+                case ControlState.Loading: ResumeLoading(); break;
             }
             // Runs after the loading switch so the shimmer flags are set before the state layout
             // swaps views; states without a case here only change the shown view.
