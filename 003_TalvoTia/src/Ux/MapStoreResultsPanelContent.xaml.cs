@@ -417,8 +417,8 @@ namespace TalvoTia.Ux
                             var top = 0d;
 
                             // The extra offset is added only after the list has scrolled past 0 at
-                            // least once, and only on OS major version 15.
-                            if (_isScrolledAtLeastOnce && DeviceInfo.Version.Major == 15)
+                            // least once, and only on iOS major version 15.
+                            if (_isScrolledAtLeastOnce && DeviceInfo.Platform == DevicePlatform.iOS && DeviceInfo.Version.Major == 15)
                             {
                                 top = SCROLL_FIX_IOS15;
                             }
