@@ -392,18 +392,21 @@ namespace TalvoTia.Ux
                 return;
             }
             IsActing = true;
-            
-            if (e.Item is DisplayOnlineService displayOnlineService)
+            try
             {
-                if (ActOnOnlineServiceTapped != null)
+                if (e.Item is DisplayOnlineService displayOnlineService)
                 {
-                    await ActOnOnlineServiceTapped(displayOnlineService);
+                    if (ActOnOnlineServiceTapped != null)
+                    {
+                        await ActOnOnlineServiceTapped(displayOnlineService);
+                    }
                 }
             }
-            
-            // If the callback throws, this line is never reached and IsActing stays true, so
-            // further taps are ignored.
-            IsActing = false;
+            finally
+            {
+                // Runs even if the callback throws, so later taps are still handled.
+                IsActing = false;
+            }
         }
         
         /// <summary>
