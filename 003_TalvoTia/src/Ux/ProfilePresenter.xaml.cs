@@ -123,7 +123,7 @@ namespace TalvoTia.Ux
             OnChangePasswordTapped = actOnChangePasswordTapped;
             OnChangeEmailTapped = actOnChangeEmailTapped;
             OnChangePinTapped = actOnChangePinTapped;
-            OnBiometryActivationStatusChange = actOnBiometryActivationStatusChange;
+            OnBiometryActivationStatusChange = null;
             ActOnPersonalConsentTapped = actOnPersonalConsentTapped;
             ActOnCreditsTapped = actOnCreditsTapped;
             ActOnSignoutTapped = actOnSignoutTapped;
@@ -131,6 +131,7 @@ namespace TalvoTia.Ux
             // The switch's IsSwitchOn is bound to this property, so this sets the switch state it
             // starts from.
             OwnContext.BiometrySwitchIsToggled = biometricActivated;
+            OnBiometryActivationStatusChange = actOnBiometryActivationStatusChange;
         }
 
         public void Initialize(BiometricAuthenticationType deviceAuthenticationType, DisplayCustomer customer)
@@ -146,8 +147,12 @@ namespace TalvoTia.Ux
         public void Update(bool isBiometricsActive)
         {
             // This writes the cell directly and does not go through the context.
-            // OwnContext.BiometrySwitchIsToggled keeps the value Configure gave it.
+            // OwnContext.BiometrySwitchIsToggled keeps the value Configure gave it. The switch's
+            // Toggled is not reported, as in Configure.
+            var actOnBiometryActivationStatusChange = OnBiometryActivationStatusChange;
+            OnBiometryActivationStatusChange = null;
             BiometrySwitchCell.IsSwitchOn = isBiometricsActive;
+            OnBiometryActivationStatusChange = actOnBiometryActivationStatusChange;
         }
 
         /// <summary>
