@@ -1,5 +1,6 @@
 using Veltalix.Forms;
 using System;
+using System.Globalization;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -23,13 +24,13 @@ namespace TalvoTia.Ux
 
 		public String NumbersFontSize
 		{
-			get => (String)GetValue( NumbersFontSizeProperty );
+			get => Convert.ToString( (Double)GetValue( NumbersFontSizeProperty ), CultureInfo.InvariantCulture );
 			set
 			{
 				if( NumbersFontSize == value )
 					return;
 
-				SetValue( NumbersFontSizeProperty, value );
+				SetValue( NumbersFontSizeProperty, Double.Parse( value, CultureInfo.InvariantCulture ) );
 				OnPropertyChanged();
 			}
 		}
