@@ -212,6 +212,7 @@ namespace TalvoTia.Vue
             {
                 IsHomeConfigActuating = true;
                 HomeConfigPresentationCts = new System.Threading.CancellationTokenSource();
+                var presentationCts = HomeConfigPresentationCts;
 
                 // Let the animation start first
                 await Task.Delay(500);
@@ -224,7 +225,11 @@ namespace TalvoTia.Vue
                     // Each subcomponent presents itself concurrently. Present is called once each
                     // subcomponent has been added by ActuateHomeConfiguration during Configure.
                     await Task.WhenAll(HomePageSubcomponents.Select(subcomponent => subcomponent.Present()).ToArray());
-                    HomeConfigPresentationCts.Dispose();
+                    if (HomeConfigPresentationCts != presentationCts)
+                    {
+                        return;
+                    }
+                    presentationCts.Dispose();
                     HomeConfigPresentationCts = null;
                     IsHomeConfigActuating = false;
                     WasFirstHomeConfigActuated = true;
@@ -459,7 +464,14 @@ namespace TalvoTia.Vue
         /// </summary>
         private async void ShowNotificationBadgeIfNeeded()
         {
-            await Store.Dispatch("PopulateInbox");
+            try
+            {
+                await Store.Dispatch("PopulateInbox");
+            }
+            catch (Exception)
+            {
+                return;
+            }
             // The badge is shown when at least one inbox notification is unread, and hidden
             // otherwise.
             if (Store.State.InboxState.Notifications.Count(b => !b.IsRead) > 0)
