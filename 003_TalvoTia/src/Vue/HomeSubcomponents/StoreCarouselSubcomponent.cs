@@ -195,9 +195,9 @@ namespace TalvoTia.Vue.HomeSubcomponents
 
                 // Stores load only when preferences exist and DidDenyLocation is false. Otherwise
                 // the permission error shows, and its retry goes through HandleReload.
-                // DidDenyLocation.Value throws if that flag is null while preferences exist.
+                // A null DidDenyLocation while preferences exist also shows the permission error.
                 if (Store.ProfileModule.State.CustomerPreferences.HasValue &&
-                    !Store.ProfileModule.State.CustomerPreferences.Value.DidDenyLocation.Value)
+                    Store.ProfileModule.State.CustomerPreferences.Value.DidDenyLocation == false)
                 {
                     var itemsResult = await TryLoadStores();
                     // A successful call with null or no data gives Placeholder, which hides the
