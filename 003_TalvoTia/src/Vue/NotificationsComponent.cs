@@ -77,14 +77,14 @@ namespace TalvoTia.Vue
             await Store.Dispatch("PopulateInbox");
             var notifications = Store.State.InboxState.Notifications;
             this.Notifications = notifications.ToList();
-            UpdateList();
+            await UpdateList();
         }
 
-        private void UpdateList()
+        private async Task UpdateList()
         {
             var inboxsVMsPerDay = CreateViewModelsForNotificationsPerDays(Notifications);
-            // .Result blocks until the grouping completes, including the catalog load it awaits.
-            NotificationsPresenter.SetNotificationsVMs(inboxsVMsPerDay.Result);
+            // Awaits the grouping, including the catalog load it awaits, without blocking the UI thread.
+            NotificationsPresenter.SetNotificationsVMs(await inboxsVMsPerDay);
         }
 
         public async void HandleNotificationCellTapped(DisplayNotificationCell vm)
