@@ -72,11 +72,9 @@ namespace TalvoTia.Vue
             try
             {
                 // Only an explicit true asks the presenter for a biometric choice; a null
-                // preference counts the same as false. Reading CustomerPreferences.Value throws
-                // when preferences are absent, which the surrounding catch absorbs, leaving the
-                // presenter unconfigured.
-                var mustProvideBiometricChoice = Store.State.ProfileState.CustomerPreferences.Value.ShouldUseBiometricLogin != null &&
-                    Store.State.ProfileState.CustomerPreferences.Value.ShouldUseBiometricLogin.Value;
+                // preference counts the same as false, and so do absent preferences.
+                var mustProvideBiometricChoice =
+                    Store.State.ProfileState.CustomerPreferences?.ShouldUseBiometricLogin == true;
 
                 // Each handler is bound once here; the presenter invokes them on user taps, so
                 // handlers must tolerate running while the screen is already showing another
