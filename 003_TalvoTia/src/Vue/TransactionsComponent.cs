@@ -165,8 +165,11 @@ namespace TalvoTia.Vue
                 // so this skips a second load of page 0.
                 if (isResidualAmountChanged && LastLoadedPage >= 0 && !MustReloadTransactions)
                 {
-                    await LoadFirstPage();
-                    LastAccount = Store.TcContextModule.State.CurrentAccount.Value;
+                    await MainThread.InvokeOnMainThreadAsync(async () =>
+                    {
+                        await LoadFirstPage();
+                        LastAccount = Store.TcContextModule.State.CurrentAccount;
+                    });
                 }
             });
 
@@ -176,7 +179,7 @@ namespace TalvoTia.Vue
             {
                 await LoadFirstPage();
                 MustReloadTransactions = false;
-                LastAccount = Store.TcContextModule.State.CurrentAccount.Value;
+                LastAccount = Store.TcContextModule.State.CurrentAccount;
             }
         }
 
@@ -228,9 +231,9 @@ namespace TalvoTia.Vue
 
         private async void HandleRetry()
         {
-            // LastLoadedPage changes only on a successful load, so this requests the page index
-            // from the last success.
-            await TryAndLoadPage(LastLoadedPage);
+            // LastLoadedPage changes only on a successful load, so this requests the page after
+            // the last success.
+            await TryAndLoadPage(LastLoadedPage + 1);
         }
 
         private async Task TryAndLoadPage(int page)
