@@ -161,11 +161,16 @@ namespace TalvoTia.Ux
 
             IsActing = true;
 
-            // A panel that was never configured just ignores the tap.
-            if (ActOnClose != null)
-                await ActOnClose();
-
-            IsActing = false;
+            try
+            {
+                // A panel that was never configured just ignores the tap.
+                if (ActOnClose != null)
+                    await ActOnClose();
+            }
+            finally
+            {
+                IsActing = false;
+            }
         }
 
         /// <summary>

@@ -105,13 +105,18 @@ namespace TalvoTia.Ux
             
             IsActing = true;
 
-            // With no action configured, a tap only sets and clears the busy flag.
-            if (ActOnExit != null)
+            try
             {
-                await ActOnExit();
+                // With no action configured, a tap only sets and clears the busy flag.
+                if (ActOnExit != null)
+                {
+                    await ActOnExit();
+                }
             }
-            
-            IsActing = false;
+            finally
+            {
+                IsActing = false;
+            }
         }
     }
 }

@@ -135,13 +135,17 @@ namespace TalvoTia.Ux.HomePageControls
                 return;
             }
             IsActing = true;
-            if (ActOnChangeAccount != null)
+            try
             {
-                await ActOnChangeAccount();
+                if (ActOnChangeAccount != null)
+                {
+                    await ActOnChangeAccount();
+                }
             }
-            // If the callback throws, this line is never reached and later taps are ignored; async
-            // void also lets the exception escape to the synchronization context.
-            IsActing = false;
+            finally
+            {
+                IsActing = false;
+            }
         }
 
         void UpdateExpirationUI()

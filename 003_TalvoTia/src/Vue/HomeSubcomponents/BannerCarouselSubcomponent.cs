@@ -247,14 +247,18 @@ namespace TalvoTia.Vue.HomeSubcomponents
                 extraParams);
 
             // The flag is set only after tagging, so a repeated tap arriving during tagging is not
-            // blocked. If the awaited handler throws, the flag stays true and later taps are
-            // ignored.
+            // blocked.
             this.IsActing = true;
 
-            if (this.ActOnItemTapped != null)
-                await this.ActOnItemTapped.Invoke(tappedItem);
-
-            this.IsActing = false;
+            try
+            {
+                if (this.ActOnItemTapped != null)
+                    await this.ActOnItemTapped.Invoke(tappedItem);
+            }
+            finally
+            {
+                this.IsActing = false;
+            }
         }
 
         #endregion

@@ -244,7 +244,6 @@ namespace TalvoTia.Vue.HomeSubcomponents
 
         /// <summary>
         /// IsActing prevents the same tap from being forwarded twice while navigation is pending.
-        /// If the handler throws, the flag stays set.
         /// </summary>
         private async void OnGiftCardItemTapCommand(DisplayGiftCardCoverFlowItem tappedItem)
         {
@@ -253,10 +252,15 @@ namespace TalvoTia.Vue.HomeSubcomponents
 
             this.IsActing = true;
 
-            if (this.ActOnItemTapped != null)
-                await this.ActOnItemTapped.Invoke(tappedItem);
-
-            this.IsActing = false;
+            try
+            {
+                if (this.ActOnItemTapped != null)
+                    await this.ActOnItemTapped.Invoke(tappedItem);
+            }
+            finally
+            {
+                this.IsActing = false;
+            }
         }
 
         #endregion

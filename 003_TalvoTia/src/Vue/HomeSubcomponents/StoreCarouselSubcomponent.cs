@@ -441,11 +441,16 @@ namespace TalvoTia.Vue.HomeSubcomponents
                 return;
             IsActing = true;
 
-            // Try to get the Retailer associated with the selected item
-            if (ActOnItemTapped != null)
-                await ActOnItemTapped(tappedItem);
-
-            IsActing = false;
+            try
+            {
+                // Try to get the Retailer associated with the selected item
+                if (ActOnItemTapped != null)
+                    await ActOnItemTapped(tappedItem);
+            }
+            finally
+            {
+                IsActing = false;
+            }
         }
 
         private void HandleHeadlineActionLinkTapped()
