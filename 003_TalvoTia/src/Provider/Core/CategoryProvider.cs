@@ -1,16 +1,14 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Veltalix.Forms.Model;
-using Veltalix.Forms.Provider.Core;
 
 namespace TalvoTia.Provider.Core
 {
-    /// <summary>
-    /// Source of spending categories, filtered by product and optionally by location, circuit and
-    /// radius.
-    /// </summary>
-    public interface CategoryProvider : IApiProvider
+    public interface CategoryProvider
     {
+        /// <summary>
+        /// Location and radius are nullable so categories can be asked for without a position.
+        /// </summary>
         Task<CallResult<IEnumerable<Category>>> GetCategories(string product, double? latitude, double? longitude, string circuitId, double? radiusKm);
     }
 }

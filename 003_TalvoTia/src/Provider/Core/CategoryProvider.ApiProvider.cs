@@ -1,14 +1,16 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Veltalix.Forms.Model;
+using Veltalix.Forms.Provider.Core;
 
 namespace TalvoTia.Provider.Core
 {
-    public interface CategoryProvider
+    /// <summary>
+    /// Source of spending categories, filtered by product and optionally by location, circuit and
+    /// radius.
+    /// </summary>
+    public interface CategoryProvider : IApiProvider
     {
-        /// <summary>
-        /// Location and radius are nullable so categories can be asked for without a position.
-        /// </summary>
         Task<CallResult<IEnumerable<Category>>> GetCategories(string product, double? latitude, double? longitude, string circuitId, double? radiusKm);
     }
 }
