@@ -10,7 +10,7 @@ using Xunit;
 namespace TalvoTia.Tests
 {
     /// <summary>
-    /// Deep links, resume, web views and the router as callers use it (JOBS.md 11 to 14).
+    /// Deep links, resume, web views and the router as callers use it.
     /// </summary>
     [Collection("Xamarin.Forms application")]
     public class LinksResumeWebViewJobTests

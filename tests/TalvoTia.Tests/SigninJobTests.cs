@@ -6,7 +6,7 @@ using Xunit;
 namespace TalvoTia.Tests
 {
     /// <summary>
-    /// Start and sign-in (JOBS.md 1 to 4).
+    /// Start and sign-in.
     /// </summary>
     [Collection("Xamarin.Forms application")]
     public class SigninJobTests

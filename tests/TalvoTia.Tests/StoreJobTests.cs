@@ -6,7 +6,7 @@ using Xunit;
 namespace TalvoTia.Tests
 {
     /// <summary>
-    /// The Store tab (JOBS.md 7) from a device in central Rome that lets the app locate it.
+    /// The Store tab from a device in central Rome that lets the app locate it.
     /// </summary>
     [Collection("Xamarin.Forms application")]
     public class StoreJobTests : IDisposable
