@@ -14,8 +14,7 @@ namespace Veltalix.Forms
         {
             Money,
             Pin,
-            Amount = Money,
-            ssl = Pin
+            Amount = Money
         }
         
         /// <summary>

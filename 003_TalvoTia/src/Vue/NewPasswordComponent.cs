@@ -82,7 +82,7 @@ namespace TalvoTia.Vue
             NewPasswordPresenter.Configure(HandleConfirmPasswordTapped, HandlePasswordsTextChanged, HandlePinForgotten);
             // The CTA is enabled only by CanExecuteKeypadCta, so it fires on a full 5-digit PIN
             // or, while an error is shown, as a way to clear that error.
-            KeypadManager = new KeypadManager(KeypadManager.KeypadType.ssl, NewPasswordPresenter.Keypad, NewPasswordPresenter.Display, NewPasswordPresenter.Cta, HandleKeypadCtaPressed, CanExecuteKeypadCta, DidTapOnKey, 99999m);
+            KeypadManager = new KeypadManager(KeypadManager.KeypadType.Pin, NewPasswordPresenter.Keypad, NewPasswordPresenter.Display, NewPasswordPresenter.Cta, HandleKeypadCtaPressed, CanExecuteKeypadCta, DidTapOnKey, 99999m);
             await KeypadManager.Configure();
             await base.Configure(state);
         }
