@@ -127,9 +127,9 @@ namespace Veltalix.Forms {
                     switch (result) {
                         case VeltalixWebViewErrorPopupResult.Continue:
                             var response = new VeltalixWebViewResponse(VeltalixWebViewResponseStatus.Error, destinationUrl);
-                            var resultx = this.MakeResultFromStatus(response);
+                            var errorResult = this.MakeResultFromStatus(response);
 
-                            this.SetResult(resultx);
+                            this.SetResult(errorResult);
                             break;
 
                         case VeltalixWebViewErrorPopupResult.Retry:
@@ -141,9 +141,9 @@ namespace Veltalix.Forms {
                     }
                 } else {
                     var response = new VeltalixWebViewResponse(VeltalixWebViewResponseStatus.Error, destinationUrl);
-                    var resultx = this.MakeResultFromStatus(response);
+                    var errorResult = this.MakeResultFromStatus(response);
 
-                    this.SetResult(resultx);
+                    this.SetResult(errorResult);
                 }
             }
         }

@@ -480,13 +480,13 @@ namespace Veltalix.Forms.Controls
             }
         }
 
-        int VisibileItemIndex
+        int VisibleItemIndex
         {
-            get => _VisibileItemIndex;
+            get => _VisibleItemIndex;
             set
             {
-                if (_VisibileItemIndex == value) return;
-                _VisibileItemIndex = value;
+                if (_VisibleItemIndex == value) return;
+                _VisibleItemIndex = value;
                 OnPropertyChanged();
             }
         }
@@ -540,7 +540,7 @@ namespace Veltalix.Forms.Controls
                 {
                     // If the index is outside the current items, the exception is swallowed and
                     // the item kept from the previous snap is reported again.
-                    VisibleItemObject = OwnContext.ItemsSource.Cast<object>().ToList()[VisibileItemIndex];
+                    VisibleItemObject = OwnContext.ItemsSource.Cast<object>().ToList()[VisibleItemIndex];
                 }
                 catch (Exception)
                 {
@@ -554,7 +554,7 @@ namespace Veltalix.Forms.Controls
                 }
                 else
                 {
-                    OnSnapCompleted?.Invoke(this, new SelectedItemChangedEventArgs(VisibleItemObject, VisibileItemIndex));
+                    OnSnapCompleted?.Invoke(this, new SelectedItemChangedEventArgs(VisibleItemObject, VisibleItemIndex));
                 }
 
                 // Reset only after reporting, so the next scroll event can start a new wait.
@@ -587,7 +587,7 @@ namespace Veltalix.Forms.Controls
                     // The alignment is set only when it actually changes.
                     if (e.CenterItemIndex == 0)
                     {
-                        VisibileItemIndex = e.FirstVisibleItemIndex;
+                        VisibleItemIndex = e.FirstVisibleItemIndex;
                         if (currentAlignment != SnapPointsAlignment.Start)
                             layout.SnapPointsAlignment = SnapPointsAlignment.Start;
                         return;
@@ -598,13 +598,13 @@ namespace Veltalix.Forms.Controls
                     // check.
                     if (e.CenterItemIndex == totalCount - 1)
                     {
-                        VisibileItemIndex = e.LastVisibleItemIndex;
+                        VisibleItemIndex = e.LastVisibleItemIndex;
                         if (currentAlignment != SnapPointsAlignment.End)
                             layout.SnapPointsAlignment = SnapPointsAlignment.End;
                         return;
                     }
         
-                    VisibileItemIndex = e.CenterItemIndex;
+                    VisibleItemIndex = e.CenterItemIndex;
                     if (currentAlignment != SnapPointsAlignment.Center)
                     {
                         layout.SnapPointsAlignment = SnapPointsAlignment.Center;
@@ -639,7 +639,7 @@ namespace Veltalix.Forms.Controls
         DateTime? scrollTimestamp;
         bool _IsUserInteracted;
         bool _DidStartDetection;
-        int _VisibileItemIndex;
+        int _VisibleItemIndex;
         object _VisibleItemObject;
 
         #endregion

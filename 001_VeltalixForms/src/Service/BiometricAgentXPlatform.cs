@@ -107,11 +107,11 @@ namespace Veltalix.Forms.Service
             }
 
             // Assumes newBiometricsPreferences is not null; a null value throws here.
-            var userigRemainsTheSame = (
+            var choiceRemainsTheSame = (
                 oldBiometricsPreferences.DeniesUseOfBiometricLogin == newBiometricsPreferences.DeniesUseOfBiometricLogin &&
                 oldBiometricsPreferences.ShouldUseBiometricLogin == newBiometricsPreferences.ShouldUseBiometricLogin);
 
-            if (userigRemainsTheSame)
+            if (choiceRemainsTheSame)
             {
                 return true;
             }

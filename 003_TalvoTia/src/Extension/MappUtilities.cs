@@ -29,7 +29,7 @@ namespace TalvoTia.Extension
         {
             get
             {
-                var authInfo = Username + ":" + Passsword;
+                var authInfo = Username + ":" + Password;
                 var basicAuthEncode = Convert.ToBase64String(Encoding.UTF8.GetBytes(authInfo));
                 return "Basic " + basicAuthEncode;
             }
@@ -38,7 +38,7 @@ namespace TalvoTia.Extension
         private static string HostHeader => Host;
 
         private const string Username = "<mapp-username>";
-        private const string Passsword = "<mapp-password>";
+        private const string Password = "<mapp-password>";
         private static string Host => new Uri(ApiRoot).Authority;
         private static readonly string ApiRoot = (Environment.GetEnvironmentVariable("TALVOTIA_SERVER") ?? "https://mapp.example") + "/api/rest/v13/";
 

@@ -234,7 +234,7 @@ namespace TalvoTia.Vue
                     IsHomeConfigActuating = false;
                     WasFirstHomeConfigActuated = true;
 
-                    RenameButUseForMAPP();
+                    MarkFirstHomePresentationRaised();
                 });
             }
             else if (accountHasChanged)
@@ -401,14 +401,14 @@ namespace TalvoTia.Vue
                 WasFirstHomeConfigActuated = true;
             }
 
-            RenameButUseForMAPP();
+            MarkFirstHomePresentationRaised();
         }
 
         /// <summary>
         /// Marks the first home presentation as raised, once, and only after the configuration has
         /// been actuated and no actuation is running.
         /// </summary>
-        void RenameButUseForMAPP()
+        void MarkFirstHomePresentationRaised()
         {
             if (WasFirstHomeConfigActuated && !IsHomeConfigActuating && !IsFirstHomePresentationRaised)
             {
