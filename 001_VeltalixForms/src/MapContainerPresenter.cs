@@ -73,7 +73,7 @@ namespace Veltalix.Forms
         Action<GeolocalizableEntity> actOnPinTapped;
         Action<GeolocalizableEntity> actOnRetailerInListTapped;
         Action actOnLocateTapped;
-        Func<Task> actOnSearchinThisArea;
+        Func<Task> actOnSearchInThisArea;
         Func<Task> actOnFilterTapped;
         Action actOnBackTapped;
         Action actOnDeleteTapped;
@@ -207,14 +207,14 @@ namespace Veltalix.Forms
             }
         }
 
-        protected Func<Task> ActOnSearchinThisArea
+        protected Func<Task> ActOnSearchInThisArea
         {
-            get => actOnSearchinThisArea;
+            get => actOnSearchInThisArea;
             set
             {
-                if (Equals(ActOnSearchinThisArea, value)) return;
+                if (Equals(ActOnSearchInThisArea, value)) return;
 
-                actOnSearchinThisArea = value;
+                actOnSearchInThisArea = value;
 
                 OnPropertyChanged();
             }
@@ -344,7 +344,7 @@ namespace Veltalix.Forms
         /// <param name="actOnCameraIdled">Code which will be executed when the camera stops moving.</param>
         /// <param name="actOnMapTapped">Code which will be executed when the user taps the map.</param>
         /// <param name="actOnPinTapped">Code which will be executed when the user taps a pin on the map.</param>
-        /// <param name="actOnSearchinThisArea">Code which will be executed when the users chooses to search retailers in the current area.</param>
+        /// <param name="onSearchInThisAreaTapped">Code which will be executed when the users chooses to search retailers in the current area.</param>
         /// <param name="actOnFilterTapped">Code which will be executed when the user requests the retailer filter.</param>
         /// <param name="actOnBackTapped">Code which will be executed when the user taps on the back button.</param>
         /// <param name="actOnDeleteTapped">Code which will be executed when the user wants to delete the autocomplete text.</param>
@@ -377,7 +377,7 @@ namespace Veltalix.Forms
             ActOnCameraIdled = actOnCameraIdled;
             ActOnMapTapped = onMapTapped;
             ActOnPinTapped = onPinTapped;
-            ActOnSearchinThisArea = onSearchInThisAreaTapped;
+            ActOnSearchInThisArea = onSearchInThisAreaTapped;
             ActOnRetailerInListTapped = onRetailerInListTapped;
             ActOnLocateTapped = onLocateTapped;
             ActOnFilterTapped = onFiltersTapped;
@@ -608,8 +608,8 @@ namespace Veltalix.Forms
         /// </summary>
         protected async void SearchInThisAreaTapped(object sender, EventArgs e)
         {
-            if (ActOnSearchinThisArea is not null)
-                await ActOnSearchinThisArea();
+            if (ActOnSearchInThisArea is not null)
+                await ActOnSearchInThisArea();
         }
 
         protected void HandleBackTapped(object sender, EventArgs e)

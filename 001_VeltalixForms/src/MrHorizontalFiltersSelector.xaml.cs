@@ -94,12 +94,12 @@ namespace Veltalix.Forms
             {
                 // Hides or shows both scroll bars together, although the layout only scrolls
                 // horizontally.
-                if (bindable is MrHorizontalFiltersSelector milestoneCard && newVal is bool show)
+                if (bindable is MrHorizontalFiltersSelector selector && newVal is bool show)
                 {
-                    milestoneCard.CollectionView.HorizontalScrollBarVisibility = show
+                    selector.CollectionView.HorizontalScrollBarVisibility = show
                         ? ScrollBarVisibility.Default
                         : ScrollBarVisibility.Never;
-                    milestoneCard.CollectionView.VerticalScrollBarVisibility = show
+                    selector.CollectionView.VerticalScrollBarVisibility = show
                         ? ScrollBarVisibility.Default
                         : ScrollBarVisibility.Never;
                 }
@@ -263,9 +263,9 @@ namespace Veltalix.Forms
             if (_selectionIsActing)
                 return;
 
-            if (e is TappedEventArgs tAgs)
+            if (e is TappedEventArgs tappedArgs)
             {
-                var paramItem = tAgs.Parameter;
+                var paramItem = tappedArgs.Parameter;
                 if (paramItem is SelectableItem itemTapped)
                 {
                     IEnumerable<SelectableItem> collection = ((IEnumerable<SelectableItem>)CollectionView.ItemsSource);

@@ -79,9 +79,9 @@ namespace Veltalix.Forms
         {
             PanelStep? oldStep = CurrentStep;
             PanelStep? step = FindNearestStep(y);
-            if (CurrentStep is PanelStep currentStep && step is PanelStep currstatedStep)
+            if (CurrentStep is PanelStep currentStep && step is PanelStep requestedStep)
             {
-                if (currentStep.Name == currstatedStep.Name)
+                if (currentStep.Name == requestedStep.Name)
                 {
                     return;
                 }
@@ -94,9 +94,9 @@ namespace Veltalix.Forms
             var panelHeight = step is PanelStep s ? s.Y : y;
             await MovePanelInternal(panelHeight, animationDuration);
 
-            if (step is PanelStep stepp)
+            if (step is PanelStep newStep)
             {
-                OnStepChanged(oldStep, stepp);
+                OnStepChanged(oldStep, newStep);
             }
         }
 
@@ -111,16 +111,16 @@ namespace Veltalix.Forms
             PanelStep? step = FindNearestStep((int)y);
             CurrentStep = step;
 
-            if (step is PanelStep stepp)
+            if (step is PanelStep newStep)
             {
-                await MovePanelInternal(stepp.Y, animationDuration);
+                await MovePanelInternal(newStep.Y, animationDuration);
             }
 
-            if (step is PanelStep stepp2)
+            if (step is PanelStep reachedStep)
             {
-                if ((oldStep is PanelStep step1 && step1.Name != stepp2.Name) || !(oldStep is PanelStep step2))
+                if ((oldStep is PanelStep previousStep && previousStep.Name != reachedStep.Name) || !(oldStep is PanelStep))
                 {
-                    OnStepChanged(oldStep, stepp2);
+                    OnStepChanged(oldStep, reachedStep);
                 }
             }
         }
@@ -158,10 +158,10 @@ namespace Veltalix.Forms
                 step = steps.First();
             }
 
-            if (!(step is PanelStep st))
+            if (!(step is PanelStep targetStep))
                 return;
 
-            await MovePanelInternal(st.Y, animationDuration);
+            await MovePanelInternal(targetStep.Y, animationDuration);
         }
 
         protected async Task ShowPanel(uint animationDuration = 150)
@@ -279,7 +279,7 @@ namespace Veltalix.Forms
 
         private void BindBackdropGesture()
         {
-            if (Backdrop is View bckdrop)
+            if (Backdrop is View)
             {
                 var tapGesture = new TapGestureRecognizer();
                 tapGesture.Tapped += HandleBackdropTapped;

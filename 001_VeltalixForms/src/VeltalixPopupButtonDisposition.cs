@@ -8,6 +8,6 @@ namespace Veltalix.Forms
         Normal,
         Reverse,
         LeftPrimaryRightSecondary = Normal,
-        LeftSecondaryRigthPrimary = Reverse
+        LeftSecondaryRightPrimary = Reverse
     }
 }

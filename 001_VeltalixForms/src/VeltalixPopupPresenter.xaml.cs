@@ -192,7 +192,7 @@ namespace Veltalix.Forms
                                     Grid.SetRow(PrimaryButton, 0);
                                     Grid.SetRow(SecondaryButton, 1);
                                     break;
-                                case ButtonDisposition.LeftSecondaryRigthPrimary:
+                                case ButtonDisposition.LeftSecondaryRightPrimary:
                                 // Unrecognised values fall through to this ordering, secondary on
                                 // top.
                                 default:
@@ -240,7 +240,7 @@ namespace Veltalix.Forms
                                     Grid.SetColumn(SecondaryButton, 0);
                                     Grid.SetColumn(PrimaryButton, 1);
                                     break;
-                                case ButtonDisposition.LeftSecondaryRigthPrimary:
+                                case ButtonDisposition.LeftSecondaryRightPrimary:
                                 // Unrecognised values share this case: primary left, secondary
                                 // right.
                                 default:

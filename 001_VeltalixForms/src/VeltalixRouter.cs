@@ -361,7 +361,7 @@ namespace Veltalix.Forms
         {
             // The method starts out true and becomes false when a pushed component can't be popped
             // or when any step throws. The steps after a failed pop still run.
-            var maked = true;
+            var madeRoom = true;
 
             try
             {
@@ -427,7 +427,7 @@ namespace Veltalix.Forms
                             }
                           else
                             {
-                                maked = false;
+                                madeRoom = false;
 
                             }
 
@@ -441,11 +441,11 @@ namespace Veltalix.Forms
             {
                 // Any exception is swallowed and reported only through the false return value; the
                 // cause is not kept.
-                maked = false;
+                madeRoom = false;
 
             }
 
-            return maked;
+            return madeRoom;
 
         }
 

@@ -46,10 +46,10 @@ namespace Veltalix.Forms {
         /// handling reads it without a check.
         /// </summary>
         protected override Task Initialize(TState state) {
-            var webViewStateState = state as VeltalixWebViewState;
+            var webViewState = state as VeltalixWebViewState;
 
-            if (webViewStateState != null) {
-                this.InitialState = webViewStateState;
+            if (webViewState != null) {
+                this.InitialState = webViewState;
 
                 this.CurrentToken = this.InitialState.Token;
 
@@ -232,8 +232,8 @@ namespace Veltalix.Forms {
 
                         switch (errorPopupResult) {
                             case VeltalixWebViewErrorPopupResult.Continue:
-                                var jio = new VeltalixWebViewResponse(VeltalixWebViewResponseStatus.Error, response.DestinationUrl);
-                                result = this.MakeResultFromStatus(jio);
+                                var errorResponse = new VeltalixWebViewResponse(VeltalixWebViewResponseStatus.Error, response.DestinationUrl);
+                                result = this.MakeResultFromStatus(errorResponse);
                                 canSetResult = true;
                                 break;
 
@@ -243,8 +243,8 @@ namespace Veltalix.Forms {
                                 break;
                         }
                     } else {
-                        var jio = new VeltalixWebViewResponse(VeltalixWebViewResponseStatus.Error, response.DestinationUrl);
-                        result = this.MakeResultFromStatus(jio);
+                        var errorResponse = new VeltalixWebViewResponse(VeltalixWebViewResponseStatus.Error, response.DestinationUrl);
+                        result = this.MakeResultFromStatus(errorResponse);
                         canSetResult = true;
                     }
 
@@ -262,13 +262,13 @@ namespace Veltalix.Forms {
                             Reset();
                         }
                     }catch(TokenExpiredException) {
-                        var jio = new VeltalixWebViewResponse(VeltalixWebViewResponseStatus.TokenExpired, response.DestinationUrl);
-                        result = this.MakeResultFromStatus(jio);
+                        var expiredResponse = new VeltalixWebViewResponse(VeltalixWebViewResponseStatus.TokenExpired, response.DestinationUrl);
+                        result = this.MakeResultFromStatus(expiredResponse);
                         canSetResult = true;
                     }
                     catch (Exception) {
-                        var jio = new VeltalixWebViewResponse(VeltalixWebViewResponseStatus.Error, response.DestinationUrl);
-                        result = this.MakeResultFromStatus(jio);
+                        var errorResponse = new VeltalixWebViewResponse(VeltalixWebViewResponseStatus.Error, response.DestinationUrl);
+                        result = this.MakeResultFromStatus(errorResponse);
                         canSetResult = true;
                     }
 

@@ -7,7 +7,7 @@ namespace TalvoTia
     /// </summary>
     public static class TalvoTiaStateConstants
     {
-        public static class AccountSelectorPaneltState
+        public static class AccountSelectorPanelState
         {
             /// <summary>
             /// The account list, shown by the views' "Success" state view.

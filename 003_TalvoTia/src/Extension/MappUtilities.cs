@@ -74,10 +74,10 @@ namespace TalvoTia.Extension
                         var value = propertyInfo.GetValue(entity);
                         if (value == null)
                             continue;
-                        var valuestring = value.ToString();
+                        var valueText = value.ToString();
 
-                        var mappfield = new MappField(field, valuestring);
-                        fields.Add(mappfield);
+                        var mappField = new MappField(field, valueText);
+                        fields.Add(mappField);
                     }
                 }
             }

@@ -90,7 +90,7 @@ namespace TalvoTia.Model
             Preferences.Set(HistoricKey, null);
         }
 
-        public void HandleVoucerDeleted(string voucherId)
+        public void HandleVoucherDeleted(string voucherId)
         {
             // Called when the user has deleted her voucher.
             // We do not count her payment.

@@ -8,7 +8,7 @@ namespace TalvoTia.Provider
     /// Binds the shared preferences provider to this app's preferences type. It has no members of
     /// its own.
     /// </summary>
-    public class TalvoTiaPreferencesProvider : CutomerPreferencesProviderForms<TalvoTiaCustomerPreferences>
+    public class TalvoTiaPreferencesProvider : CustomerPreferencesProviderForms<TalvoTiaCustomerPreferences>
     {
     }   
 

@@ -15,7 +15,7 @@ namespace TalvoTia.Provider
 
         public IEnumerable<UxFunnel> GetFunnels()
         {
-            var hometapped = new UxEventDefinition(
+            var homeTapped = new UxEventDefinition(
                 TalvoTiaConstants.EventNameHomeTapped,
                 TalvoTiaConstants.EventNameHomeTapped);
 
@@ -23,7 +23,7 @@ namespace TalvoTia.Provider
                 TalvoTiaConstants.FunnelNameHomeTapped,
                 new UxEventDefinition[]
                 {
-                    hometapped
+                    homeTapped
                 });
 
             return new UxFunnel[]

@@ -83,7 +83,7 @@ namespace TalvoTia.Provider
             if (HomeContentTemplate == null)
             {
 
-                var dezerializerSettings = new JsonSerializerSettings
+                var deserializerSettings = new JsonSerializerSettings
                 {
                     TypeNameHandling = TypeNameHandling.Auto,
                     SerializationBinder = new HomeContentSerializationBinder("TalvoTia.Dto"),
@@ -104,7 +104,7 @@ namespace TalvoTia.Provider
                         {
                             var result = reader.ReadToEnd();
 
-                            var dtoHomeContentTemplate = JsonConvert.DeserializeObject<DtoHomeContentTemplate>(result, dezerializerSettings);
+                            var dtoHomeContentTemplate = JsonConvert.DeserializeObject<DtoHomeContentTemplate>(result, deserializerSettings);
 
                             // This requires a current account; if there is none, Value throws, the
                             // catch below handles it, and the template stays null.

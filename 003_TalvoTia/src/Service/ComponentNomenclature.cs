@@ -167,7 +167,7 @@ namespace TalvoTia.Service
 		/// </summary>
 		public ComponentNomenclature? GetComponentNomenclature(Type componentType, Type subcomponentType)
 		{
-			ComponentSubcomponentDefinition? componentTagginDefinition = null;
+			ComponentSubcomponentDefinition? componentTaggingDefinition = null;
 			if (subcomponentType == null)
 			{
 				// With no subcomponent, this takes the first entry for the component whatever its
@@ -175,7 +175,7 @@ namespace TalvoTia.Service
 				// "mappa locali" because that entry comes before the OnlineServicesSubcomponent
 				// one. HomeComponent alone yields the account selector entry, which carries the
 				// same labels as the other home entries.
-				componentTagginDefinition = this.ComponentSubcomponentDefinitions
+				componentTaggingDefinition = this.ComponentSubcomponentDefinitions
 					.Where(d => d.ComponentType == componentType)
 					.Cast<ComponentSubcomponentDefinition?>()
 					.FirstOrDefault();
@@ -185,15 +185,15 @@ namespace TalvoTia.Service
 				// No fallback when a subcomponent is given: a pair not listed returns null even if
 				// the component has its own entry with a null subcomponent, so StoreComponent with
 				// any subcomponent other than OnlineServicesSubcomponent gets nothing.
-				componentTagginDefinition = this.ComponentSubcomponentDefinitions
+				componentTaggingDefinition = this.ComponentSubcomponentDefinitions
 					.Where(d => d.ComponentType == componentType)
 					.Where(d => d.SubcomponentType == subcomponentType)
 					.Cast<ComponentSubcomponentDefinition?>()
 					.FirstOrDefault();
 			}
-			if (!componentTagginDefinition.HasValue)
+			if (!componentTaggingDefinition.HasValue)
                 return null;
-			return componentTagginDefinition.Value.ComponentNomenclature;
+			return componentTaggingDefinition.Value.ComponentNomenclature;
 		}
 		
 		/// <summary>

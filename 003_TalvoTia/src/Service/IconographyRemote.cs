@@ -95,35 +95,35 @@ namespace TalvoTia.Service
         /// </summary>
         private DtoCategoryInfo GetInfo(string categoryId)
         {
-            DtoCategoryInfo theOneAndOnly;
-            var theOnes = from i in CategoryInfos where i.id == categoryId select i;
-            if (theOnes.Any())
+            DtoCategoryInfo info;
+            var matches = from i in CategoryInfos where i.id == categoryId select i;
+            if (matches.Any())
             {
-                theOneAndOnly = theOnes.First();
+                info = matches.First();
             }
             else
             {
                 // Name matching compares upper-cased strings, so "food" and "FOOD" resolve to the
                 // same entry.
-                theOnes = from i in CategoryInfos where i.name.ToUpper() == categoryId.ToUpper() select i;
-                if (theOnes.Any())
+                matches = from i in CategoryInfos where i.name.ToUpper() == categoryId.ToUpper() select i;
+                if (matches.Any())
                 {
-                    theOneAndOnly = theOnes.First();
+                    info = matches.First();
                 }
                 else
                 {
-                    theOnes = from i in CategoryInfos where i.id == "*" select i;
-                    if (theOnes.Any())
+                    matches = from i in CategoryInfos where i.id == "*" select i;
+                    if (matches.Any())
                     {
-                        theOneAndOnly = theOnes.First();
+                        info = matches.First();
                     }
                     else
                     {
-                        theOneAndOnly = CategoryInfos.First();
+                        info = CategoryInfos.First();
                     }
                 }
             }
-            return theOneAndOnly;
+            return info;
         }
 
         private async Task EnsureInfos()

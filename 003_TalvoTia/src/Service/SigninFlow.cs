@@ -623,14 +623,14 @@ namespace TalvoTia.Service
                     var tracking = !(status == PermissionStatus.Granted);
                     // With no stored preferences, a new TalvoTiaCustomerPreferences carries the
                     // tracking choice.
-                    var tmp = this.Store.State.ProfileState.CustomerPreferences ?? new TalvoTiaCustomerPreferences();
-                    await Store.Dispatch("StoreCustomerPreferences", tmp.WithTrackingPreferences(tracking));
+                    var currentPreferences = this.Store.State.ProfileState.CustomerPreferences ?? new TalvoTiaCustomerPreferences();
+                    await Store.Dispatch("StoreCustomerPreferences", currentPreferences.WithTrackingPreferences(tracking));
                 }
             }
             else
             {
-                var tmp = this.Store.State.ProfileState.CustomerPreferences ?? new TalvoTiaCustomerPreferences();
-                await Store.Dispatch("StoreCustomerPreferences", tmp.WithTrackingPreferences(false));
+                var currentPreferences = this.Store.State.ProfileState.CustomerPreferences ?? new TalvoTiaCustomerPreferences();
+                await Store.Dispatch("StoreCustomerPreferences", currentPreferences.WithTrackingPreferences(false));
             }
 
             return status;

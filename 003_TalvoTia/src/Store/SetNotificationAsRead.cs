@@ -15,10 +15,10 @@ namespace TalvoTia.Store
 		/// </summary>
 		public InboxState Apply(InboxState state, string id)
 		{
-			var mabyeNotificationToReplace = state.Notifications.Where(n => n.Id == id)
+			var maybeNotificationToReplace = state.Notifications.Where(n => n.Id == id)
 												   .Cast<InboxItem?>()
 												   .FirstOrDefault();
-			if (mabyeNotificationToReplace is InboxItem notificationToReplace)
+			if (maybeNotificationToReplace is InboxItem notificationToReplace)
 			{
 				var replacedNotification = notificationToReplace.WithIsRead(true);
 				var updatedNotifications = state.Notifications.Replace(notificationToReplace, replacedNotification);

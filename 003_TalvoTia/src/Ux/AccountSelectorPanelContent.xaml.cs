@@ -17,7 +17,7 @@ namespace TalvoTia.Ux
         private bool _isPanelDataChanged;
         private Action<double, double> _actOnSizeChanged;
         private Func<Task> _actOnClose;
-        private bool _isActed;
+        private bool _isActing;
 
         public AccountSelectorPanelContent() : base()
         {
@@ -67,13 +67,13 @@ namespace TalvoTia.Ux
 
         private bool IsActing
         {
-            get => _isActed;
+            get => _isActing;
             set
             {
-                if (_isActed == value)
+                if (_isActing == value)
                     return;
 
-                _isActed = value;
+                _isActing = value;
                 OnPropertyChanged(nameof(IsActing));
             }
         }

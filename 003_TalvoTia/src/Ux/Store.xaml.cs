@@ -469,8 +469,8 @@ namespace TalvoTia.Ux {
         /// Does nothing when no search-in-area action is set.
         /// </summary>
         async Task HandleSearchInThisArea() {
-            if (ActOnSearchinThisArea != null) {
-                await ActOnSearchinThisArea.Invoke();
+            if (ActOnSearchInThisArea != null) {
+                await ActOnSearchInThisArea.Invoke();
             }
         }
 

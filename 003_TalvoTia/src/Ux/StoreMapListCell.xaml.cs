@@ -10,7 +10,7 @@ namespace TalvoTia.Ux
         /// The registered name "Title" matches the CLR property so bindings by name resolve to it.
         /// No default is given, so the value starts as null.
         /// </summary>
-        public static readonly BindableProperty TitlePoperty = BindableProperty.Create(
+        public static readonly BindableProperty TitleProperty = BindableProperty.Create(
             "Title",
             typeof(string),
             typeof(StoreMapListCell)
@@ -18,7 +18,7 @@ namespace TalvoTia.Ux
 
         public string Title
         {
-            get => (string)GetValue(TitlePoperty);
+            get => (string)GetValue(TitleProperty);
             set
             {
                 // The comparison is ordinal, so a value differing only in case still counts as a
@@ -28,12 +28,12 @@ namespace TalvoTia.Ux
                 {
                     return;
                 }
-                SetValue(TitlePoperty, value);
+                SetValue(TitleProperty, value);
                 OnPropertyChanged(nameof(Title));
             }
         }
 
-        public static readonly BindableProperty CategoryNamePoperty = BindableProperty.Create(
+        public static readonly BindableProperty CategoryNameProperty = BindableProperty.Create(
             "CategoryName",
             typeof(string),
             typeof(StoreMapListCell)
@@ -41,7 +41,7 @@ namespace TalvoTia.Ux
 
         public string CategoryName
         {
-            get => (string)GetValue(CategoryNamePoperty);
+            get => (string)GetValue(CategoryNameProperty);
             set
             {
                 // Same ordinal no-op guard as Title.
@@ -49,13 +49,13 @@ namespace TalvoTia.Ux
                 {
                     return;
                 }
-                SetValue(CategoryNamePoperty, value);
+                SetValue(CategoryNameProperty, value);
                 OnPropertyChanged(nameof(CategoryName));
             }
         }
 
 
-        public static readonly BindableProperty DistanceStringPoperty = BindableProperty.Create(
+        public static readonly BindableProperty DistanceStringProperty = BindableProperty.Create(
             "DistanceString",
             typeof(string),
             typeof(StoreMapListCell)
@@ -63,7 +63,7 @@ namespace TalvoTia.Ux
 
         public string DistanceString
         {
-            get => (string)GetValue(DistanceStringPoperty);
+            get => (string)GetValue(DistanceStringProperty);
             set
             {
                 // Same ordinal no-op guard as Title.
@@ -71,7 +71,7 @@ namespace TalvoTia.Ux
                 {
                     return;
                 }
-                SetValue(DistanceStringPoperty, value);
+                SetValue(DistanceStringProperty, value);
                 OnPropertyChanged(nameof(DistanceString));
             }
         }

@@ -11,13 +11,13 @@ namespace TalvoTia.Ux
         /// Registered as "Title" with a null default. XAML matches the attribute name to this
         /// registration.
         /// </summary>
-        public static readonly BindableProperty TitlePoperty =
+        public static readonly BindableProperty TitleProperty =
             BindableProperty.Create(
         "Title", typeof(string), typeof(StoreSearchListCell), default(string));
 
         public string Title
         {
-            get { return (string)GetValue(TitlePoperty); }
+            get { return (string)GetValue(TitleProperty); }
             set
             {
                 // Ordinal comparison is case-sensitive, so a value differing only in case is still
@@ -25,42 +25,42 @@ namespace TalvoTia.Ux
                 if (string.Equals(Title, value, StringComparison.Ordinal))
                     return;
 
-                SetValue(TitlePoperty, value);
+                SetValue(TitleProperty, value);
                 // The caller's member name supplies "Title" as the changed property name.
                 OnPropertyChanged();
             }
         }
 
-        public static readonly BindableProperty CategoryNamePoperty =
+        public static readonly BindableProperty CategoryNameProperty =
             BindableProperty.Create(
         "CategoryName", typeof(string), typeof(StoreSearchListCell), default(string));
 
         public string CategoryName
         {
-            get { return (string)GetValue(CategoryNamePoperty); }
+            get { return (string)GetValue(CategoryNameProperty); }
             set
             {
                 if (string.Equals(CategoryName, value, StringComparison.Ordinal))
                     return;
 
-                SetValue(CategoryNamePoperty, value);
+                SetValue(CategoryNameProperty, value);
                 OnPropertyChanged();
             }
         }
 
-        public static readonly BindableProperty DistanceStringPoperty =
+        public static readonly BindableProperty DistanceStringProperty =
             BindableProperty.Create(
                 "DistanceString", typeof(string), typeof(StoreSearchListCell), default(string));
         
         public string DistanceString
         {
-            get { return (string)GetValue(DistanceStringPoperty); }
+            get { return (string)GetValue(DistanceStringProperty); }
             set
             {
                 if (string.Equals(DistanceString, value, StringComparison.Ordinal))
                     return;
 
-                SetValue(DistanceStringPoperty, value);
+                SetValue(DistanceStringProperty, value);
                 OnPropertyChanged();
             }
         }

@@ -29,22 +29,22 @@ namespace TalvoTia.ViewModel
                 // Splits Code into groups of four, each preceded by a space: "ABCDEFGHIJ" gives "
                 // ABCD EFGH IJ", and a null Code gives an empty string.
                 var result = string.Empty;
-                var tmp = this.Code;
-                while (tmp != null)
+                var remaining = this.Code;
+                while (remaining != null)
                 {
-                    string tmp2;
-                    if (tmp.Length >= 4)
+                    string group;
+                    if (remaining.Length >= 4)
                     {
-                        tmp2 = tmp.Substring(0, 4);
-                        tmp = tmp.Substring(4, tmp.Length - 4);
+                        group = remaining.Substring(0, 4);
+                        remaining = remaining.Substring(4, remaining.Length - 4);
                     }
                     else
                     {
-                        tmp2 = tmp;
-                        tmp = null;
+                        group = remaining;
+                        remaining = null;
                     }
 
-                    result += " " + tmp2; 
+                    result += " " + group; 
 
                 }
 

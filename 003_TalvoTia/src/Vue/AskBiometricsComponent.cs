@@ -73,7 +73,7 @@ public class AskBiometricsComponent : MainPageComponent<bool, BiometricsPreferen
     {
         // The choice callback receives two flags: whether to use biometrics, and whether the user
         // never wants to be asked again.
-        this.AskBiometricsPage.Configure(HandleBiometyChoice);
+        this.AskBiometricsPage.Configure(HandleBiometryChoice);
 
         return Task.CompletedTask;
     }
@@ -102,7 +102,7 @@ public class AskBiometricsComponent : MainPageComponent<bool, BiometricsPreferen
         return Task.CompletedTask;
     }
 
-    private Task HandleBiometyChoice(bool shouldUseBiometricLogin, bool deniesUseOfBiometricLogin)
+    private Task HandleBiometryChoice(bool shouldUseBiometricLogin, bool deniesUseOfBiometricLogin)
     {
         var actionEventVariables = new List<string>() { "action" };
 

@@ -645,16 +645,16 @@ namespace TalvoTia.Vue
                         Tagger,
                         HandleReloadAllStoresCarousel);
 
-                    var bar = new Headline();
+                    var headline = new Headline();
                     var loadingError = new MaterialLoadingError { IsVisible = false };
                     var carousel = new GenericCarousel()
                     {
                         ShowScrollIndicator = false,
                     };
 
-                    subcomponent.Prepare(config, bar, loadingError, carousel);
+                    subcomponent.Prepare(config, headline, loadingError, carousel);
 
-                    HomePresenter?.AddChildren(bar);
+                    HomePresenter?.AddChildren(headline);
                     HomePresenter?.AddChildren(loadingError);
                     HomePresenter?.AddChildren(carousel);
                     returnedSubcomponent = subcomponent;
@@ -671,7 +671,7 @@ namespace TalvoTia.Vue
 
             await MainThread.InvokeOnMainThreadAsync(() =>
             {
-                var boxView = new BoxView
+                var topSeparator = new BoxView
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Color = (Color)Application.Current.Resources["whiteThree"],
@@ -679,7 +679,7 @@ namespace TalvoTia.Vue
                     Margin = new Thickness(0, 0, 0, StaticUi.HOME_ELEMENT_VERTICAL_MARGIN),
                 };
 
-                var boxView2 = new BoxView
+                var bottomSeparator = new BoxView
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Color = (Color)Application.Current.Resources["whiteThree"],
@@ -695,7 +695,7 @@ namespace TalvoTia.Vue
                     Padding = 0,
                 };
 
-                var bar = new Headline();
+                var headline = new Headline();
                 var loadingError = new MaterialLoadingError()
                 {
                     IsVisible = false,
@@ -735,15 +735,15 @@ namespace TalvoTia.Vue
                 stackLayout.Margin = new Thickness(0, 0, 0, StaticUi.HOME_ELEMENT_VERTICAL_MARGIN);
 
                 subcomponent.Configure(this, stackLayout, HandleGiftCardItemTapped, HandleGiftCardHeadlineActionLinkTapped, Store, GiftCardProvider, Tagger, CatalogProvider);
-                subcomponent.Prepare(config, bar, loadingError, carousel);
+                subcomponent.Prepare(config, headline, loadingError, carousel);
 
                 // Inside the block, the items stack as: top separator, headline, error view,
                 // coverflow, bottom separator.
-                stackLayout.Children.Add(boxView);
-                stackLayout.Children.Add(bar);
+                stackLayout.Children.Add(topSeparator);
+                stackLayout.Children.Add(headline);
                 stackLayout.Children.Add(loadingError);
                 stackLayout.Children.Add(carousel);
-                stackLayout.Children.Add(boxView2);
+                stackLayout.Children.Add(bottomSeparator);
 
                 HomePresenter?.AddChildren(stackLayout);
             });

@@ -50,7 +50,7 @@ namespace TalvoTia.Vue
 
         protected override Task Configure(bool state)
         {
-            PinSigninPage.Configure(HandleBiometricsSignin, HandlePinForgotter,HandleChangeUser);
+            PinSigninPage.Configure(HandleBiometricsSignin, HandlePinForgotten,HandleChangeUser);
             KeypadManager = new KeypadManager(KeypadManager.KeypadType.Pin, PinSigninPage.Keypad, PinSigninPage.Display, PinSigninPage.Cta, HandleSignin, CanExecuteKeypadCta);
             KeypadManager.Configure();
 
@@ -126,7 +126,7 @@ namespace TalvoTia.Vue
         /// async void because the page takes a plain callback; exceptions raised here are not
         /// returned to any caller.
         /// </summary>
-        private async void HandlePinForgotter()
+        private async void HandlePinForgotten()
         {
             if (this.Store.State.ProfileState.CurrentCustomerCredentials != null)
             {

@@ -293,7 +293,7 @@ namespace TalvoTia.Vue
           {
             // The payment history is updated before re-creation, so a later creation failure still
             // leaves the deletion recorded.
-            this.PaymentHistoric.HandleVoucerDeleted(voucherId: existingVoucher.Id);
+            this.PaymentHistoric.HandleVoucherDeleted(voucherId: existingVoucher.Id);
 
             var voucherCallResult = await this.VoucherProvider.PostVoucher(customerId: customer.Id, accountId: account.Id, amount: this.KeypadManager.Amount);
 

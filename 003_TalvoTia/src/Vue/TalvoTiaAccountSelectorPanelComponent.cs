@@ -103,7 +103,7 @@ namespace TalvoTia.Vue
                     (Presenter as AccountSelectorPanelContent).Initialize(
                         selectorItems,
                         selectedAccount,
-                        TalvoTiaStateConstants.AccountSelectorPaneltState.List
+                        TalvoTiaStateConstants.AccountSelectorPanelState.List
                     );
                 });
             });

@@ -217,7 +217,7 @@ namespace TalvoTia.Vue
             // error popup instead of closing.
             if (deleteResult.CallStatus == CallStatus.Success && deleteResult.Data)
             {
-                PaymentHistoric.HandleVoucerDeleted(existingVoucher.Id);
+                PaymentHistoric.HandleVoucherDeleted(existingVoucher.Id);
 
                 await Dismiss(mustBackToHome, true);
             }

@@ -293,14 +293,14 @@ namespace TalvoTia.Xform
         public static DisplayVoucher ToDisplayVoucher(this Model.Voucher voucher, string ownerFullName)
         {   
             // The owner name comes from the caller, not from the voucher itself.
-            var displayTransaction = new DisplayVoucher
+            var displayVoucher = new DisplayVoucher
             {                
                 Amount = voucher.Amount,
                 Code = voucher.Code,
                 OwnerFullName = ownerFullName
             };
 
-            return displayTransaction;
+            return displayVoucher;
         }
 
         public static DisplayGiftCardCoverFlowItem ToDisplayCoverflowItem(this Model.GiftCard model, Command tapCommand)

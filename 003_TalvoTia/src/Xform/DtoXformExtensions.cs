@@ -150,19 +150,19 @@ namespace TalvoTia.Xform
 
             // Case-insensitive parsing already accepts "foo" for Foo. It also accepts numeric
             // strings, even ones that match no defined member.
-            bool isCaseInsensitiveConversionSuccessfull = Enum.TryParse<T>(value, true, out var enumValue);
+            bool isCaseInsensitiveConversionSuccessful = Enum.TryParse<T>(value, true, out var enumValue);
 
             // try to check the variant with capitalized first letter (specific for the API DTO)
-            bool isCapitalizedConversionSuccessfull = false;
-            if (!isCaseInsensitiveConversionSuccessfull)
+            bool isCapitalizedConversionSuccessful = false;
+            if (!isCaseInsensitiveConversionSuccessful)
             {
                 // Only reached when the first parse failed. Because parsing ignores case, this
                 // retry rarely changes the outcome.
                 var valueCapitalized = value.First().ToString().ToUpper() + value.Substring(1);
-                isCapitalizedConversionSuccessfull = Enum.TryParse<T>(valueCapitalized, true, out enumValue);
+                isCapitalizedConversionSuccessful = Enum.TryParse<T>(valueCapitalized, true, out enumValue);
             }
 
-            if (!(isCaseInsensitiveConversionSuccessfull || isCapitalizedConversionSuccessfull))
+            if (!(isCaseInsensitiveConversionSuccessful || isCapitalizedConversionSuccessful))
             {
                 return defaultValue;
             }

@@ -21,15 +21,15 @@ namespace TalvoTia.Ux.PanelsControls
             public Command ClickCommand { get; set; }
         }
 
-        Context ckl;
+        Context ownContext;
         Context OwnContext
         {
-            get { return ckl; }
+            get { return ownContext; }
             set
             {
                 // Skips OnPropertyChanged when the same context is assigned again.
-                if (Object.Equals(ckl, value)) return;
-                ckl = value; OnPropertyChanged();
+                if (Object.Equals(ownContext, value)) return;
+                ownContext = value; OnPropertyChanged();
             }
         }
 

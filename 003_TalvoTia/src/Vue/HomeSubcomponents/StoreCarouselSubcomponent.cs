@@ -129,15 +129,15 @@ namespace TalvoTia.Vue.HomeSubcomponents
                     (Style) Xamarin.Forms.Application.Current.Resources["TalvoTiaHomeErrorRetry"];
             }
 
-            if (ContentElement is GenericCarousel caseContentElement)
+            if (ContentElement is GenericCarousel carousel)
             {
-                caseContentElement.ItemTemplate = State.ItemTemplate;
-                caseContentElement.HeightRequest = State.Height;
-                caseContentElement.Margin = new Thickness(0, 0, 0, State.CarouselMargin.Bottom);
-                caseContentElement.ShimmerPrimaryItemWidth = State.ShimmerPrimaryItemWidth;
-                caseContentElement.ShimmerSecondaryItemWidth = State.ShimmerSecondaryItemWidth;
-                caseContentElement.ShimmerAreaHeight = State.ShimmerAreaHeight;
-                caseContentElement.ShimmerAreaMargin = State.ShimmerAreaMargin;
+                carousel.ItemTemplate = State.ItemTemplate;
+                carousel.HeightRequest = State.Height;
+                carousel.Margin = new Thickness(0, 0, 0, State.CarouselMargin.Bottom);
+                carousel.ShimmerPrimaryItemWidth = State.ShimmerPrimaryItemWidth;
+                carousel.ShimmerSecondaryItemWidth = State.ShimmerSecondaryItemWidth;
+                carousel.ShimmerAreaHeight = State.ShimmerAreaHeight;
+                carousel.ShimmerAreaMargin = State.ShimmerAreaMargin;
             }
         }
 

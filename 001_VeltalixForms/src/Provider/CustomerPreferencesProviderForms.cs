@@ -8,7 +8,7 @@ namespace Veltalix.Forms.Provider
     /// <summary>
     /// Keeps each customer's preferences (as the app's type T) in the device preferences, as JSON.
     /// </summary>
-    public class CutomerPreferencesProviderForms<T> : CustomerPreferencesProvider where T : BiometricsPreferences
+    public class CustomerPreferencesProviderForms<T> : CustomerPreferencesProvider where T : BiometricsPreferences
     {
         private static string PreferencesKey(string customerId) => $"CustomerPreferences|{customerId}";
 
