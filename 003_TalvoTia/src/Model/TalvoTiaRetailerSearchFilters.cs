@@ -1,4 +1,5 @@
 using System.Collections.Immutable;
+using Veltalix.Core.ViewModels;
 using Veltalix.Forms.Model.Core;
 using Veltalix.Forms.ViewModel;
 using TalvoTia.Store;
@@ -112,7 +113,7 @@ namespace TalvoTia.Model
             IEnumerable<ProductCategories> productCategories = null;
             var currentAccount = store.State.TcContextState.CurrentAccount;
             // "Todos" category shows everything when used. The way to consider it is to remove productCategories
-            if (currentAccount != null && filterCategories != null && filterCategories.Any() && !filterCategories.Where(c => c.Id == "0").Any())
+            if (currentAccount != null && filterCategories != null && filterCategories.Any() && !filterCategories.Where(c => c.Id == ApiCollectionViewModel.ANY_OPTION).Any())
             {
                 // All selected categories are attached to the current account's product only, for
                 // example product P with categories A and B gives one entry {P: [A, B]}.
