@@ -184,8 +184,7 @@ namespace Veltalix.Forms
                 IEnumerable<SelectableItem> collection = ((IEnumerable<SelectableItem>)CollectionView.ItemsSource);
                 if (collection != null)
                 {
-                    IEnumerable<SelectableItem> sItems = (IEnumerable<SelectableItem>)collection;
-                    return (sItems?.Where(item => item.IsSelected).Select(item => item.Item)).ToList();
+                    return (collection?.Where(item => item.IsSelected).Select(item => item.Item)).ToList();
                 }
             }
             catch (Exception)
@@ -237,8 +236,7 @@ namespace Veltalix.Forms
                         IEnumerable<SelectableItem> collection = ((IEnumerable<SelectableItem>)CollectionView.ItemsSource);
                         if (collection != null)
                         {
-                            IEnumerable<SelectableItem> sItems = (IEnumerable<SelectableItem>)collection;
-                            List<object> payload = (sItems?.Where(item => item.IsSelected).Select(item => item.Item))?.ToList();
+                            List<object> payload = (collection?.Where(item => item.IsSelected).Select(item => item.Item))?.ToList();
                             // The payload is a snapshot list, so later taps do not change what the
                             // callback already received.
                             await ActOnSelectionChanged(payload);
@@ -280,28 +278,26 @@ namespace Veltalix.Forms
                                 {
                                     // Choosing the 'any' option always leaves it as the only
                                     // selected item.
-                                    IEnumerable<SelectableItem> sItems = (IEnumerable<SelectableItem>)collection;
-                                    if (sItems != null)
-                                        _ = sItems.Select(item => item.IsSelected = item.Id == ApiCollectionViewModel.ANY_OPTION).ToList();
+                                    if (collection != null)
+                                        _ = collection.Select(item => item.IsSelected = item.Id == ApiCollectionViewModel.ANY_OPTION).ToList();
                                 }
                                 else
                                 {
                                     // Toggle selection.
                                     itemTapped.IsSelected = !itemTapped.IsSelected;
-                                    IEnumerable<SelectableItem> sItems = (IEnumerable<SelectableItem>)collection;
-                                    if (sItems != null)
+                                    if (collection != null)
                                     {
                                         // When other items are selected, the 'any' option must not stay selected.
-                                        int nSelected = sItems.Count(it => it.IsSelected);
+                                        int nSelected = collection.Count(it => it.IsSelected);
                                         // The count includes the 'any' option itself. Toggling on
                                         // a second item therefore gives at least 2, and 'any' is
                                         // dropped.
                                         if (nSelected > 0)
                                         {
-                                            bool hasSelectedAnyOption = sItems.Any(it => it.Id == ApiCollectionViewModel.ANY_OPTION && it.IsSelected);
+                                            bool hasSelectedAnyOption = collection.Any(it => it.Id == ApiCollectionViewModel.ANY_OPTION && it.IsSelected);
                                             if (hasSelectedAnyOption)
                                             {
-                                                _ = sItems.Select(item =>
+                                                _ = collection.Select(item =>
                                                 {
                                                     if (item.Id == ApiCollectionViewModel.ANY_OPTION)
                                                     {
@@ -312,12 +308,12 @@ namespace Veltalix.Forms
                                                 }).ToList();
                                             }
                                         }
-                                        else if (!sItems.Any(item => item.IsSelected))
+                                        else if (!collection.Any(item => item.IsSelected))
                                         { // No item is selected, so I gotta pick the 'any'
                                             // Reached only when the last item was toggled off, so
                                             // the row never ends with nothing selected in Multiple
                                             // mode.
-                                            _ = sItems.Select(item => item.IsSelected = item.Id == ApiCollectionViewModel.ANY_OPTION).ToList();
+                                            _ = collection.Select(item => item.IsSelected = item.Id == ApiCollectionViewModel.ANY_OPTION).ToList();
                                         }
                                     }
                                 }
@@ -335,10 +331,9 @@ namespace Veltalix.Forms
                                 {
                                     // Compared by reference, so exactly one item stays selected
                                     // even when two items share an Id.
-                                    IEnumerable<SelectableItem> sItems = (IEnumerable<SelectableItem>)collection;
                                     // Only the hit one is selected.
-                                    if (sItems != null)
-                                        _ = sItems.Select(item => item.IsSelected = item == itemTapped).ToList();
+                                    if (collection != null)
+                                        _ = collection.Select(item => item.IsSelected = item == itemTapped).ToList();
                                 }
                             }
                             catch (Exception)
@@ -373,9 +368,8 @@ namespace Veltalix.Forms
                 IEnumerable<SelectableItem> collection = ((IEnumerable<SelectableItem>)CollectionView.ItemsSource);
                 if (collection != null)
                 {
-                    IEnumerable<SelectableItem> sItems = (IEnumerable<SelectableItem>)collection;
                     // Like SetSelectedItems, this does not notify the selection callback.
-                    _ = sItems.Select(item => item.IsSelected = false).ToList();
+                    _ = collection.Select(item => item.IsSelected = false).ToList();
                 }
             }
             catch (Exception)

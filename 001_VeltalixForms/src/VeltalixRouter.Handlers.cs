@@ -1064,9 +1064,7 @@ namespace Veltalix.Forms
 
             }
 
-            var result = await component.Present();
-
-            return result;
+            return await component.Present();
 
         }
 

@@ -95,9 +95,8 @@ namespace Veltalix.Forms {
             this.CurrentNavigatingStatus = null;
 
             var didHandle = await this.HandleNavigatingInternal(destinationUrl);
-            var shouldCancel = didHandle;
 
-            if (didHandle) return shouldCancel;
+            if (didHandle) return true;
 
             var veltalixWeb = VeltalixWeb;
 

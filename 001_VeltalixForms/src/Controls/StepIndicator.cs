@@ -223,9 +223,7 @@ namespace Veltalix.Forms.Controls
         /// </summary>
         private static void RecalcGrid(StepIndicator stepIndicator)
         {
-            var grid = stepIndicator.Content as Grid;
-
-            grid = new Grid
+            var grid = new Grid
             {
                 ColumnSpacing = stepIndicator.StepsSpacing,
                 RowSpacing = 0

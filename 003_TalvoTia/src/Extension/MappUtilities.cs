@@ -76,14 +76,12 @@ namespace TalvoTia.Extension
                             continue;
                         var valueText = value.ToString();
 
-                        var mappField = new MappField(field, valueText);
-                        fields.Add(mappField);
+                        fields.Add(new MappField(field, valueText));
                     }
                 }
             }
 
-            MappFields mappFields = new MappFields(fields);
-            return mappFields.ToJson();
+            return new MappFields(fields).ToJson();
         }
 
         /// <summary>

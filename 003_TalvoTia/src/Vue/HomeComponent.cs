@@ -889,7 +889,7 @@ namespace TalvoTia.Vue
 
         async Task HandleGiftCardItemTapped(DisplayGiftCardCoverFlowItem itemTapped)
         {
-            var tagData = new TaggingEventDefinition(new[] { "action" }, "tap", "home", "home_giftcard_" + itemTapped.Id.ToString().ToLower());
+            var tagData = new TaggingEventDefinition(new[] { "action" }, "tap", "home", "home_giftcard_" + itemTapped.Id.ToLower());
             Tagger.TagEvent(tagData, this);
 
             if(!string.IsNullOrEmpty(itemTapped.ActionUri))

@@ -58,10 +58,10 @@ namespace TalvoTia.Vue
 
         protected override async Task Initialize(bool state)
         {
-            // The `as ... ? ?? null` form yields null rather than throwing when the current user
-            // is not a TalvoTiaCustomer; the cast on the next line then depends on how Customer
-            // conversion treats null.
-            var customer = Store.State.ProfileState.CurrentUtilizer as TalvoTiaCustomer? ?? null;
+            // The `as ... ?` form yields null rather than throwing when the current user is not a
+            // TalvoTiaCustomer; the cast on the next line then depends on how Customer conversion
+            // treats null.
+            var customer = Store.State.ProfileState.CurrentUtilizer as TalvoTiaCustomer?;
             var displayCustomer = ((Customer)customer).ToDisplayCustomer();
             var biometricAuthenticationType = await BiometricAgent.GetSupportedAuthenticationType();
 

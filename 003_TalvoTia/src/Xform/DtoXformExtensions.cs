@@ -23,9 +23,7 @@ namespace TalvoTia.Xform
         /// </summary>
         public static BannerCarousel ToBannerCarousel(this DtoBanners dtos)
         {
-            var elements = new BannerCarousel();
-
-            return elements;
+            return new BannerCarousel();
         }
 
         public static InfoBox ToInfoBox(this DtoInfoBox dto, string twoLetterIsoLanguageName, string twoLetterIsoFallbackLanguageName)
@@ -35,9 +33,7 @@ namespace TalvoTia.Xform
             var title = dto.LocalizedTitles.GetLocalizedString(twoLetterIsoLanguageName, twoLetterIsoFallbackLanguageName);
             var text = dto.LocalizedTexts.GetLocalizedString(twoLetterIsoLanguageName, twoLetterIsoFallbackLanguageName);
 
-            var element = new InfoBox(title, text, dto.Closable, dto.AvailableServices);
-
-            return element;
+            return new InfoBox(title, text, dto.Closable, dto.AvailableServices);
         }
 
         public static StoreCarousel ToStoreCarousel(this DtoStoreCarousel dto, string twoLetterIsoLanguageName, string twoLetterIsoFallbackLanguageName)
@@ -47,9 +43,7 @@ namespace TalvoTia.Xform
             // An unknown or empty filter type becomes StoreFilterType.Unknown instead of throwing.
             var filterType = dto.FilterType.ToEnum<StoreFilterType>(StoreFilterType.Unknown);
 
-            var element = new StoreCarousel(title, actionTitle, filterType, dto.GivenFilter, dto.NumberOfElements, dto.AvailableServices, dto.IsOnlineStores);
-
-            return element;
+            return new StoreCarousel(title, actionTitle, filterType, dto.GivenFilter, dto.NumberOfElements, dto.AvailableServices, dto.IsOnlineStores);
         }
 
         public static GiftCardCarousel ToGiftCardCarousel(this DtoGiftCardCarousel dto, string twoLetterIsoLanguageName, string twoLetterIsoFallbackLanguageName)
@@ -67,9 +61,7 @@ namespace TalvoTia.Xform
                 items.Add(item);
             }
 
-            var element = new GiftCardCarousel(title, actionTitle, subtitle, dto.AvailableServices, items, dto.ActionUri);
-
-            return element;
+            return new GiftCardCarousel(title, actionTitle, subtitle, dto.AvailableServices, items, dto.ActionUri);
         }
 
         /// <summary>

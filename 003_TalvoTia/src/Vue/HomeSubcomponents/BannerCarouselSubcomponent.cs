@@ -240,7 +240,7 @@ namespace TalvoTia.Vue.HomeSubcomponents
             {
                 "action", "internal_campaign_click"
             },
-            "tap", "home", $"home_banner_{tappedItem.Title}_{tappedItem.Id.ToString().ToLower()}");
+            "tap", "home", $"home_banner_{tappedItem.Title}_{tappedItem.Id.ToLower()}");
 
             this.Tagger.TagEvent(
                 bannerClickTaggingEventDefinition, this.ParentComponent, this,
