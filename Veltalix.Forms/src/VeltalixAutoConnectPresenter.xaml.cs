@@ -49,7 +49,7 @@ namespace Veltalix.Forms
         #region Fileds
         #region On
         private Func<string, Task<bool>> _actOnNavigating;
-        private bool _isApprovedNavigation;
+        private readonly WebNavigationHold _navigationHold = new WebNavigationHold();
         #endregion
         #region Public
         #endregion
@@ -106,27 +106,7 @@ namespace Veltalix.Forms
             // With no callback, every navigation proceeds unchanged.
             if (ActOnNavigating != null)
             {
-                if (_isApprovedNavigation)
-                {
-                    _isApprovedNavigation = false;
-                    return;
-                }
-
-                var check = ActOnNavigating(e.Url);
-                if (check.IsCompleted)
-                {
-                    e.Cancel = !check.Result;
-                    return;
-                }
-
-                // Hold the navigation while the callback decides, then reload it if allowed.
-                e.Cancel = true;
-                var url = e.Url;
-                if (await check)
-                {
-                    _isApprovedNavigation = true;
-                    WebPage.Source = url;
-                }
+                await _navigationHold.Decide(WebPage, e, ActOnNavigating);
             }
         }
         #endregion

@@ -19,7 +19,7 @@ namespace Veltalix.Forms
         private Func<string, Task<bool>> actOnNavigating;
         private double SafeAreaInsetTopValue;
         private double SafeAreaInsetBottomValue;
-        private string approvedNavigationUrl;
+        private readonly WebNavigationHold navigationHold = new WebNavigationHold();
 
         private Func<string, Task<bool>> ActOnNavigating
         {
@@ -121,27 +121,7 @@ namespace Veltalix.Forms
             // true loads the address again.
             if (ActOnNavigating != null)
             {
-                var url = e.Url;
-                if (url != null && url == approvedNavigationUrl)
-                {
-                    approvedNavigationUrl = null;
-                    return;
-                }
-                var check = ActOnNavigating(url);
-                if (check.IsCompleted)
-                {
-                    e.Cancel = !check.Result;
-                    return;
-                }
-                e.Cancel = true;
-                if (await check)
-                {
-                    MainThread.BeginInvokeOnMainThread(() =>
-                    {
-                        approvedNavigationUrl = url;
-                        WebPage.Source = url;
-                    });
-                }
+                await navigationHold.Decide(WebPage, e, ActOnNavigating);
             }
         }
     }

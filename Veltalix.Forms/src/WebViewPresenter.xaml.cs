@@ -22,11 +22,7 @@ namespace Veltalix.Forms
         /// keeps it through later Navigating events until Navigated or a cancel clears it.
         /// </summary>
         private bool _isLoading;
-        /// <summary>
-        /// Address allowed by a navigating callback that answered late; its next Navigating event
-        /// proceeds without asking again.
-        /// </summary>
-        private string _approvedUrl;
+        private readonly WebNavigationHold _navigationHold = new WebNavigationHold();
         private Action<WebNavigationResult, string> ActOnNavigated
         {
             get => _actOnNavigated;
@@ -227,29 +223,8 @@ namespace Veltalix.Forms
             }
             if (ActOnNavigating != null)
             {
-                if (_approvedUrl != null && e.Url == _approvedUrl)
-                {
-                    _approvedUrl = null;
-                    return;
-                }
-                var pending = ActOnNavigating(e.Url);
-                var answeredNow = pending.IsCompleted;
-                // A late answer arrives after this event has returned, so the page change is held
-                // here and started again once the callback allows it.
-                if (!answeredNow)
-                {
-                    e.Cancel = true;
-                }
-                var cancelled = await pending;
-                if (answeredNow)
-                {
-                    e.Cancel = cancelled;
-                }
-                else if (!cancelled)
-                {
-                    _approvedUrl = e.Url;
-                    WebPage.Source = e.Url;
-                }
+                // The callback answers true to cancel, the opposite of what the hold asks.
+                var cancelled = !await _navigationHold.Decide(WebPage, e, async url => !await ActOnNavigating(url));
                 // A cancel hides the loader and resets the flag, so the next navigation can show
                 // it again.
                 if (cancelled)
