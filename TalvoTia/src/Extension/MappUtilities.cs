@@ -37,8 +37,9 @@ namespace TalvoTia.Extension
 
         private static string HostHeader => Host;
 
-        private const string Username = "<mapp-username>";
-        private const string Password = "<mapp-password>";
+        // The service account is read from the device's settings, not kept in the code.
+        private static string Username => Environment.GetEnvironmentVariable("TALVOTIA_MAPP_USERNAME");
+        private static string Password => Environment.GetEnvironmentVariable("TALVOTIA_MAPP_PASSWORD");
         private static string Host => new Uri(ApiRoot).Authority;
         private static readonly string ApiRoot = (Environment.GetEnvironmentVariable("TALVOTIA_SERVER") ?? "https://mapp.example") + "/api/rest/v13/";
 
