@@ -354,8 +354,9 @@ namespace Veltalix.Forms
         private async void HandlePanned(Point pannedPoint)
         {
             // The pan point is measured from the top, while step Y is a height from the bottom, so
-            // it is converted. A container 800 high panned to 600 gives 200.
-            await SnapPanel(PanelContainer.Height - pannedPoint.Y);
+            // it is converted as MovePanel converts back. A container 800 high with OffsetY 0
+            // panned to 600 gives 200.
+            await SnapPanel(PanelContainer.Height - PanelContainer.OffsetY - pannedPoint.Y);
         }
 
         private async void HandleBackdropTapped(object sender, EventArgs e)
