@@ -100,6 +100,24 @@ namespace TalvoTia.Tests
         }
 
         [Fact]
+        public void OnlineServicesLoadMorePagesAndANewSearchStartsFromTheFirst()
+        {
+            using var app = new AppSession();
+            app.Server.SetAppConfig("max_number_of_retailers", 1);
+            app.SignIn();
+            app.Sees("143,50 €");
+            app.Do("tap Store");
+            app.Sees("{Cerca");
+            app.Do("tap Servizi online");
+            // A page holds one service: the list shows its last row, so it asks for the next pages.
+            app.Sees("Cena a Casa");
+            app.Sees("Spesa Online");
+            app.Sees("Non ci sono altri Servizi online da mostrare");
+            app.Do("type servizi Spesa");
+            Until(app, () => !app.Runner.ScreenText.Contains("Cena a Casa") && app.Runner.ScreenText.Contains("Spesa Online"));
+        }
+
+        [Fact]
         public void NoStoreInRangeShowsTheEmptyState()
         {
             Environment.SetEnvironmentVariable("TALVOTIA_LOCATION", "40.8518,14.2681");

@@ -160,8 +160,7 @@ namespace TalvoTia.Vue.StoreSubcomponents
 
         /// <summary>
         /// Async void: Configure does not wait for it, so OnlineServicesDebouncer stays null until
-        /// the configuration has been read. Text typed before then reaches HandleEntryTextChanged
-        /// with no debouncer.
+        /// the configuration has been read. Text typed before then is not searched.
         /// </summary>
         async void InitDebouncer()
         {
@@ -279,6 +278,8 @@ namespace TalvoTia.Vue.StoreSubcomponents
             // The filter is committed before Load because Load reads the name from the store, not
             // from the presenter.
             Store.Commit("SetOnlineServiceFilterConfiguration", filterConfiguration);
+            // A new search starts again from the first page.
+            LoadPage = 1;
 
             CallResult<IEnumerable<DisplayOnlineService>> response = await Load();
             TagLoadResponse(response);
@@ -310,6 +311,8 @@ namespace TalvoTia.Vue.StoreSubcomponents
 
             OnlineServiceFilterConfiguration filterConfiguration = OnlineServicesPresenter.GetFilterConfiguration();
             Store.Commit("SetOnlineServiceFilterConfiguration", filterConfiguration);
+            // The list is loaded anew, so from the first page.
+            LoadPage = 1;
 
             CallResult<IEnumerable<DisplayOnlineService>> response = await Load();
 
@@ -332,7 +335,7 @@ namespace TalvoTia.Vue.StoreSubcomponents
 
         void HandleEntryTextChanged(string text)
         {
-            OnlineServicesDebouncer.Debounce(text);
+            OnlineServicesDebouncer?.Debounce(text);
         }
 
         async Task HandleOnlineServiceTapped(DisplayOnlineService service)
@@ -420,8 +423,8 @@ namespace TalvoTia.Vue.StoreSubcomponents
             }
             else
             {
-                // On failure the page number goes back, so the next load-more or retry asks for
-                // the same page again instead of skipping one.
+                // On failure the page number goes back, so the next load-more asks for the same
+                // page again instead of skipping one; a retry loads the list anew from the first.
                 LoadPage--;
                 MainThread.BeginInvokeOnMainThread(
                     () => OnlineServicesPresenter.Update(ControlState.Error));
