@@ -186,8 +186,8 @@ namespace TalvoTia.Xform
             => venues.Select(v => v.ToRetailer());
 
         /// <summary>
-        /// Only web_view_token is null-checked. A null portal_information throws on the
-        /// user_profile_id access that follows.
+        /// A response without portal_information maps with no token or profile id, nothing
+        /// evaluated and no completion.
         /// </summary>
         public static Veltalix.Forms.Model.CustomerData ToCustomerData(this DtoCustomerData dto)
             => new TalvoTiaCustomerData(
@@ -195,9 +195,9 @@ namespace TalvoTia.Xform
                 firstName: dto.first_name,
                 lastName: dto.last_name,
                 webViewToken: dto.portal_information?.web_view_token,
-                profileId: dto.portal_information.user_profile_id,
-                wasMandatoryInformationEvaluated: dto.portal_information.mandatory_information_evaluation_flg,
-                personalDataPercentageCompletion: dto.portal_information.personal_data_percentage_completion,
+                profileId: dto.portal_information?.user_profile_id,
+                wasMandatoryInformationEvaluated: dto.portal_information?.mandatory_information_evaluation_flg ?? false,
+                personalDataPercentageCompletion: dto.portal_information?.personal_data_percentage_completion ?? 0,
                 mustViewWizard: !dto.has_term_and_use_accepted
             );
 
