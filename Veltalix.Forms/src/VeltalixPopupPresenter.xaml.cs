@@ -233,19 +233,19 @@ namespace Veltalix.Forms
                         {
                             switch (configuration.ButtonDisposition)
                             {
-                                // In the horizontal layout this value puts the secondary button in
-                                // the left column and the primary in the right, the opposite of
-                                // the vertical layout's primary-first order for the same value.
+                                // In the horizontal layout this value puts the primary button in
+                                // the left column and the secondary in the right, as the vertical
+                                // layout puts the primary first for the same value.
                                 case ButtonDisposition.LeftPrimaryRightSecondary:
-                                    Grid.SetColumn(SecondaryButton, 0);
-                                    Grid.SetColumn(PrimaryButton, 1);
-                                    break;
-                                case ButtonDisposition.LeftSecondaryRightPrimary:
-                                // Unrecognised values share this case: primary left, secondary
-                                // right.
-                                default:
                                     Grid.SetColumn(SecondaryButton, 1);
                                     Grid.SetColumn(PrimaryButton, 0);
+                                    break;
+                                case ButtonDisposition.LeftSecondaryRightPrimary:
+                                // Unrecognised values share this case: secondary left, primary
+                                // right.
+                                default:
+                                    Grid.SetColumn(SecondaryButton, 0);
+                                    Grid.SetColumn(PrimaryButton, 1);
                                     break;
                             }
                             Grid.SetRow(SecondaryButton, 0);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using TalvoTia.Vue;
 using Veltalix.Forms;
@@ -16,6 +17,13 @@ namespace TalvoTia.Tests
     public class LinksResumeWebViewJobTests
     {
         static bool Gone(AppSession app, string text) => app.Until(() => !app.Runner.ScreenText.Contains(text), 5);
+
+        static int Column(AppSession app, string button)
+        {
+            Element element = app.Runner.Screen.Lines.First(l => l.Name == button).Element;
+            while (!(element is MaterialButton)) element = element.Parent;
+            return Grid.GetColumn(element);
+        }
 
         /// <summary>
         /// What the phone project holds: the app's container, for a caller of the router.
@@ -116,6 +124,8 @@ namespace TalvoTia.Tests
             var popup = router.PresentComponent<TalvoTiaWebViewErrorPopupComponent, VeltalixPopupConfiguration, VeltalixWebViewErrorPopupResult>(
                 new VeltalixPopupConfiguration(true, "icon_popup_failure", "Qualcosa non ha funzionato", message: "Prova", hasCancel: true, cancelTitle: "RIPROVA", hasDismiss: true, dismissTitle: "ANNULLA"));
             app.Sees("RIPROVA");
+            // Side by side, the primary button stands on the left, as the default disposition says.
+            Assert.Equal((0, 1), (Column(app, "RIPROVA"), Column(app, "ANNULLA")));
             app.Do("tap RIPROVA");
             Assert.True(Gone(app, "RIPROVA") && popup.IsCompleted);
             Assert.Equal(VeltalixWebViewErrorPopupResult.Retry, popup.Result);
