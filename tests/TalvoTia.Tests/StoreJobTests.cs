@@ -26,9 +26,11 @@ namespace TalvoTia.Tests
             phone.Dispose();
         }
 
-        static AppSession SignInToStore()
+        /// <param name="retailersPerPage">The size of a page of stores, set on the server before the sign-in.</param>
+        static AppSession SignInToStore(int? retailersPerPage = null)
         {
             var app = new AppSession();
+            if (retailersPerPage is int size) app.Server.SetAppConfig("max_number_of_retailers", size);
             app.SignIn();
             app.Sees("143,50 €");
             app.Do("tap Store");
@@ -102,11 +104,7 @@ namespace TalvoTia.Tests
         [Fact]
         public void OnlineServicesLoadMorePagesAndANewSearchStartsFromTheFirst()
         {
-            using var app = new AppSession();
-            app.Server.SetAppConfig("max_number_of_retailers", 1);
-            app.SignIn();
-            app.Sees("143,50 €");
-            app.Do("tap Store");
+            using var app = SignInToStore(retailersPerPage: 1);
             app.Sees("{Cerca");
             app.Do("tap Servizi online");
             // A page holds one service: the list shows its last row, so it asks for the next pages.
